@@ -1,0 +1,18 @@
+#region Using directives
+
+using System.Windows.Forms;
+
+#endregion
+
+
+namespace Himen
+{
+    #region Enumerator Data In Folder
+
+    /// <summary>
+    /// Chooses the folder that holds the data files.
+    /// </summary>
+    public enum DataIn { Parent, Program, AppData }
+
+    #endregion
+}

@@ -1,0 +1,23 @@
+#region Using directives
+
+using System.IO;
+
+#endregion
+
+
+namespace Himen
+{
+    public interface IMediaInfo
+    {
+        bool ReadInfo(string path);
+        bool ReadInfo(BinaryReader reader);
+
+        bool IsKindOf(string path);
+
+        bool IgnoreExt { set; }
+
+        bool NewMediaSize { get; }
+
+        string GetInfo(string name);
+    }
+}

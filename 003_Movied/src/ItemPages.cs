@@ -1,0 +1,60 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+/// <summary>
+/// Закладки.
+/// </summary>
+
+internal abstract class ItemPages: TabControl
+{
+
+  #region Поля
+
+  internal ItemsPage[] tabPages;
+
+  #endregion
+
+  #region Методы
+
+  public ItemPages(System.String name): base()
+  {
+    Name = name;
+    HotTrack = true;
+    ShowToolTips = true;
+    Dock = DockStyle.Fill;
+    ItemSize = new Size(0, 25);
+  }
+
+  public abstract void CreatePages();
+
+  public void ApplyLanguage()
+  {
+    foreach (ItemsPage page in tabPages)
+    {
+      page.Text = FileStrings.GetItemPart("THeaders", page.Name, out string toolTipText);
+      page.ToolTipText = toolTipText;
+    }
+  }
+
+  protected override void OnHandleCreated(System.EventArgs ea)
+  {
+    base.OnHandleCreated(ea);
+
+    // Pages are built only once, on the first handle creation; a re-created handle keeps the
+    // existing pages.
+    if (TabPages.Count == 0)
+    {
+      CreatePages();
+      foreach (ItemsPage page in tabPages)
+      {
+        // The page is added before CreateControls because its ClientSize is read there to size
+        // baseControl.
+        TabPages.Add((TabPage) page);
+        page.CreateControls();
+        page.BindControls();
+      }
+    }
+  }
+  #endregion
+}
