@@ -289,7 +289,7 @@ using System.Collections.Specialized;
         /// </summary>
         protected bool SetEditControlBounds()
         { Rectangle rect = GetControlBounds();
-          if (rect.Top >= TopItem.Bounds.Top - 1 && rect.Bottom <= ClientSize.Height) { inPlace.Bounds = rect; return true; }
+          if (rect.Top >= TopItem.Bounds.Top - 1 && rect.Bottom <= ClientSize.Height) { rect.Offset(Location); inPlace.Bounds = rect; return true; }
           CancelEditing(); return false; }
         protected void CancelEditing() { if (InEditing) { Editors.EndEditing(); inPlace = null; } }
         public static bool InEditing { get { return inPlace != null && inPlace.Visible; } }
@@ -398,7 +398,9 @@ using System.Collections.Specialized;
              else if (CurrentIsFont) { control = box; box.SetFontEditor(); }
              else if (itemType == ItemType.Folder && AppSettings.FolderBrowser) { control = box; box.SetFolderEditor(); } break; }
           if (control == null) control = textBox;
-          control.Parent = this;
+          // On the list's parent, as the find box: Mono keeps a child of a ListView under its items.
+          control.Parent = Parent;
+          control.BringToFront();
           control.Text = CurrentValue;
           inPlace = control; }
         protected void Editors_Previous(object sender, EventArgs ea) { inPlace.Text = GetValue(current); }

@@ -57,6 +57,24 @@ class AccessDatabase
 		return false;
 	}
 
+	/// <summary>
+	/// Makes a new, empty data file at path with the tables of Movied.sql, which lies beside the
+	/// program. False if the file cannot be made.
+	/// </summary>
+	public static bool Create( string path ) {
+		try {
+			File.WriteAllBytes( path, new byte[0] );
+			AccessDatabase database = new AccessDatabase();
+			if( database.Open( path, true ) ) {
+				database.GetDbCommand( File.ReadAllText( Path.Combine( Path.GetDirectoryName(
+					typeof( AccessDatabase ).Assembly.Location ), "Movied.sql" ) ) ).ExecuteNonQuery();
+				database.CloseConnection();
+				return true;
+			}
+		} catch { }
+		return false;
+	}
+
 	//---------------------------------------------------------------------------
 	public void OpenConnection() {
 		// State is a flag set, so Open is called only when the Open bit is clear. Repeated calls

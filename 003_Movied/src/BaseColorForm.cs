@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using DrawDevil;
 
 /// <summary>
 /// Base for colour-picking dialogs. Subclasses build their controls in CreateControls, which is

@@ -142,16 +142,16 @@ public class BaseForm : NextForm {
   }
 
   /// <summary>
-  /// Repaints visible forms that are not simple; the main form only when withMain is set.
+  /// Repaints visible forms that are not simple; the main form only when full is set.
   /// Exceptions from a form stop the pass but still release the lock and clear ForceRefresh.
   /// </summary>
-  public static void RefreshForms(bool withMain) {
+  public static void RefreshForms(bool full) {
     var items = ForForms();
     try {
       while (items.MoveNext()) {
         BaseForm form = (BaseForm)items.Current;
         if (Common.IsVisible(form) && !form.simpleForm) {
-          if (withMain || !form.IsMainForm)
+          if (full || !form.IsMainForm)
             form.RefreshForm(false);
         }
       }

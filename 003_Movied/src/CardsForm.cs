@@ -610,7 +610,7 @@ class CardsForm : TabPagesForm
     {
         base.OnDragOver(ea);
         
-        if (ea.DroppedImagePath() != null)
+        if (Local.DroppedImagePath(ea) != null)
         {
             if (IsVideoPages)
             {

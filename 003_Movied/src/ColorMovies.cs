@@ -134,7 +134,7 @@ class TheSky : RandomBase
     }
   }
 
-  public override void Reset()
+  public void Reset()
   {
     // Timer stops first so no paint runs against half-reset stars.
     Stop();

@@ -1582,7 +1582,7 @@ public static class Common {
 	/// <summary>
 	/// Get next object with space at the middle if both are not Empty
 	/// </summary>
-	public static string AddNext(object obj1, object obj2, string plus) {
+	public static string AddNext(this object obj1, object obj2, string plus) {
 		string item1 = ToString(obj1);
 		string item2 = ToString(obj2);
 
@@ -1674,7 +1674,7 @@ public static class Common {
 	/// <summary>
 	/// Split text by next string inside brackets. ' or [] [] [] or ()()() or {}{}{} 
 	/// </summary>
-	public static string GetInBrackets(string name, ref int startIndex, ref int leftIndex, bool round) {
+	public static string GetInBrackets(this string name, ref int startIndex, ref int leftIndex, bool round) {
 		return GetInChars(name, ref startIndex, ref leftIndex, round ? '(' : '\0');
 	}
 

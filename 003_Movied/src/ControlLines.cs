@@ -2,9 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-//*> NamedCallback(string name) - type for callback in buttons/checks
-public delegate void NamedCallback (string name);
-
 //*>>-------------- LineControl --------------<<*//
 
 public class LineControl: UserControl

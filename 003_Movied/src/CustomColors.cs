@@ -6,7 +6,7 @@ public class CustomColors : ColorBoxes
     public CustomColors(int lines, int columns) : base(lines, columns)
     {
         // Custom color cells may be left empty.
-        canEmptyColor = true;
+        canEmpty = true;
     }
 
     #region Layout

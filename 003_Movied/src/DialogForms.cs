@@ -96,7 +96,7 @@ internal abstract class LayoutForm: HolderForm
 	/// <param name="width">width for regular screen</param>
 	/// <param name="plus">increment for large screen</param>
 	/// <param name="left">call SetInLeftZone</param>
-	protected void SetLineLayout(int width, int plus, bool left)
+	protected void SetLineLayout(int width, int plus, bool left = true)
 	{
 		ForLineLayout();
 		if (left)

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Reflection;
 
-using DrawDevil;
 
 /// <summary>
 /// Adds a shared registry of open windows, saved bounds, and keyboard shortcuts for moving, sizing

@@ -394,7 +394,7 @@ internal class DataSiteForm : LeftListForm {
 
     #endregion
 
-    AddListItem(Common.GetArray("SafeName", "BasePath", "HasItems"));
+    AddListItem(new string[] { "SafeName", "BasePath", "HasItems" });
     listView.SetToolTips(Common.GetArray("SiteName", "ShowPath"), null);
     listView.MinWidth = 80;
 

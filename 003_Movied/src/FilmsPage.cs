@@ -381,7 +381,7 @@ internal class FilmsPage : FilmsBase
 
 			yearItem.ShowCheck = IsNewItem && AppSettings.InfoInWeb;
 
-			if( yearItem.ShowCheck )
+			if( IsNewItem && AppSettings.InfoInWeb )
 			{
 				yearItem.Checked = AppSettings.InWebInfo;
 			}

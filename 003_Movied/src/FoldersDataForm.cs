@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Windows.Forms;
-using AviFile;
 
 /// <summary>
 /// Edits the "Folders" table; the help line shows the base folder of the current row and can be

@@ -241,7 +241,7 @@ internal abstract class FoursPage: ItemsPage
   /// <param name="name">Имя.</param>
   /// <param name="binding">Свойства для связывания со списком.</param>
   /// <returns></returns>
-  protected InputItem AddTextItem(System.String name, System.String binding)
+  protected InputItem AddTextItem(System.String name, System.String binding = null)
   {
     InputItem changedTextItem;
     AddLineItem(changedTextItem = new InputItem(name, binding));

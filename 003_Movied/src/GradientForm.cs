@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using DrawDevil;
 
 /// <summary>
 /// Window base that paints a two-colour gradient or textured background. It keeps per-window look

@@ -12,7 +12,7 @@ internal static class InName
 	/// <param name="fileName">имя файла, для обработке не сохранится</param>
 	/// <param name="forFile">для файла или названия видео</param>
 	/// <param name="proceedNames">использовать дополнительные правила обработки</param>
-	public static string ProceedName(string fileName, bool forFile, bool proceedNames)
+	public static string ProceedName(string fileName, bool forFile = true, bool proceedNames = true)
 	{
 		int year;
 		return ProceedName(fileName, forFile, proceedNames, out year);

@@ -10,7 +10,7 @@ public abstract class InThread
 {
 	protected enum State
 	{
-		Begin, Doing, Break, Error, Done
+		Begin, Doing, Break, Error, Done, Finish
 	}
 	private string infoText;
 	private long readyState;

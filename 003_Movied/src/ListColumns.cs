@@ -4,7 +4,7 @@ using System.Collections;
 
 internal class ListColumns : ListDataForm
 {
-    public ListColumns(string name, Control parent) : base(name)
+    public ListColumns(string name, Control parent = null) : base(name)
     {
         if (parent != null)
             Owner = parent.FindForm();

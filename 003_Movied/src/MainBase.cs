@@ -284,7 +284,7 @@ set;
 }
 
 
-  public static void  DefaultSettings(bool quick)
+  public static void  DefaultSettings(bool quick = true)
 {
         float val = AppSettings.CoverInHeight;
         // Toggles between the two proportions: 1.4 offers 1.5 and anything else offers 1.4. The

@@ -34,7 +34,7 @@ internal partial class MainForm : MainBase {
       // quick.
       FilterItems("Filter", viewList.LastCases); quickCase = null; } }
     
-  private static void FilterItems(string name, bool current) { // действие фильтра
+  private static void FilterItems(string name, bool current = false) { // действие фильтра
     // Shift is raised only for the duration of the click to pass the current-cases option, and is
     // always lowered even if the click throws.
     try { Common.isShift = current; listView.ShowList.ClickButton(name); } 

@@ -4,9 +4,6 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 
-using VCL.Ado;
-using VCL.U2k;
-using VCL.Wmp;
 
 #pragma warning disable CA1416
 
@@ -910,9 +907,9 @@ partial class MainForm : MainBase
 		}
 	}
 
-	private static void RemoveTheInLists(bool video)
+	private static void RemoveTheInLists(bool forVideo)
 	{
-		if (video)
+		if (forVideo)
 			RemoveTheInList(videoList, AppSettings.RemoveInVideo);
 		else
 		{

@@ -6,11 +6,10 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using AppConfig = Config.AppConfig;
 
 partial class MainForm : MainBase
 {
-	private void RefreshTemplate(bool next)
+	private void RefreshTemplate(bool next = false)
 	{
 		if (IsDataReady)
 		{
@@ -388,7 +387,7 @@ partial class MainForm : MainBase
 		}
 		return Common.NextTip(name, config);
 	}
-	bool ForAppField(string lastName, MenuItem menuItem)
+	bool ForAppField(string lastName, MenuItem menuItem = null)
 	{
 		string data = null;
 		bool lock_ = false;

@@ -5,13 +5,7 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Windows.Forms;
 using System.Net.NetworkInformation;
-using Dialogs;
-using Extensions;
-using Localized;
 using Keys = System.Windows.Forms.Keys;
-using MultiForms;
-using AppObject;
-using Mlt;
 
 /// <summary>Menus in Main form.</summary>
 partial class MainForm
@@ -271,7 +265,7 @@ partial class MainForm
 	/// <param name="menuItem">Menu item in list.</param>
 	/// <param name="showItem">Only show menu.</param>
 	/// <returns>Need to return.</returns>
-	bool ForFormMenu(string lastName, MenuItem menuItem, bool showItem)
+	bool ForFormMenu(string lastName, MenuItem menuItem, bool showItem = false)
 	{
 		string propName = null;
 		switch (lastName)

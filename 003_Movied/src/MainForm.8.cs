@@ -160,7 +160,7 @@ internal partial class MainForm : MainBase
 				inChameleon = false;
 				if (!firstPrepared)
 				{
-					PrepareChameleon(setForm: true);
+					PrepareChameleon(refresh: true);
 				}
 				else
 				{
@@ -464,23 +464,23 @@ internal partial class MainForm : MainBase
 			}
 			if (IsThisName("ShowFilters"))
 			{
-				ShowFilters(restore: false);
+				ShowFilters(turn: false);
 			}
 			if (IsThisName("ShowViewer"))
 			{
-				ShowBrowser(restore: false);
+				ShowBrowser(turn: false);
 			}
 			if (IsThisName("FilterButtons"))
 			{
-				FilterButtons(forAll: true);
+				FilterButtons(allFilters: true);
 			}
 			if (IsThisName("ListItemsTips"))
 			{
-				ListsItemsTips(forAll: true);
+				ListsItemsTips(allLists: true);
 			}
 			if (IsThisName("ListItemsPlus"))
 			{
-				ListsItemsPlus(forAll: true);
+				ListsItemsPlus(allLists: true);
 			}
 			if (IsThisName("MovieListsMenu"))
 			{
@@ -684,7 +684,7 @@ internal partial class MainForm : MainBase
 				{
 					if (!isChameleon)
 					{
-						PrepareChameleon(setForm: false);
+						PrepareChameleon(refresh: false);
 					}
 					// A chameleon pass takes the new base colour without forcing a view refresh.
 					// Forms are refreshed only when the right pane does not follow the chameleon
@@ -840,7 +840,7 @@ internal partial class MainForm : MainBase
 					Common.SetWaitCursor();
 					RemoveFromHistory("Video");
 				}
-				videoList.ShowAlternative(AppSettings.ShowVideoPlus, refreshItems: activeMode);
+				videoList.ShowAlternative(AppSettings.ShowVideoPlus, show: activeMode);
 			}
 			if (IsThisName("ActionItems"))
 			{
@@ -884,11 +884,11 @@ internal partial class MainForm : MainBase
 			// A full reapply also sets up every filter and the system colours.
 			if (name == null)
 			{
-				FilterForItem(toSet: true);
-				FilterCanOpen(toSet: true);
-				FilterAnyFlag(toSet: true);
-				FilterIdentif(toSet: true);
-				FilterInAward(toSet: true);
+				FilterForItem(allFilters: true);
+				FilterCanOpen(allFilters: true);
+				FilterAnyFlag(allFilters: true);
+				FilterIdentif(allFilters: true);
+				FilterInAward(allFilters: true);
 				AppConfig.SetSystemColors(forAll: true);
 				filmsFilter.AutoCompleteWords(null);
 			}
@@ -911,7 +911,7 @@ internal partial class MainForm : MainBase
 				if (onColors && !refreshControls)
 				{
 					baseColor = Color.Empty;
-					InTime.SetToCall(SetInModeColors, 333, repeat: true);
+					InTime.SetToCall(SetInModeColors, 333, runInTime: true);
 				}
 				DataIsSet(name);
 			}
@@ -960,12 +960,12 @@ internal partial class MainForm : MainBase
 			}
 			if (Common.InTheNames(name, "CountFont", "CaptionFont"))
 			{
-				Caption.SetCaptionFonts(sizeChange: true);
+				Caption.SetCaptionFonts(reset: true);
 				showList.Refresh();
 			}
 			if (name == "MediaTextFont")
 			{
-				GetMediaInfo form = (GetMediaInfo)BaseForm.GetForm("GetMediaInfo", null, closeIt: false);
+				GetMediaInfo form = (GetMediaInfo)BaseForm.GetForm("GetMediaInfo", null, create: false);
 				if (form != null)
 				{
 					form.SetFont();

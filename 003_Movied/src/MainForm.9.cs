@@ -352,7 +352,7 @@ protected override bool ProcessKey(Keys keyCode){
  if(!hasShift&&AppSettings.OpenViaHotKeys){
   // Opens a program from the working list whose key code matches; empty names are skipped and the
   // first match wins.
-  if((hasAlt||SetHotKey.isMore(keyCode))){
+  if((hasAlt||SetHotKey.IsValid(keyCode))){
    int nk=(int)keyCode;
    Programs mp=OpenListForm.Working;
    string[] na=mp.Names;

@@ -220,7 +220,7 @@ internal partial class MainForm: MainBase
         List_ShowCurrentItem();
     }
 
-    public void ShowInSiteIDs(DataItem dataItem, bool openSite)
+    public void ShowInSiteIDs(DataItem dataItem, bool openSite = false)
     {
         string viewInfo =
             dataItem is  FilmDataItem ? "MovieSitesMenu" :
@@ -639,7 +639,7 @@ internal partial class MainForm: MainBase
         return foundWords;
     }
 
-    private static string GetWords(bool wholeWords)
+    private static string GetWords(bool wholeWords = false)
     {
         return Paths.GetInnerPath(wholeWords ? "FoundW.mvl" : "FoundP.mvl");
     }
@@ -985,7 +985,7 @@ internal partial class MainForm: MainBase
     #region Filtering
 
     // With Exposed Properties
-    private static void FilterImports(bool allFilters)
+    private static void FilterImports(bool allFilters = false)
     {
         Config config = Config.Current;
 
@@ -1002,7 +1002,7 @@ internal partial class MainForm: MainBase
         }
     }
 
-    private static void FilterExports(bool allFilters)
+    private static void FilterExports(bool allFilters = false)
     {
         Config config = Config.Current;
 
@@ -1016,7 +1016,7 @@ internal partial class MainForm: MainBase
         }
     }
 
-    private static void FilterIdentif(bool allFilters)
+    private static void FilterIdentif(bool allFilters = false)
     {
         Config config = Config.Current;
 
@@ -1030,7 +1030,7 @@ internal partial class MainForm: MainBase
         }
     }
 
-    private static void FilterInAward(bool allFilters)
+    private static void FilterInAward(bool allFilters = false)
     {
         Config config = Config.Current;
 
@@ -1044,7 +1044,7 @@ internal partial class MainForm: MainBase
         }
     }
 
-    private static void FilterAnyFlag(bool allFilters)
+    private static void FilterAnyFlag(bool allFilters = false)
     {
         Config config = Config.Current;
 
@@ -1058,7 +1058,7 @@ internal partial class MainForm: MainBase
         }
     }
 
-    private static void FilterForItem(bool allFilters)
+    private static void FilterForItem(bool allFilters = false)
     {
         Config config = Config.Current;
 
@@ -1072,7 +1072,7 @@ internal partial class MainForm: MainBase
         }
     }
 
-    private static void FilterCanOpen(bool allFilters)
+    private static void FilterCanOpen(bool allFilters = false)
     {
         Config config = Config.Current;
 
@@ -1086,7 +1086,7 @@ internal partial class MainForm: MainBase
         }
     }
 
-    private static void FilterButtons(bool allFilters)
+    private static void FilterButtons(bool allFilters = false)
     {
         Config config = Config.Current;
 
@@ -1102,7 +1102,7 @@ internal partial class MainForm: MainBase
 
     #endregion
 
-    private static void ListsItemsTips(bool allLists)
+    private static void ListsItemsTips(bool allLists = false)
     {
         for (int index = 0; index < 6; index++) {
             if (allLists || index == currentGroup) {
@@ -1121,7 +1121,7 @@ internal partial class MainForm: MainBase
         }
     }
 
-    private static void ListsItemsPlus(bool allLists)
+    private static void ListsItemsPlus(bool allLists = false)
     {
         for (int index = 0; index < 6; index++) {
             if (allLists || index == currentGroup) {

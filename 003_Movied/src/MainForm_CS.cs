@@ -68,7 +68,7 @@ internal partial class MainForm : MainBase
 	/// If the first view is unavailable the second is tried; if that also fails the shot view is
 	/// closed.
 	/// </summary>
-	private bool ViewItem(bool second)
+	private bool ViewItem(bool second = false)
 	{
 		bool result = CanShowItem(second);
 		if (!result) {
@@ -362,7 +362,7 @@ internal partial class MainForm : MainBase
 	/// Adjusts either the splitter or the window width until the viewer's client width matches the
 	/// preferred pane width.
 	/// </summary>
-	private void SetBrowserWidth(bool forSplitter)
+	private void SetBrowserWidth(bool forSplitter = false)
 	{
 		if (AppSettings.ShowViewer)
 		{

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 /// Receives two strings from another process one character per window message, then hands them to
 /// ProcessSettings.
 /// </summary>
-public abstract class NextBase: BaseForm
+internal abstract class NextBase: BaseForm
 {
 	[DllImport("User32.dll")]
 	private static extern int RegisterWindowMessage(string name);

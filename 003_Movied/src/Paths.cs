@@ -138,7 +138,7 @@ public static class Paths {
   /// <param name="path">The specified path.</param>
   /// <param name="root">Is should be fully rooted.</param>
   /// <returns>If it is.</returns>
-  public static bool IsValidPath(String path, bool root) {
+  public static bool IsValidPath(String path, bool root = true) {
     int length = Common.Length(path);
     // A rooted path needs more than two chars, so "C:" alone is rejected; 260 is the classic path
     // limit.

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Drawing;
 using System.Text;
 
-using Tools;
 
 /// <summary>
 /// A programs entry point. It does a check to ensure only one

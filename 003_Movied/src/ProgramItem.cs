@@ -88,7 +88,7 @@ internal class ColorItem : BrowseItem
     }
   }
   public static Color SelectColor( Control control, Color color,
-    string textPlus, bool darkLevel )
+    string textPlus, bool darkLevel = false )
   {
     Config config = Config.Current;
     ColorForm form = (ColorForm) BaseForm.GetForm(
@@ -937,7 +937,7 @@ internal class ListItems : ForControls
     }
   }
   internal Legend        labelName;
-  internal CheckBox      checkBox;
+  internal NamedBox      checkBox;
   internal LastItems     lastItems;
   internal ItemsList     listShown;
   internal ItemsList     listHelps;

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Reflection;
 
-using Tools;
 
 public class Settings
 {

@@ -3,7 +3,6 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
-using AviFile;
  using Cnst = System.Drawing.ContentAlignment;
 
 /// <summary>

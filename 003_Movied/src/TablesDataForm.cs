@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections;
 using System.Collections.Specialized;
-using AviFile;
 using Cnst = System.Drawing.ContentAlignment;
 
 /// <summary>

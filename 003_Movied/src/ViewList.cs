@@ -521,7 +521,7 @@ class ViewList : ListView
     {
       Common.SetWaitCursor();
       bool equal = action == ForFilter.FA_NE;
-      bool filter = action <= ForFilter.FA_IC;
+      bool filter = action <= ForFilter.FA_EQ;
       bool canBeText = inColumn < CanBeModified;
       string type = GetItemType(inColumn);
       bool isRatio;

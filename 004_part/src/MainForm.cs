@@ -366,8 +366,9 @@ class MainForm : Form
         int width, height;
 
         Size size = UsedSize;
-        udSizeX.Value = width = size.Width;
-        udSizeY.Value = height = size.Height;
+        // A size past the X and Y caps shows the cap in the box.
+        udSizeX.Value = Math.Min(width = size.Width, udSizeX.Maximum);
+        udSizeY.Value = Math.Min(height = size.Height, udSizeY.Maximum);
 
         Text = String.Format((client.Checked ? "Client" : "Window") +
            " : {0} x {1} ({2})", width, height, aspects[GetRatio(width, height, inSizes)].Replace(":", " : "));
@@ -746,6 +747,8 @@ class MainForm : Form
                                     // taller than 101 pixels.
                                     if (rect.Width > 303 && rect.Height > 101)
                                     {
+                                        // Mono centers a CenterScreen form after OnLoad unless the start is Manual.
+                                        StartPosition = FormStartPosition.Manual;
                                         Bounds = rect;
                                     }
 

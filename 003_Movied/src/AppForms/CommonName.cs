@@ -4,8 +4,6 @@ using System.Text;
 using System.Collections.Specialized;
 using System.IO;
 
-namespace AppForms
-{
     /// <summary>
     /// Static helpers that turn raw file names or typed titles into catalogue titles and split or
     /// remember person names.
@@ -732,4 +730,3 @@ namespace AppForms
             }
         }
     }
-}

@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 
-namespace AppForms
-{
     // The control for viewing the selected frame in the main form
     class DataItemImage : Control
     {
@@ -103,4 +101,3 @@ namespace AppForms
         {
         }
     }
-}

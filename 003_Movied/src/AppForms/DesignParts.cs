@@ -1,7 +1,5 @@
 using System.Drawing;
 
-namespace AppForms
-{
     class DesignParts : Settings
     {
         public bool DebugMode, SetValues, SetColors, SetWidths, SetDegree, WriteView, ForFriend, ForPerson, ChamLight, ChamBlack, MaxWidths, 
@@ -34,4 +32,3 @@ namespace AppForms
             AppSettingsBase.InMinMaxValue(ref this.DarkLists, DarkListsMin, DarkListsMax, false);
         }
     }
-}

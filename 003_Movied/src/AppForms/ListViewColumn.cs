@@ -1,7 +1,5 @@
 using System.Windows.Forms;
 
-namespace AppForms
-{
 	// The ListView columns with the Name handling
 	class ListViewColumn : ColumnHeader
 	{
@@ -36,4 +34,3 @@ namespace AppForms
 			Text = Common.IsEmpty(name) ? "" : name.Length < 4 ? name : BaseStrings.SetItemPart(Strings.GetListHead(name));
 		}
 	}
-}

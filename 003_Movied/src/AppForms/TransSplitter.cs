@@ -1,7 +1,5 @@
 using System.Windows.Forms;
 
-namespace AppForms
-{
     class TransSplitter : Splitter
     {
         public TransSplitter()
@@ -12,4 +10,3 @@ namespace AppForms
             this.SetStyle(ControlStyles.SupportsTransparentBackColor, true);
         }
     }
-}

@@ -5,7 +5,7 @@ using System.Text;
 namespace AppForms
 {
     // The base class for reading video meta data
-    public abstract class VideoInfoBase
+    public abstract class VideoInfo
     {
         protected enum AudioEnum
         {
@@ -60,12 +60,12 @@ namespace AppForms
             videoCodec = audioCodec = remarkInfo = "";
         }
 
-        public bool HasTrueExtension(string path)
+        public bool IsKindOf(string path)
         {
             return ignoreExtension || Local.IsFileKindOf(path, extensions);
         }
 
-        public bool IgnoreExtension
+        public bool IgnoreExt
         {
             set { ignoreExtension = value; }
         }

@@ -25,8 +25,6 @@ using System.IO;
 using system = System;
 
 
-namespace Common
-{
   #region ConfigFile
 
   /// <summary><para>Represents a class for storing a configuration of an application in the hidden file.</para>
@@ -489,7 +487,7 @@ namespace Common
     /// when absent. Returns true only when the colour moved beyond the tolerance of 2 from the last
     /// one, so callers can skip repainting.
     /// </summary>
-    public static bool SetSystemColors(bool reset)
+    public static bool SetSystemColors(bool forAll)
     {
       string path = Path.Combine(InRegistry.GetRegistryPath("Microsoft",
                                  "Windows"), "DWM");
@@ -501,7 +499,7 @@ namespace Common
       bool changed = !Colors.Equals(color, sysColor, 2);
       // Hue values follow the current mode's chameleon colour and are refreshed on a change or
       // when asked to reset.
-      if (changed || reset)
+      if (changed || forAll)
           Colors.SetHueValues(ChamColor, BlackMode);
       if (changed)
       {
@@ -1023,4 +1021,3 @@ namespace Common
     }
   }
   #endregion
-}

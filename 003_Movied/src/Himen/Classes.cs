@@ -5,8 +5,6 @@ using System.Windows.Forms;
 #endregion
 
 
-namespace Himen
-{
     #region MoveKey Enumerator
 
     // keys placed as on the numeric keypad
@@ -43,7 +41,6 @@ namespace Himen
 
     #region StartInfo Enumerator
 
-    internal enum StartInfo { Auto, Plain, Viewer }
+    internal enum StartInfo { Auto, Plain, Viewer, Editor }
 
     #endregion
-}

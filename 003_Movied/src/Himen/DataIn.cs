@@ -5,8 +5,6 @@ using System.Windows.Forms;
 #endregion
 
 
-namespace Himen
-{
     #region Enumerator Data In Folder
 
     /// <summary>
@@ -15,4 +13,3 @@ namespace Himen
     public enum DataIn { Parent, Program, AppData }
 
     #endregion
-}

@@ -5,8 +5,6 @@ using System.Data;
 #endregion
 
 
-namespace Himen
-{
     #region Data Page
 
     internal delegate void ForDataPage(DataPage dataPage);
@@ -14,4 +12,3 @@ namespace Himen
     internal delegate void ForSaveData(DataTable dataTable);
 
     #endregion
-}

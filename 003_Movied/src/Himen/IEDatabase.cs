@@ -2,8 +2,6 @@ using System;
 using System.IO;
 
 
-namespace Himen
-{
     #region Import Export Database
 
     /// <summary>
@@ -286,4 +284,3 @@ namespace Himen
     }
 
     #endregion
-}

@@ -5,8 +5,6 @@ using System.IO;
 #endregion
 
 
-namespace Himen
-{
     public interface IMediaInfo
     {
         bool ReadInfo(string path);
@@ -20,4 +18,3 @@ namespace Himen
 
         string GetInfo(string name);
     }
-}

@@ -2,8 +2,6 @@ using System;
 using System.Data;
 
 
-namespace Himen
-{
     #region Person Data Item
 
     /// <summary>
@@ -467,4 +465,3 @@ namespace Himen
     }
 
     #endregion
-}

@@ -8,8 +8,6 @@ using System.Drawing.Imaging;
 #endregion
 
 
-namespace Himen
-{
     #region Color Interface
 
     public interface IColor
@@ -72,7 +70,6 @@ namespace Himen
 
     #region Film Title
 
-    internal enum FilmTitle { Local, Original, Alternative }
+    internal enum FilmTitle { Local, Original, Alternative, Research }
 
     #endregion
-}

@@ -2,10 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Compat;
 
-namespace M_Security
-{
 	public class ThreadInfoForm : Form
 	{
 		private Button btnCancel;
@@ -83,4 +80,3 @@ namespace M_Security
 			set {try {Controls[0].Text = value;} catch {}}
 		}
 	}
-}

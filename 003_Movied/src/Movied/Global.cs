@@ -1,7 +1,4 @@
-using Win32;
 
-namespace Movied
-{
 	public delegate string LocalCallback(string name);
 
 	/// <summary>
@@ -15,4 +12,3 @@ namespace Movied
 
 		Center = 5
 	}
-}

@@ -1,7 +1,5 @@
 using System.Windows.Forms;
 
-namespace Movied
-{
 internal class ImportsForm : OKCancelForm
 {
 // Data Members ======================================================
@@ -192,4 +190,3 @@ return apply;
 }
 
 } // End of ImportsForm class
-} // End of Movied namespace

@@ -2,11 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-using Win32;
-using Win32.Compatibility;
 
-namespace Movied
-{
 	internal abstract class ItemPagesHolder : TabControl
 	{
 		internal ItemsPage[] tabPages;
@@ -49,4 +45,3 @@ namespace Movied
 			}
 		}
 	}
-}

@@ -2,14 +2,8 @@ using System;
 using System.Collections.Specialized;
 using System.Windows.Forms;
 
-using Win32;
-using Win32.Compatibility;
 
-using _Configuration;
-using _Templates;
 
-namespace Movied
-{
 	internal class LanguageForm : OKCancelForm
 	{
 		public LanguageForm() : base("Language")
@@ -76,4 +70,3 @@ namespace Movied
 			}
 		}
 	}
-}

@@ -6,17 +6,8 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
-using Win32;
-using Win32.Compatibility;
 
-using _Application;
-using _Collection;
-using _Configuration;
-using _Database;
-using _Templates;
 
-namespace Movied
-{
 	/// <summary>
 	/// Provides the base class for the main form.
 	/// </summary>
@@ -907,4 +898,3 @@ namespace Movied
 			return false;
 		} //in some Forms
 	}
-}

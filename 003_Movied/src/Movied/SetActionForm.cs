@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 
-namespace Movied
-{
 internal class SetActionForm : SyncItemForm
 {
 // Data Members ======================================================
@@ -199,4 +197,3 @@ public int VideoRemoves
 	}
 
 } // End of SetActionForm class
-} // End of Movied namespace

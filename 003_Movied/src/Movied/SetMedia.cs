@@ -3,8 +3,6 @@ using System.IO;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Movied
-{
 class SetMovieForm : SyncItemForm
 {
 // Data Members ========================================
@@ -322,4 +320,3 @@ public override bool NewItem
 	}
 
 } // End of SetVideoForm class
-} // End of Movied namespace

@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-namespace Movied
-{
 /// <summary>
 /// Shows one large character; its tooltip gives the code, or a hint when the character is '\0'.
 /// </summary>
@@ -633,4 +631,3 @@ SelectSpecial = notUsed || AppSettings.UseCharColor ? AppSettings.SelectSpecial
 }
 
 } // End of SetSpecial class
-} // End of Movied namespace

@@ -6,13 +6,7 @@ using Microsoft.Win32;
 
 
 
-using VelvoLin.Contests;
-using VelvoLin.Contests.Reading.Accessing;
-using VelvoLin.Contests.Locals.Reading.Viewing;
-using VelvoLin.Contests.Reading;
 
-namespace VelvoLin.Configuration
-{
 /// <summary>
 /// Common options page: folders, interface colours, deletion prompts, external players with their
 /// parameters, and input-language colours.
@@ -279,7 +273,7 @@ internal class CommonPage : OptionPage
     /// </summary>
     static void GetLangColor(object sender, EventArgs ea)
     {
-        foreach (MenuItem item in MenuItemEx.GetEnumerator(sender))
+        foreach (MenuItem item in ((Menu)sender).MenuItems)
         {
             string text = Strings.LastName(item);
             item.Checked = text == "ITText" ? AppConfig.LanguageTip
@@ -543,5 +537,4 @@ internal class CommonPage : OptionPage
     }
 
     #endregion
-}
 }

@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Specialized;
 
-using VelvoLin.Contests;
-using VelvoLin.Contests.Reading;
-using VelvoLin.Contests.Reading.Accessing;
 
-namespace VelvoLin.Configuration
-{
 #region OptionPage
 
 /// <summary>
@@ -109,4 +104,3 @@ internal abstract class OptionPage : FoursPage
 }
 
 #endregion
-}

@@ -2,12 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using VelvoLin.Contests;
-using VelvoLin.Contests.Reading.Accessing;
-using VelvoLin.Contests.Locals.Reading.Viewing;
 
-namespace VelvoLin.Configuration
-{
 /// <summary>
 /// Base form holding one tab control per group; only the selected group's control is visible.
 /// </summary>
@@ -27,7 +22,7 @@ internal abstract class TabPagesForm : HolderForm
     #region Methods
 
     protected TabPagesForm(
-        string name, string[] groupNames)
+        string name, params string[] groupNames)
         : base()
     {
         Name = name;
@@ -286,5 +281,4 @@ internal abstract class TabPagesForm : HolderForm
     }
 
     #endregion
-}
 }

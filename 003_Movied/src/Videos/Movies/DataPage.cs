@@ -3,8 +3,6 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Videos.Movies
-{
     internal abstract class DataPage: FoursPage
     {
         #region Declarations
@@ -97,7 +95,7 @@ namespace Videos.Movies
         #endregion
         #region ListView methods
 
-        protected ViewList CreateListView(string tableName, string[] itemsNames, string[] itemsTypes, string[] tipsNames)
+        protected ViewList CreateListView(string tableName, string[] itemsNames, string[] itemsTypes, params string[] tipsNames)
         {
             listView = new ViewList(Name);
             listView.LookForTable(listTableName = tableName, Common.InTheNames(tableName, "Media", "Actions"));
@@ -1248,4 +1246,3 @@ namespace Videos.Movies
         #endregion
 
     }
-}
