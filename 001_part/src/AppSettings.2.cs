@@ -27,6 +27,7 @@ internal static class Editors
     private static bool isEnded;
     private static bool isEdited;
     private static Control control;
+    private static Control focused;
 
     public static bool KeepInEdit;
 
@@ -56,6 +57,8 @@ internal static class Editors
         // Made visible before Focus, because a hidden control cannot take focus.
         control.Visible = true;
         Editors.control = control;
+        // The editor may sit beside the edited control, so the one that had the focus takes it back.
+        focused = control.FindForm().ActiveControl;
         GetFocusControl(control).Focus();
     }
 
@@ -121,10 +124,10 @@ internal static class Editors
 
     public static void EndEditing() {
         if (InEditing) {
-            // Hidden before the parent takes focus, so the LostFocus that follows finds InEditing
-            // false and does nothing.
+            // Hidden before the edited control takes focus, so the LostFocus that follows finds
+            // InEditing false and does nothing.
             control.Visible = false;
-            control.Parent.Focus();
+            (focused != null ? focused : control.Parent).Focus();
         }
     }
 

@@ -33,8 +33,12 @@ internal class FontIn : Panel
 		families.Parent = this;
 		families.Dock = DockStyle.Fill;
 		families.IntegralHeight = false;
+		families.Sorted = true;
 		foreach (FontFamily family in FontFamily.Families)
-			families.Items.Add(family.Name);
+		{
+			if (!families.Items.Contains(family.Name))
+				families.Items.Add(family.Name);
+		}
 		families.SelectedIndexChanged += new EventHandler(Selection_Changed);
 
 		size.Parent = this;

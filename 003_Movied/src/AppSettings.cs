@@ -772,7 +772,7 @@ class AppSettings: AppConfig
       // Commas and spaces both act as separators; a run of them collapses into one comma, and each
       // item gets a leading dot, e.g. "avi, mkv" becomes ".avi,.mkv".
       skip  = (c == ',') || (c == ' ');
-      if (!atFirst && skip) continue;
+      if (atFirst && skip) continue;
       if (atFirst && c != '.')
       {
        builder.Append('.');
@@ -944,7 +944,7 @@ class AppSettings: AppConfig
    get { return Common.SetEscapes(CopySeparator );  }
    set { CopySeparator =  Common.GetEscapes(value); }
   }
-  public static string[] Separated(string words, bool toLower)
+  public static string[] Separated(string words, bool toLower = false)
   {
    return InName.Split(words, Common.From(PartsSeparator), toLower);
   }

@@ -2109,7 +2109,11 @@ public static class Common {
 
 	public static Control FindControl(Control parent, string name) {
 		Control.ControlCollection controls = parent.Controls;
-		Control result = controls[name];
+		// Mono's Controls[name] throws on a child whose Name was set to null, so the children are
+		// compared here as that lookup does: by name, ignoring case.
+		Control result = null;
+		foreach (Control item in controls)
+			if (!IsEmpty(name) && string.Compare(item.Name, name, true) == 0) { result = item; break; }
 
 		// The direct name lookup is tried first, so a nested search is done only when the name is
 		// not a direct child.

@@ -28,7 +28,7 @@ public static class ControlHelps
             lefts[i] = control.Left;
         }
         // Sorts by left edge first so the index added next breaks ties in left order.
-        ArrayService.Sort(lefts, new System.Array[] { indexes, controls });
+        Arrays.Sort(lefts, new System.Array[] { indexes, controls });
 
         int j;
 

@@ -37,6 +37,10 @@ internal string movieName = null;
 /// </summary>
 static int count_1 = 0, count_2 = 0;
 
+// Construction --------------------------------------------------------------
+public DoFilesForm(): base("Collect", new string[] { "Proceed", "Execute", "Exit" },
+	Common.GetArray("AddSame", "InMovie"), mediaCollector) { SetClientSize(720, collectBox); }
+
 // Properties --------------------------------------------------------------
 bool CanCollect {
 	get { return !isProceeding &&  CollectThem && IsTruePath; }
@@ -68,6 +72,8 @@ protected override void AfterProceedBox()
   ControlBox box = collectBox;
 
   typeExtens = new InputItem ("TypeExtens");
+  ignoreExts = new NamedBox ("IgnoreExts");
+  subfolders = new NamedBox ("Subfolders");
 
   box.SetCheckBox("Collect");
   AddLineItem(box);
@@ -85,10 +91,10 @@ protected override void AfterProceedBox()
 protected override void CreateControls()
 {
 proceedName = "Proceed"; collectName = "Collect";
-r = checkPNames;
-t = checkANames;
-u = inputPNames;
-v = inputANames;
+base.checkPNames = checkPNames;
+base.checkANames = checkANames;
+base.inputPNames = inputPNames;
+base.inputANames = inputANames;
 base.CreateControls();
 }
 

@@ -28,11 +28,11 @@ class FilmRatings
 		if (ratings == null)
 		{
 			ratings = new ListDictionary();
-			foreach (string line in FileService.ReadLines(Paths.GetInnerPath(fileName)))
+			foreach (string line in Files.ReadLines(Paths.GetInnerPath(fileName)))
 			{
 				if (!Common.IsEmpty(line) && Common.HasIn(line, '='))
 				{
-					string[] items = CommonName.Split(line, '=');
+					string[] items = InName.Split(line, '=');
 					// Add throws on a duplicate film key, so a file listing one film twice fails
 					// the load.
 					ratings.Add(items[0], items[1]);
@@ -50,7 +50,7 @@ class FilmRatings
 			foreach (DictionaryEntry current in ratings)
 				rates.Add(Common.AddNext(current.Key, current.Value, "\t= "));
 
-			FileService.WriteLines(Paths.GetInnerPath(fileName), rates);
+			Files.WriteLines(Paths.GetInnerPath(fileName), rates);
 			changed = false;
 		}
 	}

@@ -129,7 +129,7 @@ public static class InRegistry
 
 			if (!File.Exists(fileName))
 			{
-				string[] pathFolders = Common.Split(Environment.GetEnvironmentVariable("path"), ';');
+				string[] pathFolders = Common.Split(Environment.GetEnvironmentVariable("PATH"), Path.PathSeparator);
 
 				foreach (string folder in pathFolders)
 				{

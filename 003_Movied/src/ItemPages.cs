@@ -12,6 +12,7 @@ internal abstract class ItemPages: TabControl
   #region Поля
 
   internal ItemsPage[] tabPages;
+  bool inCreatePages;
 
   #endregion
 
@@ -46,6 +47,7 @@ internal abstract class ItemPages: TabControl
     if (TabPages.Count == 0)
     {
       CreatePages();
+      inCreatePages = true;
       foreach (ItemsPage page in tabPages)
       {
         // The page is added before CreateControls because its ClientSize is read there to size
@@ -54,7 +56,15 @@ internal abstract class ItemPages: TabControl
         page.CreateControls();
         page.BindControls();
       }
+      inCreatePages = false;
     }
+  }
+
+  protected override void OnSelectedIndexChanged(System.EventArgs ea)
+  {
+    // Mono selects the first page as it is added above, before the pages have their controls and
+    // the form its current tab control; .NET tells of no change there.
+    if (!inCreatePages) base.OnSelectedIndexChanged(ea);
   }
   #endregion
 }

@@ -136,7 +136,7 @@ internal partial class MainForm : MainBase
 				}
 				else
 				{
-					viewList.Focus(toReturn: false);
+					viewList.Focus(explicitly: false);
 				}
 			}
 			else
@@ -188,7 +188,7 @@ internal partial class MainForm : MainBase
 			if (backupDatabase)
 			{
 				backupDatabase = false;
-				database.SaveBackFile(withMessage: false);
+				database.SaveBackFile(showInfo: false);
 			}
 			else if (importPaths != null)
 			{

@@ -839,7 +839,7 @@ internal partial class MainForm : MainBase
 		InIsSeen = false;
 	}
 
-	private void SwitchPersonInFilm(int personID, int inRole)
+	private void SwitchPersonInFilm(int personID, int inRole = 0)
 	{
 		if (SyncCurrentItems() && (movieID > 0) && (personID > 0))
 		{

@@ -1,6 +1,6 @@
 public class OKCancelButtons : LineControl
 {
-    public OKCancelButtons(string[] checkNames) : base(buttonNames, checkNames)
+    public OKCancelButtons(string[] checkNames) : base(null, buttonNames, checkNames)
     {
     }
     /// <summary>

@@ -41,8 +41,8 @@ class PhotoBox : Control
             ContextMenuEx menu = new ContextMenuEx();
             menu.Popup += Menu_Popup;
             EventHandler onClick = Menu_Click;
-            foreach (string name in Common.GetArray("LoadImage", "PasteImage", "AddImage", "ReplaceImage",
-                "DeleteImage", "SetDefault", "EditInfo", "SaveImage"))
+            foreach (string name in new string[] { "LoadImage", "PasteImage", "AddImage", "ReplaceImage",
+                "DeleteImage", "SetDefault", "EditInfo", "SaveImage" })
                 menu.Add("PhotoMenu." + name, onClick);
             ContextMenu = menu;
         }

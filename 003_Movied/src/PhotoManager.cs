@@ -143,13 +143,13 @@ class PhotoManager
             if (bytes == null)
                 bytes = Imaging.ToBytes(image);
             VideoDatabase.ShowImageIsLarge = true;
+            // A refused image gives way to the stored one again.
             if (name == "ReplaceImage")
             {
-                if (dB.SetImage(tableName, imageID, bytes))
-                {
-                    ShowImage();
+                bool replaced = dB.SetImage(tableName, imageID, bytes);
+                ShowImage();
+                if (replaced)
                     Common.Callback(ImageIsReplaced);
-                }
             }
             // Photos get their link from the page, covers and shots keep their owner in the row.
             else if ((imageID = dB.AddImage(tableName, tableName == linksName ? itemID : 0, bytes)) != 0)
@@ -160,6 +160,8 @@ class PhotoManager
                 SetImagesCount(imageIDs.IndexOf(imageID));
                 Common.Callback(NewImageIsAdded);
             }
+            else
+                ShowImage();
         }
         else if (name == "DeleteImage")
         {

@@ -3417,7 +3417,7 @@ class VideoDatabase : DataTables, IDisposable {
 
     // Dirty code finish
 
-    public bool HasWordsInTags(string[] words, int tags) {
+    public bool HasWordsInTags(string[] words, int tags = -1) {
         if (tags == 0) return false;
         bool result = false;
         IEnumerator enumerator = GetEnumerator("Tags");
@@ -3438,7 +3438,7 @@ class VideoDatabase : DataTables, IDisposable {
         return result;
     }
 
-    public bool HasWordsInFilm(string[] words, int filmID, bool wholeWords, bool strict) {
+    public bool HasWordsInFilm(string[] words, int filmID, bool wholeWords, bool strict = false) {
         DataRow dataRow = GetFilmRow(filmID);
         return Common.HasInArray(GetFilmLocal(dataRow), words, wholeWords, strict) ||
           Common.HasInArray(GetFilmOriginal(dataRow), words, wholeWords, strict) ||

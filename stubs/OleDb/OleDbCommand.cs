@@ -6,19 +6,15 @@ namespace System.Data.OleDb
 {
 	public class OleDbCommand
 	{
-		internal readonly SqliteCommand command = new SqliteCommand();
-		OleDbConnection connection;
+		readonly SqliteCommand command = new SqliteCommand();
 
 		public string CommandText { get; set; }
 
-		public OleDbConnection Connection {
-			get { return connection; }
-			set { connection = value; }
-		}
+		public OleDbConnection Connection { get; set; }
 
 		internal SqliteCommand Prepared() {
 			command.CommandText	= CommandText.Replace( "@@IDENTITY", "last_insert_rowid()" );
-			command.Connection	= connection.connection;
+			command.Connection	= Connection.connection;
 			return command;
 		}
 

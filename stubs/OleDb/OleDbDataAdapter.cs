@@ -58,15 +58,9 @@ namespace System.Data.OleDb
 			builder.ConflictOption = ConflictOption.OverwriteChanges;
 		}
 
-		public string QuotePrefix {
-			get { return builder.QuotePrefix; }
-			set { builder.QuotePrefix = value; }
-		}
+		public string QuotePrefix { set { builder.QuotePrefix = value; } }
 
-		public string QuoteSuffix {
-			get { return builder.QuoteSuffix; }
-			set { builder.QuoteSuffix = value; }
-		}
+		public string QuoteSuffix { set { builder.QuoteSuffix = value; } }
 
 		public void Dispose() { builder.Dispose(); }
 	}

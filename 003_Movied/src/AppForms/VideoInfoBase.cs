@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 
-namespace AppForms
-{
     // The base class for reading video meta data
     public abstract class VideoInfo
     {
@@ -241,7 +239,7 @@ namespace AppForms
         protected void GetStreamCRC()
         {
             stream.Position = 0;
-            mediaCRC = ArrayService.CalcBytesCRC(reader.ReadBytes(8192), 8192, false);
+            mediaCRC = Arrays.CalcBytes(reader.ReadBytes(8192), 8192, false);
         }
 
         /// <summary>
@@ -303,4 +301,3 @@ namespace AppForms
             }
         }
     }
-}

@@ -1,0 +1,72 @@
+extern alias Movied;
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using MainForm = Movied::MainForm;
+
+// What the main window is built from besides code: the embedded art, the language file with its
+// menus and toolbar, and the preview templates, as Main's start behind Program.Init finds them.
+public class WindowResourcesTests : IDisposable
+{
+    readonly string directory = Path.Combine(Path.GetTempPath(), "WindowResourcesTests" + Guid.NewGuid().ToString("N"));
+    readonly string path;
+    readonly MainForm form;
+
+    public WindowResourcesTests()
+    {
+        Directory.CreateDirectory(directory);
+        Movied::Paths.ApplicationPath = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
+        Directory.SetCurrentDirectory(Movied::Paths.ApplicationPath);
+        path = Path.Combine(directory, "Films.mvd");
+        Assert.True(Movied::AccessDatabase.Create(path));
+        Assert.True(Movied::AppSettings.Init() && Movied::MainBase.Init());
+        form = new MainForm(new[] { path });
+    }
+
+    public void Dispose()
+    {
+        form.Dispose();
+        Movied::Database.Close(path);
+        try { Directory.Delete(directory, true); } catch { }
+    }
+
+    [Fact]
+    public void WindowIsBuiltFromTheLanguageFileAndArt()
+    {
+        Assert.Equal("English", Movied::Strings.Language);
+        Assert.NotNull(Movied::MenuItemEx.CheckImage);
+
+        // The toolbar strip is cut into one square image per name, and the buttons come from
+        // [MainTool] with their texts as tips.
+        var toolLine = (ToolBar)typeof(MainForm).GetField("toolLine", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
+        Assert.Equal(17, toolLine.ImageList.Images.Count);
+        Assert.Equal(21, toolLine.Buttons.Count);
+        Assert.Equal("NewData", toolLine.Buttons[0].Name);
+        Assert.Contains("Films", toolLine.Buttons[6].ToolTipText);
+
+        // The main menu and a list menu are filled from their sections, submenus included.
+        var menu = new Movied::MainMenuOne();
+        Assert.Equal(6, menu.MenuItems.Count);
+        Assert.Equal("&Data", menu.MenuItems[0].Text);
+        var open = Movied::MenuItemEx.FindMenu(menu, "Open");
+        Assert.Equal("&Media", open.MenuItems[0].Text);
+        Assert.NotEmpty(new Movied::ContextMenuOne("ListMenu").MenuItems);
+    }
+
+    [Fact]
+    public void PreviewShowsTheFieldsOfAnItem()
+    {
+        var database = Movied::Database.VDatabase;
+        database.AddTheFilm("Alien");
+        foreach (Movied::DataItem item in database.GetDataItems("Films"))
+        {
+            string page = Movied::Templates.GetShownItem(item);
+            // Label from [ItemView.Films], value from the item; a line with an empty value is left out.
+            Assert.Contains("<td>Original title</td><td>Alien</td>", page);
+            Assert.DoesNotContain("%V_", page);
+            Assert.DoesNotContain("Year", page);
+        }
+    }
+}
