@@ -1,6 +1,7 @@
 #!/bin/bash
 # Builds the four programs, their stand-ins in stubs/ and the tests, then runs the tests under Mono and Xvfb.
-# Each test class runs in a process of its own: the programs keep their state in static fields and open forms.
+# Each test class runs in a process of its own, with a home folder of its own: the programs keep their state in
+# static fields and open forms, and their settings and Mono's registry under the home folder.
 set -e
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
@@ -13,8 +14,10 @@ classes=$(awk '/public class [A-Za-z0-9_]+/ { match($0, /public class [A-Za-z0-9
 total=0; failed=0; skipped=0; rc=0
 out=$(mktemp)
 for class in $classes; do
-    timeout 600 xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -parallel none -noshadow -class "$class" "$@" >"$out" 2>&1
+    home=$(mktemp -d)
+    HOME=$home timeout 300 xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -parallel none -noshadow -class "$class" "$@" >"$out" 2>&1
     code=$?
+    rm -rf "$home"
     line=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" "$out" | tail -1)
     if [ $code -ne 0 ] || [ -z "$line" ]; then cat "$out"; rc=1; fi
     if [ -z "$line" ]; then echo "$class: no result (exit $code)"; failed=$((failed + 1)); continue; fi

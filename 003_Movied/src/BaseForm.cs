@@ -81,9 +81,9 @@ public class BaseForm : NextForm {
     }
     if (form == null) {
       if (create) {
-        // The type name must be resolvable in the entry assembly; CreateInstance returns null for
-        // an unknown name, and the cast then yields null.
-        form = (BaseForm)Assembly.GetEntryAssembly().CreateInstance(typeName);
+        // The type name must be resolvable in the program's assembly (the entry one when it runs
+        // alone); CreateInstance returns null for an unknown name, and the cast then yields null.
+        form = (BaseForm)typeof(BaseForm).Assembly.CreateInstance(typeName);
         form.Owner = owner;
       }
     }

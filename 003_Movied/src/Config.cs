@@ -954,6 +954,8 @@ class Config: ConfigBase
       PrefrFilePath = Path.Combine(PrefrFolderIn, "Movied.cfg");
       SListFilePath = Path.Combine(ListsFolderIn, "WSites.mvl");
       PListFilePath = Path.Combine(ListsFolderIn, "POpen.mvl");
+      // An empty MediaInfo.dll folder is searched for from the program's folder (MediaInfoDll).
+      MediaInfoPath = "";
 
       // The assignment goes through the CoverImagesEx and PhotoImagesEx setters. Each one stores
       // the path and its volume only if the folder exists.

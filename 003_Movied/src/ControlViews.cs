@@ -8,7 +8,7 @@ public class Legend: Label
   {
    AutoEllipsis = points;      //*# for '....'
    this.UseMnemonic = false;   //*# to not applay '&' to underscore
-   this.Name = name;
+   this.Name = name ?? "";   //*# Mono keeps a null Name, and Controls[key] then fails
   }
 }
 
@@ -54,7 +54,7 @@ public class NamedBox: CheckBox
 {
  public NamedBox (string name)
   {
-   this.Name = name;
+   this.Name = name ?? "";   //*# as Legend
    this.AutoEllipsis = true;
   }
 

@@ -510,6 +510,12 @@ internal abstract class OKCancelForm: LayoutForm
 			AcceptButton = (IButtonControl)GetButton("OK");
 		if (CancelButton == null)
 			CancelButton = (IButtonControl)GetButton("Cancel");
+		// Mono closes a modal form as soon as a button hands it a result, before ProceedOK may
+		// refuse it: the OK button hands none, Button_Clicked sets the result. (GetInfoForm has
+		// removed its OK button.)
+		Button okButton = GetButton("OK");
+		if (okButton != null)
+			okButton.DialogResult = DialogResult.None;
 		language = Strings.Language;
 		// Escape does not close the form unless a derived form turns it on.
 		closeOnEscape = false; // explicitly at first

@@ -158,7 +158,7 @@ if (collectChanged || collectAll)
 	{
 	AppSettings.LookInSubfolders = subfolders.Checked;
 	AppSettings.DropFileExtension = ignoreExts.Checked;
-	AppSettings.CollectTypes = typeExtens.Text;
+	AppConfig.SetData("CollectTypes", typeExtens.Text);
 	}
 
 AppConfig.TestForValues();

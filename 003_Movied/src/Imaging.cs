@@ -46,7 +46,9 @@ internal static class Imaging
         // constructor.
         if (property == null) { property = (PropertyItem)Activator.CreateInstance(typeof(PropertyItem), true); }
         property.Id = itemID; property.Len = length; property.Type = type; property.Value = bytes;
-        image.SetPropertyItem(property); return true;
+        // Mono's GDI+ (libgdiplus) takes no tags on an image made in memory: it is saved untitled.
+        try { image.SetPropertyItem(property); } catch (NotSupportedException) { return false; }
+        return true;
     }
 
     public static string GetImageTitle(Image image)

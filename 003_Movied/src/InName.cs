@@ -387,7 +387,7 @@ internal static class InName
 			if (last1 != '-')
 			{
 				// сколько цифр после первой (само по себе особое)
-				while (char.IsDigit(name, index + digits))
+				while (index + digits < name.Length && char.IsDigit(name, index + digits))
 					++digits;
 
 				if (digits == 4)

@@ -276,7 +276,8 @@ partial class MainForm : MainBase
 	/// <returns>Is the database ready</returns>
 	bool OpenDatabase(string filePath)
 	{
-		if (!File.Exists(filePath))
+		// A file that is not a database is refused before the current one is closed.
+		if (!File.Exists(filePath) || !Database.CanOpen(filePath))
 			return false;
 		if (!Database.IsOpen(filePath))
 		{

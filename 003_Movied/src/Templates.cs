@@ -47,8 +47,9 @@ internal static class Templates
     {
         string path = GetItemPath(groupName);
         // Output file sits beside the template: prefix, database name, underscore, one-based view
-        // number. Example: view 0, prefix 'z' gives "z<db>_1.html".
-        return Common.InSameFolder(path, prefix + Config.Current.DatabaseName + "_" + (view + 1) + ".html");
+        // number. Example: view 0, prefix 'z' gives "z<db>_1.html". A group without a template
+        // has none.
+        return path == null ? null : Common.InSameFolder(path, prefix + Config.Current.DatabaseName + "_" + (view + 1) + ".html");
     }
 
     public static void RefreshTemplate(string itemName)
@@ -199,10 +200,10 @@ internal static class Templates
             {
                 continue;
             }
-            // A folder holding one Template file is named after the folder; other files are named
-            // after folder and file, with dots for separators.
-            fullPath = files.Length == 1 && Common.SameNames(fileName, "Template") ? folderPath : Path.Combine(folderPath, fileName);
-            string name = fullPath.Replace('\\', '.');
+            // A folder holding one Template file (the shown pages beside it not counted) is named
+            // after the folder; other files after folder and file, with dots for separators.
+            fullPath = Array.FindAll(files, IsValidPath).Length == 1 && Common.SameNames(fileName, "Template") ? folderPath : Path.Combine(folderPath, fileName);
+            string name = fullPath.Replace(Path.DirectorySeparatorChar, '.');
             // The first path found for a name wins; later duplicates are ignored.
             if (GetNamePath(name) == null)
             {
@@ -220,7 +221,7 @@ internal static class Templates
     private static string GetPathName(string path)
     {
         // The root maps to "Templates"; subfolders map to their relative path with dots.
-        return path.Length <= baseFolder.Length ? "Templates" : path.Substring(baseFolder.Length + 1).Replace('\\', '.');
+        return path.Length <= baseFolder.Length ? "Templates" : path.Substring(baseFolder.Length + 1).Replace(Path.DirectorySeparatorChar, '.');
     }
 
     // get template object

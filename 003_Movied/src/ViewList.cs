@@ -2088,7 +2088,8 @@ class ViewList : ListView
   }
   private ListViewItem GetItemAt(Point point)
   {
-    ListViewHitTestInfo hit = HitTest(point);
+    // Mono's HitTest throws for a point left of or above the list, where .NET finds no item.
+    ListViewHitTestInfo hit = ClientRectangle.Contains(point) ? HitTest(point) : null;
     return hit == null ? null : hit.Item;
   }
   private bool skipItemHelp;
@@ -3346,7 +3347,9 @@ class ViewList : ListView
       if (second = width < MinWidth)
       {
         column = GetColumn(SetColumnIndex(2));
-        int bothWidth = width + column.Width;
+        // Before the list has its size the sum can be negative, which a column takes for its
+        // autosize codes (-1, -2): it is held at zero then.
+        int bothWidth = Math.Max(width + column.Width, 0);
         bool odd = bothWidth % 2 != 0;
         width = bothWidth / 2;
         column.Width = width;

@@ -1,5 +1,6 @@
 extern alias Movied;
 using System;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -14,6 +15,8 @@ public class MoviedWindow : IDisposable
     public readonly string Folder = Path.Combine(Path.GetTempPath(), "MoviedWindow" + Guid.NewGuid().ToString("N"));
     public readonly string DataPath;
     internal readonly MainForm Form;
+    readonly Form behind;
+    bool holdExit;
 
     public MoviedWindow()
     {
@@ -25,6 +28,10 @@ public class MoviedWindow : IDisposable
         DataPath = Path.Combine(Folder, "Films.mvd");
         Assert.True(Movied::AccessDatabase.Create(DataPath));
         Assert.True(Movied::AppSettings.Init() && Movied::MainBase.Init());
+        // Opened before the window, so that it is the first that Application.Exit asks (see Load).
+        behind = new Form { ShowInTaskbar = false, StartPosition = FormStartPosition.Manual, Location = new Point(-2000, -2000) };
+        behind.FormClosing += (sender, ea) => ea.Cancel = holdExit && ea.CloseReason == CloseReason.ApplicationExitCall;
+        behind.Show();
         Form = new MainForm(new[] { DataPath });
     }
 
@@ -33,13 +40,30 @@ public class MoviedWindow : IDisposable
     /// </summary>
     public bool Command(string name)
     {
+        // The keys and the toolbar first clear what the last menu click left (its item, the keys).
+        typeof(MainForm).GetMethod("ClearState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Form, null);
         return (bool)typeof(MainForm).GetMethod("ProcessCommand", BindingFlags.Instance | BindingFlags.NonPublic)
             .Invoke(Form, new object[] { name });
+    }
+
+    /// <summary>
+    /// Shows the window as Main's Application.Run does: OnLoad builds the menus and fills the lists
+    /// from the database. OnLoad ends at the licence check (HideSplash, and the intro's thread,
+    /// call Application.Exit without Movied.dll); from here on the form opened before the window
+    /// refuses that call, so the tests go on behind the check.
+    /// </summary>
+    public void Load()
+    {
+        holdExit = true;
+        if (!Form.Visible)
+            Form.Show();
+        Application.DoEvents();
     }
 
     public void Dispose()
     {
         Form.Dispose();
+        behind.Dispose();
         Movied::Database.Close(DataPath);
         try { Directory.Delete(Folder, true); } catch { }
     }
