@@ -44,7 +44,7 @@ CREATE TABLE [DataSites] ([SiteID] INTEGER PRIMARY KEY AUTOINCREMENT, [SiteName]
 -- A root folder's parent is a volume.
 CREATE TABLE [Volumes] ([VolumeID] INTEGER PRIMARY KEY AUTOINCREMENT, [VolumeName] TEXT, [DiskTypeID] INT,
   [VolumeLetters] TEXT);
-CREATE TABLE [Folders] ([FolderID] INTEGER PRIMARY KEY AUTOINCREMENT, [FolderName] TEXT, [ParentID] INT);
+CREATE TABLE [Folders] ([FolderID] INTEGER PRIMARY KEY AUTOINCREMENT, [ParentID] INT, [FolderName] TEXT);
 CREATE TABLE [Paths] ([PathID] INTEGER PRIMARY KEY AUTOINCREMENT, [FileName] TEXT, [FolderID] INT);
 
 -- Link tables without an ID of their own.

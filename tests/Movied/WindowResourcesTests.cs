@@ -1,6 +1,4 @@
 extern alias Movied;
-using System;
-using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -8,28 +6,11 @@ using MainForm = Movied::MainForm;
 
 // What the main window is built from besides code: the embedded art, the language file with its
 // menus and toolbar, and the preview templates, as Main's start behind Program.Init finds them.
-public class WindowResourcesTests : IDisposable
+[Collection("Movied window")]
+public class WindowResourcesTests
 {
-    readonly string directory = Path.Combine(Path.GetTempPath(), "WindowResourcesTests" + Guid.NewGuid().ToString("N"));
-    readonly string path;
-    readonly MainForm form;
-
-    public WindowResourcesTests()
+    public WindowResourcesTests(MoviedWindow window)
     {
-        Directory.CreateDirectory(directory);
-        Movied::Paths.ApplicationPath = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
-        Directory.SetCurrentDirectory(Movied::Paths.ApplicationPath);
-        path = Path.Combine(directory, "Films.mvd");
-        Assert.True(Movied::AccessDatabase.Create(path));
-        Assert.True(Movied::AppSettings.Init() && Movied::MainBase.Init());
-        form = new MainForm(new[] { path });
-    }
-
-    public void Dispose()
-    {
-        form.Dispose();
-        Movied::Database.Close(path);
-        try { Directory.Delete(directory, true); } catch { }
     }
 
     [Fact]
