@@ -1,0 +1,310 @@
+extern alias Movied;
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Xunit;
+using AppSettings = Movied::AppSettings;
+using MainForm = Movied::MainForm;
+
+// The jobs on media files from the main window: collect, media info, play, copy to the playing
+// folder and the file lists, the other programs list, folder watching, the disc door. The files are
+// written here in a temporary folder: AVI headers (the readers read only those) and a DVD's
+// VIDEO_TS.IFO.
+[Collection("Movied window")]
+public class MediaFilesTests : IDisposable
+{
+    const BindingFlags Members = BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+    readonly MoviedWindow window;
+    readonly string directory = Path.Combine(Path.GetTempPath(), "MediaFilesTests" + Guid.NewGuid().ToString("N"));
+
+    public MediaFilesTests(MoviedWindow window)
+    {
+        this.window = window;
+        Directory.CreateDirectory(directory);
+    }
+
+    public void Dispose()
+    {
+        try { Directory.Delete(directory, true); } catch { }
+    }
+
+    static void Chunk(BinaryWriter w, string id, Action<BinaryWriter> body)
+    {
+        var data = new MemoryStream();
+        body(new BinaryWriter(data));
+        w.Write(Encoding.ASCII.GetBytes(id));
+        w.Write((int)data.Length);
+        w.Write(data.ToArray());
+    }
+
+    // An AVI of 320x240 XVID at 25 frames a second for 8 minutes, padded to a film's 101 MB (sparse).
+    static string WriteAvi(string folder, string name)
+    {
+        Directory.CreateDirectory(folder);
+        string path = Path.Combine(folder, name);
+        using (var w = new BinaryWriter(File.Create(path)))
+        {
+            Chunk(w, "RIFF", r =>
+            {
+                r.Write(Encoding.ASCII.GetBytes("AVI LIST"));
+                var hdrl = new MemoryStream();
+                var l = new BinaryWriter(hdrl);
+                Chunk(l, "avih", a => { a.Write(40000); a.Write(new byte[12]); a.Write(12000); a.Write(0); a.Write(1); a.Write(0); a.Write(320); a.Write(240); a.Write(new byte[16]); });
+                var strl = new MemoryStream();
+                var s = new BinaryWriter(strl);
+                Chunk(s, "strh", h => { h.Write(Encoding.ASCII.GetBytes("vidsXVID")); h.Write(new byte[12]); h.Write(1); h.Write(25); h.Write(0); h.Write(12000); h.Write(new byte[24]); });
+                Chunk(s, "strf", f => { f.Write(40); f.Write(320); f.Write(240); f.Write((short)1); f.Write((short)24); f.Write(Encoding.ASCII.GetBytes("XVID")); f.Write(new byte[20]); });
+                Chunk(l, "LIST", x => { x.Write(Encoding.ASCII.GetBytes("strl")); x.Write(strl.ToArray()); });
+                r.Write((int)hdrl.Length + 4);
+                r.Write(Encoding.ASCII.GetBytes("hdrl"));
+                r.Write(hdrl.ToArray());
+                // The catalogue tells videos apart by their first bytes: each file gets its name here.
+                Chunk(r, "JUNK", j => j.Write(Encoding.ASCII.GetBytes(name)));
+            });
+            w.BaseStream.SetLength(101L * 1024 * 1024);
+        }
+        return path;
+    }
+
+    // Closes the forms of the type T that show up, after giving them to look, until disposed.
+    static Timer CloseWhenShown<T>(Action<T> look) where T : Form
+    {
+        var timer = new Timer { Interval = 200 };
+        timer.Tick += (sender, ea) =>
+        {
+            foreach (Form open in Application.OpenForms)
+                if (open is T && open.Visible)
+                {
+                    look((T)open);
+                    open.Close();
+                    return;
+                }
+        };
+        timer.Start();
+        return timer;
+    }
+
+    // The videos of a folder added to a new film, as a folder dropped on the window adds them.
+    static int CollectIntoFilm(string folder, string title)
+    {
+        int filmID = Movied::Database.VDatabase.AddTheFilm(title);
+        var collector = new Movied::MediaCollector();
+        collector.CollectFilesForInfo(folder);
+        using (CloseWhenShown<Movied::InfoForm>(info => { }))
+            collector.AddCollectedFiles(filmID, false);
+        return filmID;
+    }
+
+    static Movied::VideoDataItem VideoOf(string path)
+    {
+        foreach (Movied::VideoDataItem item in Movied::Database.VDatabase.GetDataItems("Video"))
+            if (item.OpenPath == path) return item;
+        return null;
+    }
+
+    [Fact]
+    public void CollectReadsFrameSizeLengthAndCodecsIntoTheCatalogue()
+    {
+        string videos = Path.Combine(directory, "Videos");
+        string path = WriteAvi(videos, "Metropolis 1927.avi");
+        var collector = new Movied::MediaCollector();
+        collector.CollectFilesForInfo(videos);
+        Assert.Equal(1, collector.ItemsCount);
+        // The report of what was added is closed.
+        using (CloseWhenShown<Movied::InfoForm>(info => { }))
+            collector.AddCollectedFiles(0, false);
+
+        var video = VideoOf(path);
+        Assert.NotNull(video);
+        Assert.Equal("320 x 240", video.Frame);
+        Assert.Equal(25, video.Frames);
+        Assert.Equal("00:08:00", video.Length);
+        Assert.Equal("xvid", video.VideoCodec);
+        // The year at the end of the file name goes to the film.
+        Assert.Equal(1927, Movied::Database.VDatabase.GetFilmItem(video.FilmID).Year);
+    }
+
+    [Fact]
+    public void DiscReaderTakesTheVideoOfTheIfo()
+    {
+        // VIDEO_TS.IFO: "DVDVIDEO-VMG", regions (clear bits: 2), the menu's video (MPEG-2, PAL,
+        // 16:9, 720 wide) and audio (AC-3).
+        string folder = Path.Combine(directory, "VIDEO_TS");
+        Directory.CreateDirectory(folder);
+        var ifo = new byte[2048];
+        Encoding.ASCII.GetBytes("DVDVIDEO-VMG").CopyTo(ifo, 0);
+        ifo[35] = 0xFD;
+        ifo[256] = 0x40 | 0x10 | 0x04;
+        File.WriteAllBytes(Path.Combine(folder, "VIDEO_TS.IFO"), ifo);
+        var item = new Movied::MediaFileItem(Path.Combine(folder, "VIDEO_TS.IFO"));
+        Assert.Equal("720 x 405", item.FrameSides);
+        Assert.Equal("16 : 9", item.FrameSized);
+        Assert.Equal("mpg2", item.VideoCodec);
+        Assert.Equal("AC3", item.AudioCodec);
+        Assert.Equal("PAL (2)", item.Remark);
+    }
+
+    [Fact]
+    public void MediaInfoShowsTheReportOfTheVideo()
+    {
+        string path = WriteAvi(Path.Combine(directory, "Faust"), "Faust.avi");
+        CollectIntoFilm(Path.GetDirectoryName(path), "Faust");
+        string report = null;
+        // MediaInfo.dll (the stand-in over libmediainfo) is looked for from the program's folder.
+        using (CloseWhenShown<Movied::GetMediaInfo>(form => report = form.infoText))
+            MainForm.ShowMediaInfo(VideoOf(path));
+        Assert.Contains("Audio Video Interleave", report);
+        Assert.Contains("320 pixels", report);
+    }
+
+    [Fact]
+    public void PlayWritesThePlaylistStartsThePlayerAndKeepsThePartPlayed()
+    {
+        string folder = Path.Combine(directory, "Nosferatu");
+        string part1 = WriteAvi(folder, "Nosferatu part 1.avi"), part2 = WriteAvi(folder, "Nosferatu part 2.avi");
+        int filmID = CollectIntoFilm(folder, "Nosferatu");
+        // The player named by the setting: a script that writes down what it is given.
+        string player = Path.Combine(directory, "player.sh"), args = player + ".args";
+        File.WriteAllText(player, "#!/bin/sh\nprintf '%s\\n' \"$@\" > \"$0.args\"\n");
+        System.Diagnostics.Process.Start("chmod", "+x " + player).WaitForExit();
+        string saved = AppSettings.DefaultPlayer;
+        bool playlist = AppSettings.CreatePlaylist;
+        var started = typeof(MainForm).GetField("started", Members);
+        // Plays the item and gives what the player got.
+        Func<Movied::DataItem, string> play = item =>
+        {
+            File.Delete(args);
+            // Starts closer than three seconds apart are dropped.
+            started.SetValue(null, DateTime.MinValue);
+            MainForm.PlayVideo(item, false);
+            for (int i = 0; i < 50 && !File.Exists(args); i++) System.Threading.Thread.Sleep(100);
+            System.Threading.Thread.Sleep(100);
+            return File.ReadAllText(args).Trim();
+        };
+        try
+        {
+            AppSettings.DefaultPlayer = player;
+            AppSettings.CreatePlaylist = true;
+            var film = Movied::Database.VDatabase.GetFilmItem(filmID);
+            // The window reads the film's files when it shows the item (its size, the Play button).
+            Assert.Equal(2, film.CopyNames.Count);
+            string m3u = play(film);
+            Assert.Equal(".m3u", Path.GetExtension(m3u));
+            Assert.Equal(new[] { "#EXTM3U", part1, part2 }, File.ReadAllLines(m3u));
+
+            // The second part played alone is kept in Played.mvi and played next for the film.
+            Assert.Equal(part2, play(VideoOf(part2)));
+            AppSettings.CreatePlaylist = false;
+            Assert.Equal(part2, play(film));
+        }
+        finally
+        {
+            AppSettings.DefaultPlayer = saved;
+            AppSettings.CreatePlaylist = playlist;
+        }
+    }
+
+    [Fact]
+    public void ACoverAddedToAWatchedFolderIsFound()
+    {
+        string covers = Path.Combine(directory, "Covers");
+        Directory.CreateDirectory(covers);
+        var config = Movied::Config.Current;
+        string coverIn = config.CoverFolderIn, coverDB = config.CoverFolderDB;
+        try
+        {
+            config.CoverFolderIn = config.CoverFolderDB = covers;
+            Movied::Database.lastVideoPath = null;
+            // The search keeps the folder's listing and watches the folder for new pictures.
+            Assert.Null(Movied::Database.FindImageFile("Sunrise", 0));
+            // Mono's watcher begins on a thread of its own.
+            System.Threading.Thread.Sleep(1000);
+            File.WriteAllBytes(Path.Combine(covers, "Sunrise.jpg"), new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+            string found = null;
+            for (int i = 0; i < 50 && found == null; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                found = Movied::Database.FindImageFile("Sunrise", 0);
+            }
+            Assert.Equal(Path.Combine(covers, "Sunrise.jpg"), found);
+        }
+        finally
+        {
+            config.CoverFolderIn = coverIn;
+            config.CoverFolderDB = coverDB;
+        }
+    }
+
+    [Fact]
+    public void CopyToPlayCopiesOnItsThreadIntoTheListOfPlayingFiles()
+    {
+        string source = Path.Combine(directory, "Videos", "Sunrise 1927.avi"), playing = Path.Combine(directory, "Playing");
+        Directory.CreateDirectory(Path.GetDirectoryName(source));
+        Directory.CreateDirectory(playing);
+        File.WriteAllText(source, "a film");
+        var config = Movied::Config.Current;
+        config.CopiedPlaying = config.PlayingFolder = playing;
+
+        // Only files of another drive are copied: here every path has the one root.
+        string told = null;
+        using (CloseWhenShown<Movied::InfoForm>(info => told = info.Text))
+            MainForm.CopyToPlay(new StringCollection { source });
+        Assert.NotNull(told);
+        Assert.Empty(Directory.GetFiles(playing));
+
+        // The copy itself, on its thread as CopyToPlay starts it.
+        var paths = Activator.CreateInstance(typeof(MainForm).GetNestedType("CopyPaths", Members), playing, new StringCollection { source });
+        Movied::Threading.RunInThread(o => typeof(MainForm).GetMethod("CopyFiles", Members).Invoke(null, new[] { o }), paths).Join();
+        string copy = Assert.Single(Directory.GetFiles(playing, "*", SearchOption.AllDirectories));
+        Assert.Equal("a film", File.ReadAllText(copy));
+
+        // The list of playing files has it, and shows it.
+        Assert.Contains(source, MainForm.GetFilesList(0).Sources);
+        bool shown = false;
+        using (CloseWhenShown<Movied::FileListForm>(form => shown = true))
+            typeof(MainForm).GetMethod("ShowFilesList", Members, null, new[] { typeof(int), typeof(bool) }, null).Invoke(null, new object[] { 0, false });
+        Assert.True(shown);
+    }
+
+    [Fact]
+    public void AProgramOfTheListIsStartedWithTheVideo()
+    {
+        string path = WriteAvi(Path.Combine(directory, "Tabu"), "Tabu.avi");
+        CollectIntoFilm(Path.GetDirectoryName(path), "Tabu");
+        string program = Path.Combine(directory, "recorder.sh"), args = program + ".args";
+        File.WriteAllText(program, "#!/bin/sh\nprintf '%s\\n' \"$@\" > \"$0.args\"\n");
+        System.Diagnostics.Process.Start("chmod", "+x " + program).WaitForExit();
+        // A program for videos given the file ("%a"; for videos, use files, only the file), as the
+        // list's dialog adds it.
+        var programs = Movied::OpenListForm.Working;
+        int index = programs.Insert(-1, "Recorder", program, "%a", 4 | 16 | 128, 0);
+        try
+        {
+            // The line the program gets for a video.
+            Assert.Equal(path, Movied::OpenListForm.GetLine(VideoOf(path), null, programs.Argms[index], programs.Items[index]));
+            // Opened from the list with no item chosen (the window's lists stay empty while it is
+            // not shown), the program starts on an empty line.
+            Assert.True((bool)typeof(MainForm).GetMethod("OpenFromList", Members).Invoke(window.Form, new object[] { index }));
+            for (int i = 0; i < 50 && !File.Exists(args); i++) System.Threading.Thread.Sleep(100);
+            Assert.True(File.Exists(args));
+        }
+        finally
+        {
+            programs.RemoveFromList(index);
+        }
+    }
+
+    [Fact]
+    public void TheDiscDoorGoesToTheStandInAndStaysShut()
+    {
+        // There is no MCI device here: winmm's mciSendString (libwin32.so) refuses the open, so no
+        // door command is sent and the door is not taken for open.
+        var drive = new Movied::CDRomDrive(new DriveInfo("/"));
+        Movied::CDRomDrive.OpenDoor(drive, 0);
+        Assert.False(drive.IsOpen);
+        Assert.False((bool)typeof(Movied::CDRomDrive).GetField("doorOpen", Members).GetValue(drive));
+    }
+}
