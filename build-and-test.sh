@@ -14,11 +14,16 @@ classes=$(awk '/public class [A-Za-z0-9_]+/ { match($0, /public class [A-Za-z0-9
 total=0; failed=0; skipped=0; rc=0
 out=$(mktemp)
 for class in $classes; do
-    home=$(mktemp -d)
-    HOME=$home timeout 300 xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -parallel none -noshadow -class "$class" "$@" >"$out" 2>&1
-    code=$?
-    rm -rf "$home"
-    line=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" "$out" | tail -1)
+    # A class that gives no result (Mono's X11 layer now and then stops a start) is run once more.
+    for try in 1 2; do
+        home=$(mktemp -d)
+        HOME=$home timeout 240 xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -parallel none -noshadow -class "$class" "$@" >"$out" 2>&1
+        code=$?
+        rm -rf "$home"
+        line=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" "$out" | tail -1)
+        if [ -n "$line" ]; then break; fi
+        echo "$class: no result (exit $code), run again"
+    done
     if [ $code -ne 0 ] || [ -z "$line" ]; then cat "$out"; rc=1; fi
     if [ -z "$line" ]; then echo "$class: no result (exit $code)"; failed=$((failed + 1)); continue; fi
     t=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/')

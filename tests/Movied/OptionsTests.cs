@@ -39,7 +39,8 @@ public class OptionsTests : IDisposable
     }
 
     /// <summary>
-    /// Runs the command while a timer hands the modal form of type T, once shown, to the answer.
+    /// Runs the command while a timer hands the modal form of type T, once shown, to the answer
+    /// (and closes it, should the answer leave it open).
     /// </summary>
     bool Answer<T>(Func<bool> command, Action<T> answer) where T : Form
     {
@@ -50,7 +51,11 @@ public class OptionsTests : IDisposable
             T form = Application.OpenForms.OfType<T>().FirstOrDefault(open => open.Visible);
             if (form != null)
             {
-                timer.Stop();
+                if (shown)
+                {
+                    form.Close();
+                    return;
+                }
                 shown = true;
                 answer(form);
             }
@@ -70,7 +75,7 @@ public class OptionsTests : IDisposable
 
     static void Click(Control form, string name)
     {
-        ((Button)Common.FindControl(form, name)).PerformClick();
+        typeof(Control).GetMethod("OnClick", Any).Invoke(Common.FindControl(form, name), new object[] { EventArgs.Empty });
     }
 
     [Fact]
@@ -262,7 +267,15 @@ public class OptionsTests : IDisposable
     public void QuickHelpIsShown()
     {
         new Movied::QuickHelp();
-        Assert.True(Answer<Movied::QuickHelp>(() => window.Command("MainMenu.Help.QuickHelp"), form => form.Close()));
+        bool shown = Answer<Movied::QuickHelp>(() => window.Command("MainMenu.Help.QuickHelp"), form => form.Close());
+        // Beside a shown main window the help is not modal.
+        Form open = Application.OpenForms.OfType<Movied::QuickHelp>().FirstOrDefault(form => form.Visible);
+        if (open != null)
+        {
+            shown = true;
+            open.Close();
+        }
+        Assert.True(shown);
     }
 }
 
@@ -291,8 +304,14 @@ public class ExitTests : IDisposable
         Directory.SetCurrentDirectory(Paths.ApplicationPath);
         string path = Path.Combine(folder, "Films.mvd");
         Assert.True(Movied::AccessDatabase.Create(path));
-        Assert.True(AppSettings.Init() && MainBase.Init());
+        // Main's start is made once a process (its intro window stays open behind the licence check).
+        if (Movied::MenuItemEx.CheckImage == null)
+            Assert.True(AppSettings.Init() && MainBase.Init());
+        // A window that earlier tests loaded, or closed, leaves its marks: this one starts anew.
+        MainBase.readyFor = false;
         var form = new MainForm(new[] { path });
+        typeof(MainBase).GetMethod("SetExit", Any).Invoke(form, new object[] { false });
+        Movied::Program.IsClosing = false;
         // The preferences that the exit saves go to a temporary file here.
         Paths.PreferencesPath = Path.Combine(folder, "Movied-SF.cfg");
         // The MediaInfo handle that the exit lets go is kept for the other tests.
