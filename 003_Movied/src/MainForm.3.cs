@@ -583,7 +583,7 @@ partial class MainForm : MainBase
 		filmsFilter = (FilmsFilter)listView.GetLeft("Films");
 		himenFilter = (HimenFilter)listView.GetLeft("Himen");
 		var lists = listViews = listView.viewLists;
-		viewList = filmsList = lists[0];
+		filmsList = lists[0];
 		videoList = lists[1];
 		himenList = lists[2];
 		// Index 3 gets no field of its own here.
