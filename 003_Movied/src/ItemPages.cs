@@ -38,12 +38,12 @@ internal abstract class ItemPages: TabControl
     }
   }
 
-  protected override void OnHandleCreated(System.EventArgs ea)
+  protected override void OnCreateControl()
   {
-    base.OnHandleCreated(ea);
+    base.OnCreateControl();
 
-    // Pages are built only once, on the first handle creation; a re-created handle keeps the
-    // existing pages.
+    // Pages are built only once, when the control is first created (not in OnHandleCreated, where
+    // Mono creates no children yet, so the pages' items would bind after BindControls).
     if (TabPages.Count == 0)
     {
       CreatePages();

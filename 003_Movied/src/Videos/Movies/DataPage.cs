@@ -971,6 +971,7 @@ using System.Windows.Forms;
         {
             if (HasItems)
             {
+                WriteValues();
                 cursorManager.EndCurrentEdit();
                 BeforeUpdate();
             }
@@ -1146,6 +1147,16 @@ using System.Windows.Forms;
             Common.Callback(ItemChanged);
         }
 
+        /// <summary>
+        /// Mono's CurrencyManager ends an edit, or moves, without first taking the controls' values
+        /// into the row as .NET's does; the bindings write them here.
+        /// </summary>
+        private void WriteValues()
+        {
+            foreach (Binding binding in cursorManager.Bindings)
+                binding.WriteValue();
+        }
+
         private void SetCursorPosition(int position)
         {
             CurrencyManager cursor = cursorManager;
@@ -1155,6 +1166,7 @@ using System.Windows.Forms;
                     // Setting Position can throw while the bound controls validate or end an edit.
                     // The failure is swallowed so selection keeps the old row instead of breaking
                     // the page.
+                    WriteValues();
                     cursor.Position = position;
                 }
                 catch
