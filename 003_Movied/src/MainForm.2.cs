@@ -417,7 +417,7 @@ internal partial class MainForm : MainBase {
     LineItem.LabelClick += ViewTables_ShowTable; // click HEADER
     DataItem.RefreshUpdated += DataItem_RefreshUpdated;
     if (Program.WideScreen && (firstShown || !configOK)) SetBrowserWidth(false);
-    if (DataIsReady) ActivateItems(true); // отображение первого списка
+    ActivateItems(true); // отображение первого списка
     itemView.SetToRefresh(); SetReturnFocus();
     CanInTime(true); Activate(); configOK = true;
     Common.TestBounds(this);
