@@ -164,4 +164,61 @@ public class CardsTests : IDisposable
         Assert.Single(Data.GetDataTable("Films").Select("Original = 'Cards Added'"));
         Assert.Empty(Data.GetDataTable("Films").Select("Original = 'Cards Left'"));
     }
+
+    [Fact]
+    public void VideoAndFriendPagesSave()
+    {
+        string file = Path.Combine(folder, "Cards Video (1999).avi");
+        File.WriteAllBytes(file, new byte[2048]);
+        int filmID = Data.AddTheFilm("Cards Video"), videoID;
+        Assert.True(Movied::Database.AddVideoItem(new Movied::MediaFileItem(file), filmID, out videoID, false, false));
+        Data.UpdateTables();
+
+        Cards(Data.GetDataItem("Films", filmID),
+            cards => { Tool(cards, "Video"); Type(cards, "FrameWidth", "640"); Type(cards, "Info", "Cut"); },
+            cards => { ToPage(cards, "Remarks"); Type(cards, "Remarks", "Copied"); Button(cards, "Save"); },
+            cards => { Tool(cards, "Fimen"); Tool(cards, "NewItem"); Type(cards, "FirstName", "Ann"); Type(cards, "EMail", "ann@example.org"); },
+            cards => { Button(cards, "Save"); Assert.False(cards.IsNewItem); },
+            cards => Tool(cards, "Films"));
+
+        Reopen();
+        DataRow video = Data.GetDataRow("Video", videoID);
+        Assert.Equal(640, Convert.ToInt32(video["FrameWidth"]));
+        Assert.Equal("Cut", video["Info"]);
+        Assert.Equal("Copied", video["Remarks"]);
+        Assert.Single(Data.GetDataTable("Friends").Select("FirstName = 'Ann' AND EMail = 'ann@example.org'"));
+    }
+
+    [Fact]
+    public void PhotoBoxTakesImagesOnlyForASavedRecord()
+    {
+        string image = Path.Combine(folder, "Photo.png");
+        using (var bitmap = new Bitmap(60, 80))
+            bitmap.Save(image, System.Drawing.Imaging.ImageFormat.Png);
+        Func<CardsForm, DragDropEffects> dragEnter = cards =>
+        {
+            Control box = Find(Page(cards));
+            var ea = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { image }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
+            typeof(Control).GetMethod("OnDragEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { ea });
+            return ea.Effect;
+        };
+        int filmID = Data.AddTheFilm("Cards Photo");
+        Data.UpdateTables();
+
+        Cards(Data.GetDataItem("Films", filmID),
+            cards => { Tool(cards, "Himen"); Tool(cards, "NewItem"); Type(cards, "FirstName", "Photo"); Assert.Equal(DragDropEffects.None, dragEnter(cards)); },
+            cards => { Button(cards, "Save"); Assert.Equal(DragDropEffects.Copy, dragEnter(cards)); },
+            cards => Tool(cards, "Films"));
+    }
+
+    static Control Find(Control parent)
+    {
+        foreach (Control control in parent.Controls)
+        {
+            if (control is Movied::PhotoBox) return control;
+            Control found = Find(control);
+            if (found != null) return found;
+        }
+        return null;
+    }
 }
