@@ -303,4 +303,24 @@ public class DatabaseJobsTests : IDisposable
         WithDialogs(() => window.Command("MainMenu.Data.ClearAll"), form => Press(form, "Yes"));
         Assert.Equal(0, Movied::Options.GetInt32("LeftSplitter"));
     }
+
+    [Fact]
+    public void CorrectFindsAMovedVideoInAnotherKnownFolder()
+    {
+        Drop(NewData("Moved"));
+        string from = Path.Combine(folder, "A"), to = Path.Combine(folder, "B"), file = Path.Combine(from, "Moved (2001).avi");
+        Directory.CreateDirectory(from);
+        Directory.CreateDirectory(to);
+        File.WriteAllBytes(file, new byte[1024]);
+        int videoID;
+        Assert.True(Movied::Database.AddVideoItem(new Movied::MediaFileItem(file), AddFilm("Moved"), out videoID, false, false));
+        Data.AddFolderPath(from, true);
+        Data.AddFolderPath(to, true);
+        Data.UpdateTables();
+        File.Move(file, Path.Combine(to, "Moved (2001).avi"));
+        // The file system is read again first (its listing of the folder still holds the file).
+        window.Command("MainMenu.Fill.FilesUp");
+        WithDialogs(() => window.Command("MainMenu.Data.Correct"), form => form.Close());
+        Assert.Equal(Path.Combine(to, "Moved (2001).avi"), Data.GetPath((int)Data.GetDataRow("Video", videoID)["PathID"]));
+    }
 }
