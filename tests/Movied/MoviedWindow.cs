@@ -18,7 +18,12 @@ public class MoviedWindow : IDisposable
     readonly Form behind;
     bool holdExit;
 
-    public MoviedWindow()
+    public MoviedWindow() : this(null)
+    {
+    }
+
+    /// <param name="args">The command line; without one, the path of the new database.</param>
+    public MoviedWindow(Func<string, string[]> args)
     {
         Directory.CreateDirectory(Folder);
         // The program's folder is the one of Movied.exe, not the test runner's, as Program.Init makes it
@@ -32,7 +37,7 @@ public class MoviedWindow : IDisposable
         behind = new Form { ShowInTaskbar = false, StartPosition = FormStartPosition.Manual, Location = new Point(-2000, -2000) };
         behind.FormClosing += (sender, ea) => ea.Cancel = holdExit && ea.CloseReason == CloseReason.ApplicationExitCall;
         behind.Show();
-        Form = new MainForm(new[] { DataPath });
+        Form = new MainForm(args == null ? new[] { DataPath } : args(Folder));
     }
 
     /// <summary>
