@@ -23,7 +23,7 @@ public class MoviedWindow : IDisposable
     }
 
     /// <param name="args">The command line; without one, the path of the new database.</param>
-    public MoviedWindow(Func<string, string[]> args)
+    internal MoviedWindow(Func<string, string[]> args)
     {
         Directory.CreateDirectory(Folder);
         // The program's folder is the one of Movied.exe, not the test runner's, as Program.Init makes it
