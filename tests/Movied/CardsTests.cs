@@ -4,12 +4,11 @@ using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using CardsForm = Movied::CardsForm;
 using DataPage = Movied::DataPage;
-using MainForm = Movied::MainForm;
+using static Steps;
 
 // The Cards editor as ShowCards runs it behind the licence check (Program.TestTrial stays in
 // force): CardsForm with SetActionItems and EditItem on the selected item, then UpdateTables.
@@ -30,12 +29,6 @@ public class CardsTests : IDisposable
     public void Dispose()
     {
         try { Directory.Delete(folder, true); } catch { }
-    }
-
-    static object Call(object target, string name, params object[] values)
-    {
-        return target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .First(m => m.Name == name && m.GetParameters().Length == values.Length).Invoke(target, values);
     }
 
     /// <summary>
@@ -86,14 +79,7 @@ public class CardsTests : IDisposable
 
     static Control Bound(Control parent, string field)
     {
-        foreach (Control control in parent.Controls)
-        {
-            if (control.DataBindings.Cast<Binding>().Any(b => b.BindingMemberInfo.BindingField == field))
-                return control;
-            Control found = Bound(control, field);
-            if (found != null) return found;
-        }
-        return null;
+        return Find(parent, control => control.DataBindings.Cast<Binding>().Any(b => b.BindingMemberInfo.BindingField == field));
     }
 
     static void ToPage(CardsForm cards, string name)
@@ -101,12 +87,6 @@ public class CardsTests : IDisposable
         var tabs = (TabControl)cards.SelectedPage.Parent;
         tabs.SelectTab(name);
         Application.DoEvents();
-    }
-
-    void Reopen()
-    {
-        typeof(MainForm).GetMethod("CloseDatabase", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-        Assert.True((bool)typeof(MainForm).GetMethod("OpenDatabase", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(string) }, null).Invoke(window.Form, new object[] { window.DataPath }));
     }
 
     [Fact]
@@ -128,7 +108,7 @@ public class CardsTests : IDisposable
             // Back on the films, the list the main window had.
             cards => Tool(cards, "Films"));
 
-        Reopen();
+        window.Reopen();
         DataRow film = Data.GetDataRow("Films", beta);
         Assert.Equal("Cards Beta Two", film["Original"]);
         Assert.Equal("Seen twice", film["Remarks"]);
@@ -181,7 +161,7 @@ public class CardsTests : IDisposable
             cards => { Button(cards, "Save"); Assert.False(cards.IsNewItem); },
             cards => Tool(cards, "Films"));
 
-        Reopen();
+        window.Reopen();
         DataRow video = Data.GetDataRow("Video", videoID);
         Assert.Equal(640, Convert.ToInt32(video["FrameWidth"]));
         Assert.Equal("Cut", video["Info"]);
@@ -197,9 +177,9 @@ public class CardsTests : IDisposable
             bitmap.Save(image, System.Drawing.Imaging.ImageFormat.Png);
         Func<CardsForm, DragDropEffects> dragEnter = cards =>
         {
-            Control box = Find(Page(cards));
+            Control box = Find(Page(cards), control => control is Movied::PhotoBox);
             var ea = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { image }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
-            typeof(Control).GetMethod("OnDragEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { ea });
+            Call(box, "OnDragEnter", ea);
             return ea.Effect;
         };
         int filmID = Data.AddTheFilm("Cards Photo");
@@ -209,16 +189,5 @@ public class CardsTests : IDisposable
             cards => { Tool(cards, "Himen"); Tool(cards, "NewItem"); Type(cards, "FirstName", "Photo"); Assert.Equal(DragDropEffects.None, dragEnter(cards)); },
             cards => { Button(cards, "Save"); Assert.Equal(DragDropEffects.Copy, dragEnter(cards)); },
             cards => Tool(cards, "Films"));
-    }
-
-    static Control Find(Control parent)
-    {
-        foreach (Control control in parent.Controls)
-        {
-            if (control is Movied::PhotoBox) return control;
-            Control found = Find(control);
-            if (found != null) return found;
-        }
-        return null;
     }
 }

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Xunit;
 using DoFilesForm = Movied::DoFilesForm;
 using ProceedForm = Movied::ProceedForm;
+using static Steps;
 
 // Collect files (F3, the toolbar's Collect): the dialog that the main window opens by its name reads
 // the video files of a folder on a worker thread, and "Collected" adds them to the database.
@@ -22,12 +23,12 @@ public class CollectFilesTests
 
     static void Click(DoFilesForm form, string name)
     {
-        typeof(DoFilesForm).GetMethod("Button_Clicked", Members).Invoke(form, new object[] { name });
+        Call(form, "Button_Clicked", name);
     }
 
     static bool State(DoFilesForm form, string name)
     {
-        return (bool)typeof(ProceedForm).GetField(name, Members).GetValue(form);
+        return Field<bool>(form, name);
     }
 
     [Fact]

@@ -3,10 +3,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using MainForm = Movied::MainForm;
+using static Steps;
 
 // Movied's database jobs from the main window's own commands, on databases made in a temporary
 // folder: new, open (dropped, recent list), info, backup, export and import of an item with a
@@ -33,7 +33,7 @@ public class DatabaseJobsTests : IDisposable
             Movied::Database.CloseDatabase(index);
             Movied::Database.SetDatabase(index);
         }
-        Drop(window.DataPath);
+        window.Drop(window.DataPath);
         try { Directory.Delete(folder, true); } catch { }
     }
 
@@ -42,65 +42,6 @@ public class DatabaseJobsTests : IDisposable
         string path = Path.Combine(folder, name + ".mvd");
         Assert.True(Movied::AccessDatabase.Create(path));
         return path;
-    }
-
-    static T Get<T>(string name)
-    {
-        return (T)typeof(MainForm).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-    }
-
-    /// <summary>
-    /// Drops the file on the window, then lets the window's idle handler do its work (the import
-    /// of the dropped paths, the backup after an open) as the message loop would.
-    /// </summary>
-    void Drop(string path)
-    {
-        var data = new DataObject(DataFormats.FileDrop, new[] { path });
-        var flags = BindingFlags.Instance | BindingFlags.NonPublic;
-        typeof(MainForm).GetMethod("OnDragDrop", flags).Invoke(window.Form,
-            new object[] { new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
-        MethodInfo idle = typeof(MainForm).GetMethod("Application_Idle", flags);
-        for (int pass = 0; pass < 50 && (Get<string[]>("importPaths") != null || Get<bool>("backupDatabase")); pass++)
-            idle.Invoke(window.Form, new object[] { null, EventArgs.Empty });
-    }
-
-    /// <summary>
-    /// Runs the command while a timer answers each modal dialog on top with the next step.
-    /// </summary>
-    static void WithDialogs(Action run, params Action<Form>[] steps)
-    {
-        var queue = new Queue<Action<Form>>(steps);
-        Exception error = null;
-        var timer = new Timer { Interval = 150 };
-        timer.Tick += (sender, ea) =>
-        {
-            Form top = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Visible && form.Modal);
-            if (top == null) return;
-            if (queue.Count == 0) { top.Close(); return; }
-            try { queue.Dequeue()(top); }
-            catch (Exception e) { error = error ?? e; queue.Clear(); top.Close(); }
-        };
-        timer.Start();
-        try { run(); }
-        finally { timer.Dispose(); }
-        if (error != null) throw error;
-        Assert.Empty(queue);
-    }
-
-    static Control Find(Control parent, Func<Control, bool> match)
-    {
-        foreach (Control control in parent.Controls)
-        {
-            if (match(control)) return control;
-            Control found = Find(control, match);
-            if (found != null) return found;
-        }
-        return null;
-    }
-
-    static void Press(Form form, string button)
-    {
-        ((Button)Find(form, control => control is Button && control.Name == button)).PerformClick();
     }
 
     /// <summary>
@@ -148,7 +89,7 @@ public class DatabaseJobsTests : IDisposable
     {
         string other = NewData("Other"), junk = Path.Combine(folder, "Junk.mvd");
         File.WriteAllText(junk, "not a database");
-        Drop(other);
+        window.Drop(other);
         Assert.Equal(other, Config.DatabasePath);
         AddFilm("Brazil");
         window.Command("MainTool.Films");
@@ -157,13 +98,13 @@ public class DatabaseJobsTests : IDisposable
         Assert.Contains("Other", window.Form.Text);
 
         // The file that is not a database leaves the open one as it is.
-        Drop(junk);
+        window.Drop(junk);
         Assert.Equal(other, Config.DatabasePath);
         Assert.True(MainForm.DataIsReady);
         Assert.Equal(1, Data.FilmsCount);
 
         // The lists change with the database.
-        Drop(window.DataPath);
+        window.Drop(window.DataPath);
         Assert.Equal(window.DataPath, Config.DatabasePath);
         Assert.Equal(Data.FilmsCount, films.ItemsCount);
         Assert.Equal(0, Data.FindFilm("Brazil", false));
@@ -174,8 +115,8 @@ public class DatabaseJobsTests : IDisposable
     {
         string[] paths = Enumerable.Range(0, 9).Select(index => NewData("Recent" + index)).ToArray();
         foreach (string path in paths.Take(2))
-            Drop(path);
-        Drop(window.DataPath);
+            window.Drop(path);
+        window.Drop(window.DataPath);
 
         // F11: the recent list, newest first; the row chosen is opened.
         WithDialogs(() => window.Command("MainTool.OpenNew"), form =>
@@ -211,7 +152,7 @@ public class DatabaseJobsTests : IDisposable
     [Fact]
     public void DatabaseInfoShowsTheCounts()
     {
-        Drop(NewData("Info"));
+        window.Drop(NewData("Info"));
         AddFilm("Alien", "Ridley Scott", "Sigourney Weaver");
         var rows = new Dictionary<string, string>();
         // Ctrl+F1 (QuickHelp with Control) runs ShowDatabaseInfo.
@@ -235,16 +176,16 @@ public class DatabaseJobsTests : IDisposable
             Path.GetFileName(path) + ".bak");
         try
         {
-            Drop(path);
+            window.Drop(path);
             foreach (string title in new[] { "Alien", "Brazil", "Casablanca", "Dune" })
                 AddFilm(title);
-            Drop(window.DataPath);
-            Drop(path);
+            window.Drop(window.DataPath);
+            window.Drop(path);
             Assert.False(File.Exists(backup));
 
             AddFilm("Eraserhead");
-            Drop(window.DataPath);
-            Drop(path);
+            window.Drop(window.DataPath);
+            window.Drop(path);
             Assert.True(File.Exists(backup));
         }
         finally
@@ -257,7 +198,7 @@ public class DatabaseJobsTests : IDisposable
     public void FilmWithItsPersonsIsExportedAndImportedIntoAThird()
     {
         string export = NewData("Export"), third = NewData("Third");
-        Drop(NewData("First"));
+        window.Drop(NewData("First"));
         int filmID = AddFilm("Eraserhead", "David Lynch");
         window.Command("MainTool.Films");
 
@@ -275,7 +216,7 @@ public class DatabaseJobsTests : IDisposable
 
         // Import from it into a third database that has the film without persons.
         Movied::Database.CloseDatabase(1);
-        Drop(third);
+        window.Drop(third);
         filmID = AddFilm("Eraserhead");
         window.Command("MainTool.Films");
         Assert.True(Movied::Database.SetDatabase(0, export));
@@ -289,7 +230,7 @@ public class DatabaseJobsTests : IDisposable
     [Fact]
     public void MaintenanceRemovesDirtyPartsAndForgetsWindowPlaces()
     {
-        Drop(NewData("Dirty"));
+        window.Drop(NewData("Dirty"));
         AddFilm("Alien");
         // A cover of a film that is not there.
         Data.AddImage("Covers", 999, new byte[] { 1, 2, 3 });
@@ -307,7 +248,7 @@ public class DatabaseJobsTests : IDisposable
     [Fact]
     public void CorrectFindsAMovedVideoInAnotherKnownFolder()
     {
-        Drop(NewData("Moved"));
+        window.Drop(NewData("Moved"));
         string from = Path.Combine(folder, "A"), to = Path.Combine(folder, "B"), file = Path.Combine(from, "Moved (2001).avi");
         Directory.CreateDirectory(from);
         Directory.CreateDirectory(to);

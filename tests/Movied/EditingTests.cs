@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using MainForm = Movied::MainForm;
+using static Steps;
 
 // Adding, editing and removing items from the main window's own commands, on the shared window's
 // database. Each dialog that a command shows is answered in turn from a timer, with one harmless
@@ -36,58 +37,9 @@ public class EditingTests : IDisposable
         window.Load();
     }
 
-    /// <summary>
-    /// Calls a method of the main window by its name, as its commands and its drop of files do.
-    /// </summary>
-    static object Call(string name, params object[] values)
-    {
-        return typeof(MainForm).GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-            .First(m => m.Name == name && m.GetParameters().Length == values.Length && m.GetParameters()
-                .Zip(values, (p, v) => v == null || p.ParameterType.IsInstanceOfType(v)).All(b => b))
-            .Invoke(main, values);
-    }
-
     static void SetStatic(Type type, string name, object value)
     {
         type.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, value);
-    }
-
-    /// <summary>
-    /// Runs the command while a timer answers each dialog on top with the next step; fails when a
-    /// dialog is left with no step for it.
-    /// </summary>
-    static List<string> WithDialogs(Action run, params Action<Form>[] steps)
-    {
-        var seen = new List<string>();
-        var queue = new Queue<Action<Form>>(steps);
-        Exception error = null;
-        var timer = new Timer { Interval = 150 };
-        timer.Tick += (sender, ea) =>
-        {
-            Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
-            if (top == null) return;
-            seen.Add(top.GetType().Name);
-            if (queue.Count == 0) { top.Close(); return; }
-            try { queue.Dequeue()(top); }
-            catch (Exception e) { error = error ?? e; queue.Clear(); top.Close(); }
-        };
-        timer.Start();
-        try { run(); }
-        finally { timer.Dispose(); }
-        if (error != null) throw error;
-        Assert.Empty(queue);
-        return seen;
-    }
-
-    static Control Find(Control parent, string name)
-    {
-        foreach (Control control in parent.Controls)
-        {
-            if (control.Name == name) return control;
-            Control found = Find(control, name);
-            if (found != null) return found;
-        }
-        return null;
     }
 
     static void PressText(Control parent, string text)
@@ -99,30 +51,9 @@ public class EditingTests : IDisposable
         }
     }
 
-    static void Press(Form form, string button)
-    {
-        ((Button)Find(form, button)).PerformClick();
-    }
-
     static Action<Form> Yes = form => Press(form, "Yes");
     static Action<Form> No = form => Press(form, "No");
     static Action<Form> OK = form => Press(form, "OK");
-    static Action<Form> Step<T>(Action<T> action) where T : Form
-    {
-        return form => action(Assert.IsType<T>(form));
-    }
-
-    /// <summary>
-    /// Closes the database and opens it again through the main window's own path, then fills the
-    /// lists again as the loaded window does.
-    /// </summary>
-    void Reopen()
-    {
-        Call("CloseDatabase");
-        Assert.True((bool)Call("OpenDatabase", window.DataPath));
-        Call("RefreshItems", true);
-    }
-
     static DataRow[] Rows(string table)
     {
         return Data.GetDataTable(table).Select();
@@ -133,32 +64,27 @@ public class EditingTests : IDisposable
     {
         string file = Path.Combine(imports, "Alien (1979).avi");
         File.WriteAllBytes(file, new byte[1024]);
-        var seen = WithDialogs(() => Call("ImportPaths", (object)new[] { file }),
+        var seen = WithDialogs(() => Call(main, "ImportPaths", (object)new[] { file }),
             Yes, // the file's folder is not one of the database's yet
             Step<Movied::SetVideoForm>(form => { form.FilmTitle = ""; OK(form); }), // an empty title is refused
             Step<Movied::SetVideoForm>(form => { Assert.True(form.Visible); form.FilmTitle = "Alien|1979"; OK(form); }),
             No); // no web info here
         Assert.Equal(new[] { "InfoForm", "SetVideoForm", "SetVideoForm", "InfoForm" }, seen);
-        Reopen();
+        window.Reopen();
         DataRow film = Assert.Single(Rows("Films"), row => row["Original"] as string == "Alien");
         Assert.Equal((short)1979, film["Year"]);
         Assert.Single(Rows("Video"), row => (int)row["FilmID"] == (int)film["FilmID"]);
-    }
-
-    static object Member(object form, string name)
-    {
-        return form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(form);
     }
 
     [Fact]
     public void QuickEditOfFilmPersonActionAndVideo()
     {
         int videoID, filmID = NewFilm("Quick Film", out videoID, out _);
-        int personID = NewRow("Persons", "FirstName", "Ann", "LastName", "Quick");
-        int actionID = NewRow("Actions", "FilmID", filmID, "Action", "Bought", "Date", DateTime.Today);
-        int soundID = NewRow("SoundTypes", "TypeName", "Stereo", "LocalName", "Stereo");
+        int personID = AddRow("Persons", "FirstName", "Ann", "LastName", "Quick");
+        int actionID = AddRow("Actions", "FilmID", filmID, "Action", "Bought", "Date", DateTime.Today);
+        int soundID = AddRow("SoundTypes", "TypeName", "Stereo", "LocalName", "Stereo");
         Movied::LineItem.ApplyChange("SoundTypes");
-        Call("RefreshItems", true);
+        Call(main, "RefreshItems", true);
 
         Select("Films", filmID);
         WithDialogs(() => QuickEdit(true, false, false),
@@ -168,7 +94,7 @@ public class EditingTests : IDisposable
 
         Select("Himen", personID);
         WithDialogs(() => QuickEdit(false, false, false),
-            Step<Movied::SetHimanPlus>(form => { ((Movied::InputItem)Member(form, "birthPlace")).Text = "Oslo"; OK(form); }));
+            Step<Movied::SetHimanPlus>(form => { ((Movied::InputItem)Field<object>(form, "birthPlace")).Text = "Oslo"; OK(form); }));
         WithDialogs(() => QuickEdit(true, true, false),
             Step<Movied::SetHimanInfo>(form => { form.Info = "Plays the lead"; OK(form); }));
 
@@ -185,9 +111,9 @@ public class EditingTests : IDisposable
         WithDialogs(() => QuickEdit(true, true, false),
             Step<Movied::SetVideoInfo>(form => { form.Info = "From a DVD"; OK(form); }));
         WithDialogs(() => QuickEdit(true, false, true),
-            Step<Movied::SetSoundType>(form => { ((Movied::ComboItem)Member(form, "soundType")).Value = soundID; OK(form); }));
+            Step<Movied::SetSoundType>(form => { ((Movied::ComboItem)Field<object>(form, "soundType")).Value = soundID; OK(form); }));
 
-        Reopen();
+        window.Reopen();
         Assert.Equal("A short line", Value<string>("Films", filmID, "Short"));
         Assert.Equal("More about it", Value<string>("Films", filmID, "Plus"));
         Assert.Equal("Oslo", Value<string>("Persons", personID, "BirthPlace"));
@@ -211,7 +137,7 @@ public class EditingTests : IDisposable
         string renamed = Path.Combine(Path.GetDirectoryName(file), "Renamed Film.avi");
         Assert.True(File.Exists(renamed));
         Assert.False(File.Exists(file));
-        Reopen();
+        window.Reopen();
         Assert.Equal(renamed, ((Movied::VideoDataItem)Data.GetDataItem("Video", videoID)).OpenPath);
     }
 
@@ -236,7 +162,7 @@ public class EditingTests : IDisposable
             Movied::AppSettings.CanDeleteRows = Movied::AppSettings.RemoveStuff = false;
             Movied::Config.Current.RowsToDelete = 0;
         }
-        Reopen();
+        window.Reopen();
         Assert.Null(Data.GetDataRow("Films", filmID));
         Assert.Null(Data.GetDataRow("Video", videoID));
         Assert.True(File.Exists(file));
@@ -247,11 +173,11 @@ public class EditingTests : IDisposable
     public void PersonsAndStudiosOfAFilm()
     {
         int filmID = NewFilm("Cast Film", out _, out _);
-        int actorID = NewRow("Persons", "FirstName", "Bo", "LastName", "Actor");
-        int directorID = NewRow("Persons", "FirstName", "Di", "LastName", "Rector");
-        int newcomerID = NewRow("Persons", "FirstName", "Ca", "LastName", "Newcomer");
-        int studioID = NewRow("Studios", "StudioName", "Big Studio", "LocalName", "Big Studio");
-        Call("RefreshItems", true);
+        int actorID = AddRow("Persons", "FirstName", "Bo", "LastName", "Actor");
+        int directorID = AddRow("Persons", "FirstName", "Di", "LastName", "Rector");
+        int newcomerID = AddRow("Persons", "FirstName", "Ca", "LastName", "Newcomer");
+        int studioID = AddRow("Studios", "StudioName", "Big Studio", "LocalName", "Big Studio");
+        Call(main, "RefreshItems", true);
 
         // The current person goes in the current film as an actor, with Shift as its director.
         Select("Films", filmID);
@@ -282,7 +208,7 @@ public class EditingTests : IDisposable
             OK(form);
         }));
 
-        Reopen();
+        window.Reopen();
         var roles = Rows("PRoles").Where(row => (int)row["FilmID"] == filmID)
             .Select(row => (int)row["PersonID"] + ":" + (int)row["RoleID"]).OrderBy(role => role);
         Assert.Equal(new[] { actorID + ":1", directorID + ":3", newcomerID + ":1" }.OrderBy(role => role), roles);
@@ -296,8 +222,8 @@ public class EditingTests : IDisposable
         Select("Films", filmID);
         WithDialogs(() => window.Command("MainTool.SetList"),
             Step<Movied::SetSeenForm>(form => { OK(form); }), // a viewing without a date is refused
-            Step<Movied::SetSeenForm>(form => { form.Date = new DateTime(2020, 5, 1); ((Movied::DateItem)Member(form, "date")).Checked = true; OK(form); }));
-        Reopen();
+            Step<Movied::SetSeenForm>(form => { form.Date = new DateTime(2020, 5, 1); ((Movied::DateItem)Field<object>(form, "date")).Checked = true; OK(form); }));
+        window.Reopen();
         DataRow seen = Assert.Single(Rows("FilmSeen"), row => (int)row["FilmID"] == filmID);
         Assert.Equal(new DateTime(2020, 5, 1), ((DateTime)seen["Date"]).Date);
         Assert.True(Value<bool>("Films", filmID, "Seen"));
@@ -306,7 +232,7 @@ public class EditingTests : IDisposable
         Select("Films", filmID);
         Assert.True(window.Command("MenuItems.IsSeen"));
         Data.UpdateTables();
-        Reopen();
+        window.Reopen();
         Assert.False(Value<bool>("Films", filmID, "Seen"));
     }
 
@@ -314,7 +240,7 @@ public class EditingTests : IDisposable
     public void AddAnActionToAFilm()
     {
         int filmID = NewFilm("Done Film", out _, out _);
-        int typeID = NewRow("ActionTypes", "TypeName", "Lent", "LocalName", "Lent", "FAssigns", 0, "FRemoves", 0, "VAssigns", 0, "VRemoves", 0);
+        int typeID = AddRow("ActionTypes", "TypeName", "Lent", "LocalName", "Lent", "FAssigns", 0, "FRemoves", 0, "VAssigns", 0, "VRemoves", 0);
         Movied::LineItem.ApplyChange("ActionTypes");
         Select("Films", filmID);
         int actionID = 0;
@@ -322,7 +248,7 @@ public class EditingTests : IDisposable
             Step<Movied::SetActionForm>(form => { OK(form); }), // an action without a name is refused
             Step<Movied::SetActionForm>(form => { form.ItemName = "Lent to Bo"; form.ActionType = typeID; OK(form); }));
         Assert.NotEqual(0, actionID);
-        Reopen();
+        window.Reopen();
         Assert.Equal(filmID, Value<int>("Actions", actionID, "FilmID"));
         Assert.Equal("Lent to Bo", Value<string>("Actions", actionID, "Action"));
         Assert.Equal(typeID, Value<int>("Actions", actionID, "TypeID"));
@@ -335,12 +261,12 @@ public class EditingTests : IDisposable
         string file = Path.ChangeExtension(video, ".srt");
         File.WriteAllText(file, "1\n00:00:01,000 --> 00:00:02,000\nHello\n");
         Select("Films", filmID);
-        var seen = WithDialogs(() => Call("ImportPaths", (object)new[] { file }),
+        var seen = WithDialogs(() => Call(main, "ImportPaths", (object)new[] { file }),
             Yes, // the file's folder is not one of the media folders yet
             Step<Movied::SetMediaForm>(form => { form.ItemName = "Missing"; OK(form); }), // no such file
             Step<Movied::SetMediaForm>(form => { form.FilePath = file; form.CurrentMovie = true; OK(form); }));
         Assert.Equal(new[] { "InfoForm", "SetMediaForm", "SetMediaForm" }, seen);
-        Reopen();
+        window.Reopen();
         DataRow media = Assert.Single(Rows("Media"), row => (int)row["FilmID"] == filmID);
         Assert.Equal(videoID, (int)media["VideoID"]);
     }
@@ -352,14 +278,14 @@ public class EditingTests : IDisposable
         Directory.CreateDirectory(folder);
         File.WriteAllBytes(Path.Combine(folder, "Part 1.avi"), new byte[1024]);
         File.WriteAllBytes(Path.Combine(folder, "Part 2.avi"), new byte[1024]);
-        var seen = WithDialogs(() => Call("ImportPaths", (object)new[] { folder }),
+        var seen = WithDialogs(() => Call(main, "ImportPaths", (object)new[] { folder }),
             Yes, // the folder is not one of the database's yet
             Step<Movied::SetMovieForm>(form => { form.FilmTitle = ""; OK(form); }), // an empty title is refused
             Step<Movied::SetMovieForm>(form => { form.FilmTitle = "Folder Film"; OK(form); }),
             Yes, // add the two files found
             form => Press(form, "Close")); // what was added
         Assert.Equal(new[] { "InfoForm", "SetMovieForm", "SetMovieForm", "InfoForm", "InfoForm" }, seen);
-        Reopen();
+        window.Reopen();
         DataRow film = Assert.Single(Rows("Films"), row => row["Original"] as string == "Folder Film");
         Assert.Equal(2, Rows("Video").Count(row => (int)row["FilmID"] == (int)film["FilmID"]));
     }
@@ -386,8 +312,8 @@ public class EditingTests : IDisposable
         string image = Path.Combine(imports, "Poster.png");
         SaveImage(image);
         Select("Films", openedID);
-        WithDialogs(() => Call("ImportPaths", (object)new[] { image }));
-        Reopen();
+        WithDialogs(() => Call(main, "ImportPaths", (object)new[] { image }));
+        window.Reopen();
         foreach (int filmID in new[] { autoID, openedID })
             Assert.Single(Rows("Covers"), row => (int)row["FilmID"] == filmID && (int)row["CoverID"] == Value<int>("Films", filmID, "CoverID"));
 
@@ -402,7 +328,7 @@ public class EditingTests : IDisposable
     [Fact]
     public void InfoOfAPersonsPhoto()
     {
-        int personID = NewRow("Persons", "FirstName", "Pat", "LastName", "Photo");
+        int personID = AddRow("Persons", "FirstName", "Pat", "LastName", "Photo");
         string image = Path.Combine(imports, "Pat.png");
         SaveImage(image);
         int photoID = Data.AddPhoto("PPhotos", personID, File.ReadAllBytes(image));
@@ -415,10 +341,10 @@ public class EditingTests : IDisposable
             Assert.NotNull(All<Movied::PhotoBox>(shown).Single().Image);
             shown.Info = "At home";
             shown.Date = new DateTime(2021, 6, 2);
-            ((Movied::DateItem)Member(shown, "date")).Checked = true;
+            ((Movied::DateItem)Field<object>(shown, "date")).Checked = true;
             OK(shown);
         }));
-        Reopen();
+        window.Reopen();
         Assert.Equal("At home", Value<string>("Photos", photoID, "Info"));
         Assert.Equal(new DateTime(2021, 6, 2), Value<DateTime>("Photos", photoID, "Date").Date);
         Assert.Single(Rows("PPhotos"), row => (int)row["PersonID"] == personID && (int)row["PhotoID"] == photoID);
@@ -445,21 +371,13 @@ public class EditingTests : IDisposable
         int filmID = Data.AddTheFilm(title);
         Assert.True(Movied::Database.AddVideoItem(new Movied::MediaFileItem(file), filmID, out videoID, false, false));
         Data.UpdateTables();
-        Call("RefreshItems", true);
+        Call(main, "RefreshItems", true);
         return filmID;
-    }
-
-    static int NewRow(string table, params object[] namesAndValues)
-    {
-        DataRow row = Data.GetDataTable(table).NewRow();
-        for (int index = 0; index < namesAndValues.Length; index += 2)
-            row[(string)namesAndValues[index]] = namesAndValues[index + 1];
-        return Data.UpdateDataRow(table, row);
     }
 
     static void Select(string list, int id)
     {
-        Assert.NotEqual(0, Call("ActivateTheItem", Data.GetDataItem(list, id)));
+        Assert.NotEqual(0, Call(main, "ActivateTheItem", Data.GetDataItem(list, id)));
     }
 
     /// <summary>
@@ -470,7 +388,7 @@ public class EditingTests : IDisposable
         SetStatic(typeof(Movied::MainBase), "alternative", alt);
         Movied::Common.isShift = shift;
         Movied::Common.isControl = control;
-        try { Call("EditSelected", false); }
+        try { Call(main, "EditSelected", false); }
         finally
         {
             SetStatic(typeof(Movied::MainBase), "alternative", false);

@@ -3,10 +3,10 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using MainForm = Movied::MainForm;
+using static Steps;
 
 // Search and filters of the main window from its own commands, on films of several years, genres,
 // countries, ratings, seen and unseen, entered through the program's database calls: the filter
@@ -17,7 +17,6 @@ public class FiltersTests : IDisposable
     readonly MoviedWindow window;
     static Movied::VideoDatabase Data { get { return Movied::Database.VDatabase; } }
     static int alien, heat, solaris, brazil, amelie, comedy;
-    const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
     public FiltersTests(MoviedWindow window)
     {
@@ -68,32 +67,13 @@ public class FiltersTests : IDisposable
         return filmID;
     }
 
-    static int AddRow(string table, params object[] values)
-    {
-        DataRow row = Data.GetDataTable(table).NewRow();
-        for (int index = 0; index < values.Length; index += 2)
-            row[(string)values[index]] = values[index + 1];
-        return Data.UpdateDataRow(table, row);
-    }
+    static Movied::FilmsFilter Panel { get { return Field<Movied::FilmsFilter>(typeof(MainForm), "filmsFilter"); } }
 
-    static object Field(object owner, string name)
-    {
-        Type type = owner as Type ?? owner.GetType();
-        for (; type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(name, Any);
-            if (field != null) return field.GetValue(owner is Type ? null : owner);
-        }
-        throw new MissingFieldException(name);
-    }
-
-    static Movied::FilmsFilter Panel { get { return (Movied::FilmsFilter)Field(typeof(MainForm), "filmsFilter"); } }
-
-    static T Item<T>(string name) { return (T)Field(Panel, name); }
+    static T Item<T>(string name) { return Field<T>(Panel, name); }
 
     static CheckBox Check(string name)
     {
-        return (CheckBox)typeof(Movied::ShowList).GetMethod("GetCheck", Any).Invoke(Panel, new object[] { name });
+        return (CheckBox)Call(Panel, "GetCheck", name);
     }
 
     static int[] Shown(int list = 0)
@@ -158,34 +138,7 @@ public class FiltersTests : IDisposable
     /// </summary>
     bool Key(Keys keys)
     {
-        return (bool)typeof(Movied::BaseForm).GetMethod("ProcessDialogKey", Any).Invoke(window.Form, new object[] { keys });
-    }
-
-    /// <summary>
-    /// Runs the work while a timer hands the first visible modal form of type T to the answer.
-    /// </summary>
-    static void WithDialog<T>(Action run, Action<T> answer) where T : Form
-    {
-        bool shown = false;
-        var timer = new Timer { Interval = 150 };
-        timer.Tick += (sender, ea) =>
-        {
-            T top = Application.OpenForms.OfType<T>().FirstOrDefault(form => form.Visible);
-            if (top == null) return;
-            timer.Stop();
-            shown = true;
-            answer(top);
-        };
-        timer.Start();
-        try { run(); } finally { timer.Dispose(); }
-        Assert.True(shown);
-    }
-
-    static void Press(Control parent, string button)
-    {
-        foreach (Control control in parent.Controls)
-            if (control is Button && control.Name == button) ((Button)control).PerformClick();
-            else Press(control, button);
+        return (bool)Call(window.Form, "ProcessDialogKey", keys);
     }
 
     [Fact]
@@ -206,11 +159,11 @@ public class FiltersTests : IDisposable
         window.Command("LeftMenu.ResetList");
         Assert.Equal(videos, Shown(1));
         new Movied::GetInFolder();
-        WithDialog<Movied::GetInFolder>(() => Assert.True(MainForm.QuickFolder(window.Folder)), form =>
+        WithDialogs(() => Assert.True(MainForm.QuickFolder(window.Folder)), Step<Movied::GetInFolder>(form =>
         {
             form.ItemText = Path.Combine(window.Folder, "A");
             Press(form, "OK");
-        });
+        }));
         Assert.Equal(new[] { heat }, Shown(1));
         window.Command("LeftMenu.ResetList");
         window.Command("MainTool.Films");
@@ -218,7 +171,7 @@ public class FiltersTests : IDisposable
         // The buttons of the filter panel and its lines for the current item and the flags come
         // and go with their commands.
         Movied::ShowList panel = Panel;
-        var buttons = (Button)Field(panel, "buttonReset");
+        var buttons = Field<Button>(panel, "buttonReset");
         bool button = buttons.Visible, forItem = Check("SyncItem").Visible, anyFlag = Check("WithFlag").Visible;
         window.Command("LeftMenu.ShowButtons");
         window.Command("LeftMenu.SyncFilm");
@@ -238,13 +191,13 @@ public class FiltersTests : IDisposable
         Movied::ViewList films = MainForm.listViews[0];
         films.SelectedItems.Clear();
         Assert.True(Key(Keys.Control | Keys.F));
-        var find = (TextBox)Field(films, "findText");
+        var find = Field<TextBox>(films, "findText");
         Assert.True(find.Visible);
         find.Text = "li";
         int[] titles = { alien, solaris, amelie };
         int first = ((Movied::OpenDataItem)films.SelectedDataItem).FilmID;
         Assert.Contains(first, titles);
-        ((Button)Field(films, "findNext")).PerformClick();
+        (Field<Button>(films, "findNext")).PerformClick();
         int next = ((Movied::OpenDataItem)films.SelectedDataItem).FilmID;
         Assert.Contains(next, titles);
         Assert.NotEqual(first, next);
@@ -256,16 +209,15 @@ public class FiltersTests : IDisposable
             Assert.Equal(new[] { solaris }, Filter(() => Item<Movied::InputItem>("filterWord").Text = "olar"));
         Assert.Single(MainForm.GetFoundWords(false).Words, "olar");
         var wordLine = Item<Movied::InputItem>("filterWord");
-        Assert.Contains("olar", ((TextBox)Field(wordLine, "textItem")).AutoCompleteCustomSource.Cast<string>());
+        Assert.Contains("olar", (Field<TextBox>(wordLine, "textItem")).AutoCompleteCustomSource.Cast<string>());
         new Movied::FindWordForm();
         string[] offered = null;
-        WithDialog<Movied::FindWordForm>(() => typeof(MainForm).GetMethod("GetWords", Any, null, new[] { typeof(object) }, null)
-            .Invoke(null, new object[] { wordLine }), form =>
+        WithDialogs(() => Call(typeof(MainForm), "GetWords", wordLine), Step<Movied::FindWordForm>(form =>
         {
-            offered = ((Movied::ViewList)Field(form, "listView")).Items.Cast<ListViewItem>()
+            offered = (Field<Movied::ViewList>(form, "listView")).Items.Cast<ListViewItem>()
                 .SelectMany(item => item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(cell => cell.Text)).ToArray();
             form.Close();
-        });
+        }));
         Assert.Contains("olar", offered);
     }
 

@@ -3,10 +3,10 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using MainForm = Movied::MainForm;
+using static Steps;
 
 // The six lists of the main window, browsing, history, columns, the preview and the dictionary
 // tables, from the window's own commands, on films, videos, persons, friends, actions and viewings
@@ -50,26 +50,6 @@ public class ListsTests
         return filmID;
     }
 
-    static int AddRow(string table, params object[] values)
-    {
-        DataRow row = Data.GetDataTable(table).NewRow();
-        for (int index = 0; index < values.Length; index += 2)
-            row[(string)values[index]] = values[index + 1];
-        return Data.UpdateDataRow(table, row);
-    }
-
-    static object Call(string name, params object[] values)
-    {
-        return typeof(MainForm).GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
-            .First(method => method.Name == name && method.GetParameters().Length == values.Length)
-            .Invoke(Movied::Program.TheForm, values);
-    }
-
-    static T Field<T>(string name)
-    {
-        return (T)typeof(MainForm).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-    }
-
     static Movied::ViewList List(string name)
     {
         return MainForm.listViews[Array.IndexOf(MainForm.listNames, name)];
@@ -78,31 +58,6 @@ public class ListsTests
     static string[] Texts(string name, int column)
     {
         return List(name).Items.Cast<ListViewItem>().Select(item => item.SubItems[column].Text).ToArray();
-    }
-
-    /// <summary>
-    /// Runs the command while a timer hands each modal dialog of the type to the action; fails
-    /// when none was shown.
-    /// </summary>
-    static void WithDialog<T>(Func<bool> command, Action<T> answer) where T : Form
-    {
-        bool shown = false;
-        Exception failed = null;
-        var timer = new Timer { Interval = 150 };
-        timer.Tick += (sender, ea) =>
-        {
-            T top = Application.OpenForms.OfType<T>().LastOrDefault(form => form.Visible);
-            if (top == null) return;
-            timer.Stop();
-            shown = true;
-            try { answer(top); }
-            catch (Exception exception) { failed = exception; top.Close(); }
-        };
-        timer.Start();
-        try { Assert.True(command()); }
-        finally { timer.Dispose(); }
-        Assert.True(shown);
-        if (failed != null) throw failed;
     }
 
     static void Select(string list, int itemID)
@@ -138,11 +93,11 @@ public class ListsTests
         window.Command("MainTool.Films");
         Select("Films", solaris);
         new Movied::SetSeenForm();
-        WithDialog<Movied::SetSeenForm>(() => window.Command("MainMenu.Data.SetList"), form =>
+        WithDialogs(() => Assert.True(window.Command("MainMenu.Data.SetList")), Step<Movied::SetSeenForm>(form =>
         {
             form.Date = new DateTime(2023, 1, 2);
             ((Button)form.AcceptButton).PerformClick();
-        });
+        }));
         DataRow seen = Assert.Single(Data.GetDataTable("FilmSeen").Select("FilmID = " + solaris));
         Assert.Equal(new DateTime(2023, 1, 2), seen["Date"]);
 
@@ -160,8 +115,7 @@ public class ListsTests
         window.Command("MainTool.Films");
         var films = List("Films");
         // A click on the Year header, as the list gets it.
-        typeof(ListView).GetMethod("OnColumnClick", BindingFlags.Instance | BindingFlags.NonPublic)
-            .Invoke(films, new object[] { new ColumnClickEventArgs(2) });
+        Call(films, "OnColumnClick", new ColumnClickEventArgs(2));
         Assert.Equal(new[] { "Solaris", "Alien", "Heat" }, Texts("Films", 1));
 
         // The chooser shows the columns of the list checked; Title and Year are kept, the rest hidden.
@@ -170,12 +124,12 @@ public class ListsTests
         try
         {
             new Movied::ListColumns("FromColumns");
-            WithDialog<Movied::ListColumns>(() => window.Command("MainMenu.View.SColumns"), form =>
+            WithDialogs(() => Assert.True(window.Command("MainMenu.View.SColumns")), Step<Movied::ListColumns>(form =>
             {
                 Assert.Equal(columns & 0xFFFF, form.Selected);
                 form.Selected = 1 + 2;
                 ((Button)form.AcceptButton).PerformClick();
-            });
+            }));
             Assert.Equal(1 + 2, shown[0] & 0xFFFF);
             // Column 0 of the list is its hidden key column.
             Assert.True(films.IsColumnVisible(1) && films.IsColumnVisible(2));
@@ -192,29 +146,29 @@ public class ListsTests
     public void HistoryGoesBackAndForthAndItsMenuShowsAnItem()
     {
         window.Command("MainTool.Films");
-        var history = Field<System.Collections.ArrayList>("historyList");
+        var history = Field<System.Collections.ArrayList>(typeof(MainForm), "historyList");
         history.Clear();
         foreach (int filmID in new[] { alien, heat, solaris })
         {
             Select("Films", filmID);
             // What the window runs InHistorySpan after a selection.
-            Call("SetToHistory");
+            Call(window.Form, "SetToHistory");
         }
         Assert.Equal(3, history.Count);
-        Assert.Equal(2, Field<int>("historyIndex"));
+        Assert.Equal(2, Field<int>(typeof(MainForm), "historyIndex"));
         // Alt+Up and Alt+Down in the list: one step back, one forward.
-        Call("MoveInHistory", -1, false);
-        Assert.Equal(1, Field<int>("historyIndex"));
+        Call(window.Form, "MoveInHistory", -1, false);
+        Assert.Equal(1, Field<int>(typeof(MainForm), "historyIndex"));
         Assert.Equal("Heat", CurrentTitle());
-        Call("MoveInHistory", 1, false);
+        Call(window.Form, "MoveInHistory", 1, false);
         Assert.Equal("Solaris", CurrentTitle());
 
         // The status bar's history menu lists the items; a click shows one again.
-        var menu = (ContextMenu)Call("GetHistoryMenu");
+        var menu = (ContextMenu)Call(window.Form, "GetHistoryMenu");
         var items = menu.MenuItems.Cast<MenuItem>().Where(item => item.Tag is int).ToArray();
         Assert.Equal(new[] { "Alien", "Heat", "Solaris" }, items.Select(item => item.Text).OrderBy(text => text));
         items.Single(item => item.Text == "Alien").PerformClick();
-        Assert.Equal(0, Field<int>("historyIndex"));
+        Assert.Equal(0, Field<int>(typeof(MainForm), "historyIndex"));
         Assert.Equal("Alien", CurrentTitle());
     }
 
@@ -226,7 +180,7 @@ public class ListsTests
         Select("Himen", pacino);
         Select("Himen", scott);
         // The persons' menu of the persons list: the current one first, then the recent ones.
-        var recent = Field<MenuItem>("personsList").MenuItems.Cast<MenuItem>().Where(item => item.Text != "-").ToArray();
+        var recent = Field<MenuItem>(typeof(MainForm), "personsList").MenuItems.Cast<MenuItem>().Where(item => item.Text != "-").ToArray();
         Assert.Equal(new[] { "Ridley Scott", "Al Pacino" }, recent.Take(2).Select(item => item.Text));
         recent[1].PerformClick();
         Assert.Equal(pacino, List("Himen").SelectedItemID);
@@ -234,7 +188,7 @@ public class ListsTests
 
     static string CurrentTitle()
     {
-        return ((Movied::DataItem)Field<object>("currentItem")).CopyName;
+        return ((Movied::DataItem)Field<object>(typeof(MainForm), "currentItem")).CopyName;
     }
 
     [Fact]
@@ -255,11 +209,11 @@ public class ListsTests
         Select("Films", alien);
         // The View, Templates menu; the set in use is kept in the user's settings, so the test starts
         // from the Default set.
-        var templates = Movied::MenuItemEx.FindItem(Field<Menu>("menu"), "Templates");
+        var templates = Movied::MenuItemEx.FindItem(Field<Menu>(typeof(MainForm), "menu"), "Templates");
         Func<string, string, MenuItem> item = (set, name) => templates.MenuItems.Cast<MenuItem>()
             .Single(menu => menu.Name.EndsWith("." + set)).MenuItems.Cast<MenuItem>().Single(menu => menu.Name.EndsWith("." + name));
         item("Default", "SetAllItems").PerformClick();
-        var view = Field<Movied::ItemView>("itemView");
+        var view = Field<Movied::ItemView>(typeof(MainForm), "itemView");
         string path = Movied::Templates.GetShownPath("Films", view.ViewIndex);
         string page = File.ReadAllText(path);
         Assert.Contains("<h3>Alien</h3>", page);
@@ -371,7 +325,7 @@ public class ListsTests
     public void TablesAddAndRenameGenresCountriesAndStudios()
     {
         new Movied::TablesDataForm();
-        WithDialog<Movied::TablesDataForm>(() => window.Command("MainMenu.Data.Tables"), form =>
+        WithDialogs(() => Assert.True(window.Command("MainMenu.Data.Tables")), Step<Movied::TablesDataForm>(form =>
         {
             // The buttons are laid out once they have their texts.
             Assert.Equal("Save", Find(form, "Save").Text);
@@ -380,18 +334,18 @@ public class ListsTests
             AddAndRename(form, "Countries", "CountryName", "Frnace", "France");
             AddAndRename(form, "Studios", "StudioName", "Pixer", "Pixar");
             ((Button)Find(form, "Exit")).PerformClick();
-        });
+        }));
         // Saved in the database file, as another connection reads it.
         Assert.Equal("Horror", Scalar(window.DataPath, "SELECT [GenreName] FROM [Genres]"));
         Assert.Equal("France", Scalar(window.DataPath, "SELECT [CountryName] FROM [Countries]"));
         Assert.Equal("Pixar", Scalar(window.DataPath, "SELECT [StudioName] FROM [Studios]"));
 
         // A click on the label of a field with a table opens the form on that table.
-        WithDialog<Movied::TablesDataForm>(() => { new Movied::ComboItem("Country", "Countries").WithTableClicked(); return true; }, form =>
+        WithDialogs(() => new Movied::ComboItem("Country", "Countries").WithTableClicked(), Step<Movied::TablesDataForm>(form =>
         {
             Assert.Equal("Countries", form.TableName);
             ((Button)Find(form, "Exit")).PerformClick();
-        });
+        }));
     }
 
     [Fact]
@@ -402,14 +356,14 @@ public class ListsTests
         // As the media page of the cards opens it, on the folder of the item.
         var folders = (Movied::FoldersDataForm)Movied::BaseForm.GetForm("FoldersDataForm", window.Form);
         folders.SelectedFolder = folderID;
-        WithDialog<Movied::FoldersDataForm>(() => folders.RequestValues() || true, form =>
+        WithDialogs(() => folders.RequestValues(), Step<Movied::FoldersDataForm>(form =>
         {
             Assert.Equal("Save", Find(form, "Save").Text);
             var rows = (DataTable)form.dataGrid.DataSource;
             rows.Select("FolderID = " + folderID)[0]["FolderName"] = "Films";
             ((Button)Find(form, "Save")).PerformClick();
             ((Button)Find(form, "Exit")).PerformClick();
-        });
+        }));
         Assert.Equal(Path.Combine(Path.GetDirectoryName(window.Folder), "Films", "Alien.avi"), Data.GetPath(pathID));
         Assert.Equal("Films", Scalar(window.DataPath, "SELECT [FolderName] FROM [Folders] WHERE [FolderID] = " + folderID));
     }

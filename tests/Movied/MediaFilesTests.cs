@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Xunit;
 using AppSettings = Movied::AppSettings;
 using MainForm = Movied::MainForm;
+using static Steps;
 
 // The jobs on media files from the main window: collect, media info, play, copy to the playing
 // folder and the file lists, the other programs list, folder watching, the disc door. The files are
@@ -31,41 +32,14 @@ public class MediaFilesTests : IDisposable
         try { Directory.Delete(directory, true); } catch { }
     }
 
-    static void Chunk(BinaryWriter w, string id, Action<BinaryWriter> body)
-    {
-        var data = new MemoryStream();
-        body(new BinaryWriter(data));
-        w.Write(Encoding.ASCII.GetBytes(id));
-        w.Write((int)data.Length);
-        w.Write(data.ToArray());
-    }
-
     // An AVI of 320x240 XVID at 25 frames a second for 8 minutes, padded to a film's 101 MB (sparse).
+    // The catalogue tells videos apart by their first bytes: each file gets its name in its junk.
     static string WriteAvi(string folder, string name)
     {
         Directory.CreateDirectory(folder);
-        string path = Path.Combine(folder, name);
-        using (var w = new BinaryWriter(File.Create(path)))
-        {
-            Chunk(w, "RIFF", r =>
-            {
-                r.Write(Encoding.ASCII.GetBytes("AVI LIST"));
-                var hdrl = new MemoryStream();
-                var l = new BinaryWriter(hdrl);
-                Chunk(l, "avih", a => { a.Write(40000); a.Write(new byte[12]); a.Write(12000); a.Write(0); a.Write(1); a.Write(0); a.Write(320); a.Write(240); a.Write(new byte[16]); });
-                var strl = new MemoryStream();
-                var s = new BinaryWriter(strl);
-                Chunk(s, "strh", h => { h.Write(Encoding.ASCII.GetBytes("vidsXVID")); h.Write(new byte[12]); h.Write(1); h.Write(25); h.Write(0); h.Write(12000); h.Write(new byte[24]); });
-                Chunk(s, "strf", f => { f.Write(40); f.Write(320); f.Write(240); f.Write((short)1); f.Write((short)24); f.Write(Encoding.ASCII.GetBytes("XVID")); f.Write(new byte[20]); });
-                Chunk(l, "LIST", x => { x.Write(Encoding.ASCII.GetBytes("strl")); x.Write(strl.ToArray()); });
-                r.Write((int)hdrl.Length + 4);
-                r.Write(Encoding.ASCII.GetBytes("hdrl"));
-                r.Write(hdrl.ToArray());
-                // The catalogue tells videos apart by their first bytes: each file gets its name here.
-                Chunk(r, "JUNK", j => j.Write(Encoding.ASCII.GetBytes(name)));
-            });
-            w.BaseStream.SetLength(101L * 1024 * 1024);
-        }
+        string path = Steps.WriteAvi(Path.Combine(folder, name), "AVI ", 12000, Encoding.ASCII.GetBytes(name));
+        using (var file = File.OpenWrite(path))
+            file.SetLength(101L * 1024 * 1024);
         return path;
     }
 
@@ -257,7 +231,7 @@ public class MediaFilesTests : IDisposable
 
         // The copy itself, on its thread as CopyToPlay starts it.
         var paths = Activator.CreateInstance(typeof(MainForm).GetNestedType("CopyPaths", Members), playing, new StringCollection { source });
-        Movied::Threading.RunInThread(o => typeof(MainForm).GetMethod("CopyFiles", Members).Invoke(null, new[] { o }), paths).Join();
+        Movied::Threading.RunInThread(o => Call(typeof(MainForm), "CopyFiles", o), paths).Join();
         string copy = Assert.Single(Directory.GetFiles(playing, "*", SearchOption.AllDirectories));
         Assert.Equal("a film", File.ReadAllText(copy));
 
@@ -265,7 +239,7 @@ public class MediaFilesTests : IDisposable
         Assert.Contains(source, MainForm.GetFilesList(0).Sources);
         bool shown = false;
         using (CloseWhenShown<Movied::FileListForm>(form => shown = true))
-            typeof(MainForm).GetMethod("ShowFilesList", Members, null, new[] { typeof(int), typeof(bool) }, null).Invoke(null, new object[] { 0, false });
+            Call(typeof(MainForm), "ShowFilesList", 0, false);
         Assert.True(shown);
     }
 
@@ -287,7 +261,7 @@ public class MediaFilesTests : IDisposable
             Assert.Equal(path, Movied::OpenListForm.GetLine(VideoOf(path), null, programs.Argms[index], programs.Items[index]));
             // Opened from the list with no item chosen (the window's lists stay empty while it is
             // not shown), the program starts on an empty line.
-            Assert.True((bool)typeof(MainForm).GetMethod("OpenFromList", Members).Invoke(window.Form, new object[] { index }));
+            Assert.True((bool)Call(window.Form, "OpenFromList", index));
             for (int i = 0; i < 50 && !File.Exists(args); i++) System.Threading.Thread.Sleep(100);
             Assert.True(File.Exists(args));
         }
@@ -305,6 +279,6 @@ public class MediaFilesTests : IDisposable
         var drive = new Movied::CDRomDrive(new DriveInfo("/"));
         Movied::CDRomDrive.OpenDoor(drive, 0);
         Assert.False(drive.IsOpen);
-        Assert.False((bool)typeof(Movied::CDRomDrive).GetField("doorOpen", Members).GetValue(drive));
+        Assert.False(Field<bool>(drive, "doorOpen"));
     }
 }

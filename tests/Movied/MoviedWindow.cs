@@ -2,7 +2,6 @@ extern alias Movied;
 using System;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using MainForm = Movied::MainForm;
@@ -46,9 +45,8 @@ public class MoviedWindow : IDisposable
     public bool Command(string name)
     {
         // The keys and the toolbar first clear what the last menu click left (its item, the keys).
-        typeof(MainForm).GetMethod("ClearState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Form, null);
-        return (bool)typeof(MainForm).GetMethod("ProcessCommand", BindingFlags.Instance | BindingFlags.NonPublic)
-            .Invoke(Form, new object[] { name });
+        Steps.Call(Form, "ClearState");
+        return (bool)Steps.Call(Form, "ProcessCommand", name);
     }
 
     /// <summary>
@@ -63,6 +61,30 @@ public class MoviedWindow : IDisposable
         if (!Form.Visible)
             Form.Show();
         Application.DoEvents();
+    }
+
+    /// <summary>
+    /// Drops the file on the window, then lets the window's idle handler do its work (the import
+    /// of the dropped paths, the backup after an open) as the message loop would.
+    /// </summary>
+    public void Drop(string path)
+    {
+        var data = new DataObject(DataFormats.FileDrop, new[] { path });
+        Steps.Call(Form, "OnDragDrop", new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+        for (int pass = 0; pass < 50 && (Steps.Field<string[]>(typeof(MainForm), "importPaths") != null
+            || Steps.Field<bool>(typeof(MainForm), "backupDatabase")); pass++)
+            Steps.Call(Form, "Application_Idle", null, EventArgs.Empty);
+    }
+
+    /// <summary>
+    /// Closes the database and opens it again through the window's own path, then fills the lists
+    /// again as the loaded window does.
+    /// </summary>
+    public void Reopen()
+    {
+        Steps.Call(typeof(MainForm), "CloseDatabase");
+        Assert.True((bool)Steps.Call(Form, "OpenDatabase", DataPath));
+        Steps.Call(Form, "RefreshItems", true);
     }
 
     public void Dispose()

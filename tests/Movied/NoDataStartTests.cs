@@ -2,7 +2,6 @@ extern alias Movied;
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using MainForm = Movied::MainForm;
@@ -37,12 +36,7 @@ public class NoDataStartTests
             Assert.False(Movied::Database.IsOpen(window.DataPath));
             Assert.EndsWith(Movied::Strings.GetCaption("Movied"), window.Form.Text);
 
-            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
-            typeof(MainForm).GetMethod("OnDragDrop", flags).Invoke(window.Form, new object[] {
-                new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { window.DataPath }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
-            MethodInfo idle = typeof(MainForm).GetMethod("Application_Idle", flags);
-            for (int pass = 0; pass < 20; pass++)
-                idle.Invoke(window.Form, new object[] { null, EventArgs.Empty });
+            window.Drop(window.DataPath);
             Assert.True(Movied::Database.IsOpen(window.DataPath));
             Assert.StartsWith(Movied::Config.Current.DatabaseName, window.Form.Text.Trim());
         }

@@ -13,6 +13,7 @@ using Common = Movied::Common;
 using MainBase = Movied::MainBase;
 using MainForm = Movied::MainForm;
 using Paths = Movied::Paths;
+using static Steps;
 
 // Options, the setting toggles of the menus, language, settings files, the Settings editor, the .mvd
 // extension, colours and help, from the main window's commands (issue 19).
@@ -66,16 +67,9 @@ public class OptionsTests : IDisposable
         return shown;
     }
 
-    static object Call(object item, string name, params object[] args)
-    {
-        Type type = item as Type ?? item.GetType();
-        return type.GetMethod(name, Any, null, args.Select(arg => arg.GetType()).ToArray(), null)
-            .Invoke(item is Type ? null : item, args);
-    }
-
     static void Click(Control form, string name)
     {
-        typeof(Control).GetMethod("OnClick", Any).Invoke(Common.FindControl(form, name), new object[] { EventArgs.Empty });
+        Call(Common.FindControl(form, name), "OnClick", EventArgs.Empty);
     }
 
     [Fact]
@@ -119,7 +113,7 @@ public class OptionsTests : IDisposable
             // The players are named without a folder (wmplayer): their names are looked for on PATH.
             Assert.True(Answer<Movied::BaseOptions>(() => Call(typeof(MainForm), "ShowQuickIn") == null, form =>
             {
-                ((Control)form.GetType().GetField("defParams", Any).GetValue(form)).Text = "/fullscreen";
+                Field<Control>(form, "defParams").Text = "/fullscreen";
                 Click(form, "OK");
             }));
             Assert.Equal("/fullscreen", AppSettings.DefParams);

@@ -6,13 +6,13 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using AppSettings = Movied::AppSettings;
 using MainForm = Movied::MainForm;
 using Timer = System.Windows.Forms.Timer;
+using static Steps;
 
 // The data sites, the items' IDs on them and the film data and ratings from the web, on the shared
 // window's database. The web services are stubs/webdata/webdata.py on 127.0.0.1, answering from a
@@ -156,17 +156,7 @@ public class WebDataTests : IDisposable
     {
         Func<Menu, MenuItem> find = null;
         find = menu => menu.MenuItems.Cast<MenuItem>().Select(item => item.Name == name ? item : find(item)).FirstOrDefault(item => item != null);
-        find((Menu)typeof(MainForm).GetField("menu", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).PerformClick();
-    }
-
-    static T Field<T>(object form, string name)
-    {
-        return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-    }
-
-    static void Click(Form form, string name)
-    {
-        Controls(form).OfType<Button>().First(button => button.Name == name).PerformClick();
+        find(Field<Menu>(typeof(MainForm), "menu")).PerformClick();
     }
 
     static void Select(Movied::ViewList list, string siteName)
@@ -198,9 +188,9 @@ public class WebDataTests : IDisposable
         // new site; the second site, added last, is the one shown and edited.
         WithDialogs(() => ClickMenu("MainMenu.IWeb.WebSites.TheSites"),
             On<Movied::InfoForm>(form => form.Close()),
-            On<Movied::DataSiteForm>(form => { Fill(form, "IMDb", site + "/imdb/", "title/%b/"); Click(form, "AddNew"); }),
-            On<Movied::DataSiteForm>(form => { Click(form, "SetNew"); Fill(form, "Kinopoisk", site + "/kp/", "film/%k/"); Click(form, "AddNew"); }),
-            On<Movied::DataSiteForm>(form => { Field<Control>(form, "showName").Text = "KP"; Click(form, "OK"); }));
+            On<Movied::DataSiteForm>(form => { Fill(form, "IMDb", site + "/imdb/", "title/%b/"); Press(form, "AddNew"); }),
+            On<Movied::DataSiteForm>(form => { Press(form, "SetNew"); Fill(form, "Kinopoisk", site + "/kp/", "film/%k/"); Press(form, "AddNew"); }),
+            On<Movied::DataSiteForm>(form => { Field<Control>(form, "showName").Text = "KP"; Press(form, "OK"); }));
         Assert.Equal(new[] { "IMDb", "Kinopoisk" }, Data.GetDataSites().Cast<Movied::SiteDataItem>().Select(item => item.SiteName).OrderBy(name => name));
         DataRow kinopoisk = Data.GetDataTable("DataSites").Select("SiteName = 'Kinopoisk'").Single();
         Assert.Equal(new object[] { "KP", site + "/kp/", "film/%k/" }, new[] { kinopoisk["ShowName"], kinopoisk["SitePath"], kinopoisk["FilmString"] });
@@ -213,9 +203,9 @@ public class WebDataTests : IDisposable
         // Kinopoisk, still the one shown, is removed on the delete key's question (yes).
         WithDialogs(() => ClickMenu("MainMenu.IWeb.WebSites.TheSites"),
             On<Movied::DataSiteForm>(form => form.BeginInvoke((Action)(() =>
-                form.GetType().GetMethod("DeleteListItem", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { 0 })))),
+                Call(form, "DeleteListItem", 0)))),
             On<Movied::InfoForm>(form => ((Button)form.AcceptButton).PerformClick()),
-            On<Movied::DataSiteForm>(form => Click(form, "OK")));
+            On<Movied::DataSiteForm>(form => Press(form, "OK")));
         Assert.Equal("IMDb", Assert.Single(Data.GetDataSites().Cast<Movied::SiteDataItem>()).SiteName);
         WithDialogs(() => ClickMenu("MainMenu.IWeb.DSImport"), OnFile("WSites.mvl"));
         Assert.Equal(2, Data.GetDataSites().Count);
@@ -238,12 +228,12 @@ public class WebDataTests : IDisposable
                 {
                     Select(Field<Movied::ViewList>(form, "listView"), "Kinopoisk");
                     Field<Control>(form, "inSiteID").Text = "409";
-                    Click(form, "OK");
+                    Press(form, "OK");
                 }));
             Assert.Equal("409", Data.GetInSiteID(film, "Kinopoisk"));
             WithDialogs(() => window.Form.ShowInSiteIDs(film),
-                On<Movied::InDataSiteID>(form => { Select(Field<Movied::ViewList>(form, "listView"), "Kinopoisk"); Click(form, "OpenWS"); }),
-                On<Movied::InDataSiteID>(form => Click(form, "Cancel")));
+                On<Movied::InDataSiteID>(form => { Select(Field<Movied::ViewList>(form, "listView"), "Kinopoisk"); Press(form, "OpenWS"); }),
+                On<Movied::InDataSiteID>(form => Press(form, "Cancel")));
             Assert.Equal(site + "/kp/film/409/", Opened());
         }
         finally { RemoveFilm(film); }

@@ -1,8 +1,8 @@
 extern alias Movied;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using MainForm = Movied::MainForm;
+using static Steps;
 
 // What the main window is built from besides code: the embedded art, the language file with its
 // menus and toolbar, and the preview templates, as Main's start behind Program.Init finds them.
@@ -21,7 +21,7 @@ public class WindowResourcesTests
 
         // The toolbar strip is cut into one square image per name, and the buttons come from
         // [MainTool] with their texts as tips.
-        var toolLine = (ToolBar)typeof(MainForm).GetField("toolLine", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
+        var toolLine = Field<ToolBar>(typeof(MainForm), "toolLine");
         Assert.Equal(17, toolLine.ImageList.Images.Count);
         Assert.Equal(21, toolLine.Buttons.Count);
         Assert.Equal("NewData", toolLine.Buttons[0].Name);
