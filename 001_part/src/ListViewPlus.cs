@@ -85,16 +85,17 @@ using System.Collections.Specialized;
         { InPlaceEditBox box = findBox;
           ListViewItem item = base.AddItem(text);
           // The find box is parented once, to the list's parent, and sits over the header above
-          // the first item. Its height depends on the item bounds, which is why it is sized here
-          // once an item exists.
-          if (box.Parent == null) { box.Parent = Parent; box.Top = Top + 2; box.Height = item.Bounds.Top - (Program.PrevWindows ? 1 : 3); }
+          // the first item. Its height depends on the item bounds, which is why it is sized where
+          // it is placed (inside ReadConfig's BeginUpdate the bounds are empty).
+          if (box.Parent == null) { box.Parent = Parent; box.Top = Top + 2; }
           return item; }
         protected void PlaceFindBox(int column)
         { Rectangle rect = Items[0].SubItems[inColumn = column].Bounds;
           // The box takes the value cell's width, the name column's width, or the widest value
           // plus 20 for the other columns.
           findBox.Width = column == 1 ? rect.Width - 1 : (column == 0 ? Columns[0].Width : maxWidths[1] + 20);
-          findBox.Left = Left + rect.Left + 1; }
+          findBox.Left = Left + rect.Left + 1;
+          findBox.Height = TopItem.Bounds.Top - (Program.PrevWindows ? 1 : 3); }
         public override void FindInColumn(int column)
         { if (ItemsCount == 0) return;
           if (column == -1) column = 0;

@@ -318,6 +318,8 @@ public class AppSettingsTests : IClassFixture<AppSettingsForm>
         AppSettingsRun.Key(Keys.Control | Keys.Shift | Keys.D3);
         Control findBox = (Control)AppSettingsRun.Get(typeof(ListViewPlus), "findBox");
         Assert.True(findBox.Visible);
+        // The box covers the header above the first item: what is typed in it can be seen.
+        Assert.True(findBox.Height > 10, "find box height " + findBox.Height);
         findBox.Text = "list";
         Assert.Equal("View mode", List.SelectedItem.Text);
         AppSettingsRun.Key(Keys.F3);
@@ -444,7 +446,7 @@ public class AppSettingsTests : IClassFixture<AppSettingsForm>
         Settings.AssociateIt = true;
         Program.AssociateIt();
         string shell = (string)Registry.ClassesRoot.OpenSubKey(".config").GetValue(null) + "\\shell";
-        Assert.NotNull(OpenWith(shell));
+        Assert.Equal("open_with_appsettings", OpenWith(shell).ToLowerInvariant());
 
         Settings.AssociateIt = false;
         Program.AssociateIt();
