@@ -514,6 +514,8 @@ class CardsForm : TabPagesForm
     {
         DataPage dataPage;
 
+        // The data method (Undo's RejectChanges) comes before the page method, whose cancel of the
+        // edit shows the row's values again on the page's controls.
         // Shift, or a caller asking for all pages, applies the action to every page that was ever
         // shown, otherwise only to the selected page.
         if (forEach || Common.IsShift)
@@ -526,12 +528,12 @@ class CardsForm : TabPagesForm
                     
                     if (dataPage.WasVisible)
                     {
-                        pageMethod(dataPage);
-                        
                         if (dataMethod != null)
                         {
                             dataMethod(dataPage.dataTable);
                         }
+                        pageMethod(dataPage);
+                        
                         // A page that was visited but is hidden now is handled once, and its flag
                         // is reset so the next pass skips it.
                         if (!dataPage.Visible)
@@ -545,12 +547,11 @@ class CardsForm : TabPagesForm
         else
         {
             dataPage = SelectedData;
-            pageMethod(dataPage);
-            
             if (dataMethod != null)
             {
                 dataMethod(dataPage.dataTable);
             }
+            pageMethod(dataPage);
         }
     }
 

@@ -75,6 +75,7 @@ public class CardsTests : IDisposable
         Control item = Bound(Page(cards), field);
         Assert.NotNull(item);
         item.Text = text;
+        foreach (Binding binding in item.DataBindings) binding.WriteValue();
     }
 
     static Control Bound(Control parent, string field)
@@ -132,6 +133,8 @@ public class CardsTests : IDisposable
                 cards => { Type(cards, "Original", "Cards Rules Two"); Page(cards).EndCurrentEdit(); Assert.Equal(DataRowState.Modified, film.RowState); },
                 // Back drops the edit of a row that is not yet ended.
                 cards => { Type(cards, "Original", "Dropped"); Button(cards, "Back"); Assert.Equal("Cards Rules Two", Row(cards)["Original"]); Assert.Equal("Cards Rules Two", Bound(Page(cards), "Original").Text); },
+                // Undo gives back the saved values.
+                cards => { Button(cards, "Undo"); Assert.Equal("Cards Rules", Row(cards)["Original"]); Assert.Equal("Cards Rules", Bound(Page(cards), "Original").Text); },
                 // A new record has no key until it is saved, and gets its key from the database then.
                 cards => { Tool(cards, "NewItem"); Assert.True(cards.IsNewItem); Type(cards, "Original", "Cards Added"); },
                 cards => { Button(cards, "Save"); Assert.False(cards.IsNewItem); Assert.True(cards.MovieID > filmID); Assert.Equal("Cards Added", Row(cards)["Original"]); },
@@ -140,7 +143,7 @@ public class CardsTests : IDisposable
         }
         finally { Movied::AppSettings.InfoInWeb = inWeb; }
 
-        Assert.Equal("Cards Rules Two", Data.GetDataRow("Films", filmID)["Original"]);
+        Assert.Equal("Cards Rules", Data.GetDataRow("Films", filmID)["Original"]);
         Assert.Single(Data.GetDataTable("Films").Select("Original = 'Cards Added'"));
         Assert.Empty(Data.GetDataTable("Films").Select("Original = 'Cards Left'"));
     }

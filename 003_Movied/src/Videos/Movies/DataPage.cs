@@ -974,6 +974,7 @@ using System.Windows.Forms;
                 WriteValues();
                 cursorManager.EndCurrentEdit();
                 BeforeUpdate();
+                DataRowView.BeginEdit();
             }
         }
 
@@ -1108,6 +1109,9 @@ using System.Windows.Forms;
         {
             DataRowView item = DataRowView;
             dataRow = item != null ? item.Row : null;
+            // Mono's CurrencyManager, unlike .NET's, does not begin an edit of the current row, so
+            // the typed values would go straight into the row and Back could not drop them.
+            if (item != null) item.BeginEdit();
             // itemID comes from the current row, or from no row when the table is empty, and
             // drives every dependent update below.
             itemID = GetItemID();
