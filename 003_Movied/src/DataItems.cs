@@ -784,11 +784,11 @@ internal class OpenDataItem : DataItem {
 
   /// <summary>
   /// Temporarily switches the global CopyWithMedia setting and clears the cache to compute paths
-  /// for the other mode, then restores both. It returns the cached list unchanged when it is empty
+  /// for the other mode, then restores both. It returns the item's list unchanged when it is empty
   /// or null.
   /// </summary>
   public StringCollection	GetCopyPaths(bool withMedia) {
-    StringCollection	firstPaths = copyNames;
+    StringCollection	firstPaths = CopyNames;
     if (Common.IsEmpty(firstPaths)) return firstPaths;
     bool	mediaAll = AppSettings.CopyWithMedia;
     AppSettings.CopyWithMedia = withMedia;

@@ -162,17 +162,14 @@ public class MediaFilesTests : IDisposable
         {
             AppSettings.DefaultPlayer = player;
             AppSettings.CreatePlaylist = true;
-            var film = Movied::Database.VDatabase.GetFilmItem(filmID);
-            // The window reads the film's files when it shows the item (its size, the Play button).
-            Assert.Equal(2, film.CopyNames.Count);
-            string m3u = play(film);
+            string m3u = play(Movied::Database.VDatabase.GetFilmItem(filmID));
             Assert.Equal(".m3u", Path.GetExtension(m3u));
             Assert.Equal(new[] { "#EXTM3U", part1, part2 }, File.ReadAllLines(m3u));
 
             // The second part played alone is kept in Played.mvi and played next for the film.
             Assert.Equal(part2, play(VideoOf(part2)));
             AppSettings.CreatePlaylist = false;
-            Assert.Equal(part2, play(film));
+            Assert.Equal(part2, play(Movied::Database.VDatabase.GetFilmItem(filmID)));
         }
         finally
         {
