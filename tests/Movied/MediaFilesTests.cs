@@ -2,6 +2,7 @@ extern alias Movied;
 using System;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
@@ -127,11 +128,15 @@ public class MediaFilesTests : IDisposable
         string path = WriteAvi(Path.Combine(directory, "Faust"), "Faust.avi");
         CollectIntoFilm(Path.GetDirectoryName(path), "Faust");
         string report = null;
+        Control[] line = null;
         // MediaInfo.dll (the stand-in over libmediainfo) is looked for from the program's folder.
-        using (CloseWhenShown<Movied::GetMediaInfo>(form => report = form.infoText))
+        using (CloseWhenShown<Movied::GetMediaInfo>(form => { report = form.infoText; line = new[] { "Changed", "Copy", "OK", "Cancel" }.Select(name => Find(form, name)).ToArray(); }))
             MainForm.ShowMediaInfo(VideoOf(path));
         Assert.Contains("Audio Video Interleave", report);
         Assert.Contains("320 pixels", report);
+        // The check boxes and the buttons stand side by side in the line below the report.
+        for (int index = 1; index < line.Length; index++)
+            Assert.True(line[index - 1].Right < line[index].Left, line[index].Name);
     }
 
     [Fact]
