@@ -340,6 +340,9 @@ partial class MainForm : MainBase
 		historyPrev = null;
 		historyIndex = -1;
 		currentItem = null;
+		// The film, video and person that the title names are of this database too.
+		movieID = videoID = personID = 0;
+		movieName = videoName = personName = null;
 		Database.Close(Config.Current.DatabasePath);
 	}
 

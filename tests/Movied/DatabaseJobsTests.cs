@@ -95,7 +95,12 @@ public class DatabaseJobsTests : IDisposable
         window.Command("MainTool.Films");
         var films = MainForm.listViews[0];
         Assert.Equal(1, films.ItemsCount);
-        Assert.Contains("Other", window.Form.Text);
+        Assert.Contains("Other - Brazil", window.Form.Text);
+
+        // A database without films has none of the last one's in the title.
+        window.Drop(NewData("Empty"));
+        Assert.DoesNotContain("Brazil", window.Form.Text);
+        window.Drop(other);
 
         // The file that is not a database leaves the open one as it is.
         window.Drop(junk);
