@@ -253,9 +253,9 @@ abstract class DataTables
 	}
 
 	public static void RejectChanges( DataTable dataTable ) {
-		IEnumerator rows			= GetEnumerator( dataTable );
-		while( rows.MoveNext() ) ((DataRow)rows.Current).RejectChanges();
-		Common.Dispose( rows );
+		DataRowCollection rows		= dataTable.Rows;
+		// Rejecting an added row removes it, so the rows are walked from the last.
+		for( int index = rows.Count; index-- > 0; ) rows[ index ].RejectChanges();
 	}
 
 	//---------------------------------------------------------------------------

@@ -333,6 +333,13 @@ public class ListsTests
             AddAndRename(form, "Genres", "GenreName", "Horor", "Horror");
             AddAndRename(form, "Countries", "CountryName", "Frnace", "France");
             AddAndRename(form, "Studios", "StudioName", "Pixer", "Pixar");
+            // Undo drops a row added after the save.
+            var studios = (DataTable)form.dataGrid.DataSource;
+            DataRow added = studios.NewRow();
+            added["StudioName"] = added["LocalName"] = "Dreamworx";
+            studios.Rows.Add(added);
+            ((Button)Find(form, "Undo")).PerformClick();
+            Assert.Equal(DataRowState.Detached, added.RowState);
             ((Button)Find(form, "Exit")).PerformClick();
         }));
         // Saved in the database file, as another connection reads it.
