@@ -165,6 +165,16 @@ public class ToolLine: ToolBar
 		}
 
 		MenuItemEx.Menu_Popup(button.DropDownMenu = menu, null);
+		// Mono's ToolBar shows the DropDownMenu here; Windows' shows it after this returns.
+		base.OnButtonDropDown(ea);
+	}
+
+	protected override void OnMouseDown(MouseEventArgs ea)
+	{
+		// Mono's ToolBar calls OnButtonDropDown only when the button has a DropDownMenu at the press.
+		foreach (ToolButton button in Buttons) if (button.MenuN != null) button.DropDownMenu = button.MenuN;
+
+		base.OnMouseDown(ea);
 	}
 
 	#endregion

@@ -3616,6 +3616,9 @@ class ViewList : ListView
       // Mouse-button down messages.
       if (message == 513 || message == 516 || message == 519)
         focused = Focused;
+      // The list menu opens on the row pressed with the right button: Mono shows it before the
+      // mouse-up that selects the row, after its ListView has cleared the selection.
+      if (message == 123 && lvItemDown != null) SelectedItem = lvItemDown;
 
       // Mouse-wheel messages.
       if (message == 526 || message == 522)

@@ -515,7 +515,8 @@ public class MenuItemEx: MenuItem
 
 	public static IEnumerator GetEnumerator(Object menu)
 	{
-		return ((Menu)menu).MenuItems.GetEnumerator();
+		// A copy: a popup may rebuild the menu that it goes through, which Mono's collection refuses.
+		return new ArrayList(((Menu)menu).MenuItems).GetEnumerator();
 	}
 
 	public static void Show(Menu menu, string name, bool state)

@@ -1,8 +1,10 @@
 extern alias Movied;
 using System;
 using System.Data;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using MainForm = Movied::MainForm;
@@ -85,6 +87,69 @@ public class ListsTests
         Assert.Equal(new[] { "Given", "Lent" }, Texts("FDone", 2).OrderBy(text => text));
         Assert.True(window.Command("MainMenu.View.Films"));
         Assert.Equal("Films", window.Form.CurrentList);
+    }
+
+    /// <summary>
+    /// Runs what opens a menu, and gives the menu whose popup came and what was seen then; Mono's
+    /// menu runs a loop of its own, which closes it.
+    /// </summary>
+    static Tuple<Menu, T> OnPopup<T>(Control owner, Menu[] menus, Action open, Func<T> seen)
+    {
+        Tuple<Menu, T> shown = null;
+        EventHandler popup = (sender, ea) =>
+        {
+            shown = Tuple.Create((Menu)sender, seen());
+            owner.BeginInvoke((Action)(() => Call(sender, "Hide")));
+        };
+        foreach (ContextMenu menu in menus.OfType<ContextMenu>()) menu.Popup += popup;
+        try { open(); }
+        finally { foreach (ContextMenu menu in menus.OfType<ContextMenu>()) menu.Popup -= popup; }
+        return shown;
+    }
+
+    [Fact]
+    public void RightButtonSelectsTheRowThatTheListMenuOpensOn()
+    {
+        window.Command("MainTool.Films");
+        Select("Films", alien);
+        var films = List("Films");
+        Rectangle row = films.GetItemRect(films.GetItemIndex(solaris));
+        var press = new MouseEventArgs(MouseButtons.Right, 1, row.X + 30, row.Y + 2, 0);
+        Call(films, "OnMouseDown", press);
+        // Mono's list sends WM_CONTEXTMENU before the mouse-up, after its ListView has cleared the
+        // selection.
+        films.SelectedIndices.Clear();
+        var menu = Message.Create(films.Handle, 0x7B, films.Handle, IntPtr.Zero);
+        var shown = OnPopup(films, new[] { films.ContextMenu }, () => typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(films, new object[] { menu }), () => films.SelectedItemID);
+        Call(films, "OnMouseUp", press);
+        Assert.Equal(solaris, shown.Item2);
+        Assert.True(Movied::MenuItemEx.FindItem(films.ContextMenu, "EditItem").Enabled);
+    }
+
+    [Fact]
+    public void ToolbarArrowsShowTheButtonsMenus()
+    {
+        window.Command("MainTool.Films");
+        Select("Films", heat);
+        var tool = Field<Movied::ToolLine>(typeof(MainForm), "toolLine");
+        Func<string, Menu> arrow = name =>
+        {
+            var button = tool.Buttons.Cast<Movied::ToolButton>().Single(item => item.Name == name);
+            var press = new MouseEventArgs(MouseButtons.Left, 1, button.Rectangle.Right - 4, button.Rectangle.Top + 4, 0);
+            var shown = OnPopup(tool, new[] { button.MenuN, button.MenuS, button.MenuC }, () =>
+            {
+                Call(tool, "OnMouseDown", press);
+                Call(tool, "OnMouseUp", press);
+            }, () => 0);
+            return shown == null ? null : shown.Item1;
+        };
+        Func<string, string, Menu> menu = (name, field) => Field<Menu>(tool.Buttons[name], field);
+        Assert.Same(menu("Opens", "MenuN"), arrow("Opens"));
+        Assert.Same(menu("Sites", "MenuN"), arrow("Sites"));
+        Movied::Common.isControl = true;
+        try { Assert.Same(menu("Sites", "MenuC"), arrow("Sites")); }
+        finally { Movied::Common.isControl = false; }
     }
 
     [Fact]
