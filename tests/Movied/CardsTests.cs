@@ -35,7 +35,7 @@ public class CardsTests : IDisposable
     /// Runs what ShowCards runs after the licence check, with each step done on the shown form from
     /// a timer; the form is closed after the last step.
     /// </summary>
-    static void Cards(Movied::DataItem item, params Action<CardsForm>[] steps)
+    internal static void Cards(Movied::DataItem item, params Action<CardsForm>[] steps)
     {
         Exception error = null;
         int step = 0;

@@ -88,6 +88,10 @@ public class LanguageTests
                 Application.DoEvents();
                 check(form);
             }
+        // The Cards editor's pages, as ShowCards shows them behind the licence check.
+        int filmID = Movied::Database.VDatabase.AddTheFilm("Language Cards");
+        Movied::Database.VDatabase.UpdateTables();
+        CardsTests.Cards(Movied::Database.VDatabase.GetDataItem("Films", filmID), cards => blanks.AddRange(Blanks(cards)));
         Assert.Equal("", string.Join(", ", blanks.Distinct()));
     }
 }
