@@ -80,7 +80,9 @@ public class LanguageTests
         WithDialogs(() => window.Command("MainTool.OpenNew"), check);
         new Movied::GetInfoForm();
         WithDialogs(() => Call(typeof(MainForm), "ShowDatabaseInfo"), check);
-        foreach (Type type in new[] { typeof(Movied::FindWordForm), typeof(Movied::GetMediaInfo), typeof(Movied::OpenListForm),
+        // Find words as the filter panel's Words line opens it.
+        WithDialogs(() => new Movied::FindWordForm().ShowForWords("", false), check);
+        foreach (Type type in new[] { typeof(Movied::GetMediaInfo), typeof(Movied::OpenListForm),
             typeof(Movied::SetFileName), typeof(Movied::DoVideoForm), typeof(Movied::SetMovieForm), typeof(Movied::StudiosForm) })
             using (var form = (Form)Activator.CreateInstance(type))
             {
