@@ -100,7 +100,7 @@ public class CardsTests : IDisposable
         Cards(Data.GetDataItem("Films", beta),
             cards => Assert.Equal("Cards Beta", Row(cards)["Original"]),
             cards => { Tool(cards, "Next"); Assert.NotEqual("Cards Beta", Row(cards)["Original"]); },
-            cards => { Tool(cards, "Prev"); Assert.Equal("Cards Beta", Row(cards)["Original"]); },
+            cards => { Tool(cards, "Prev"); Assert.Equal("Cards Beta", Row(cards)["Original"]); Assert.Matches(@"\d+ of \d+", Field<Control>(cards, "position").Text); },
             cards => { Type(cards, "Original", "Cards Beta Two"); ToPage(cards, "Remarks"); Type(cards, "Remarks", "Seen twice"); },
             cards => Button(cards, "Save"),
             cards => { Tool(cards, "Himen"); Tool(cards, "NewItem"); Assert.True(cards.IsNewItem); },
