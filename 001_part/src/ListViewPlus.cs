@@ -255,6 +255,8 @@ using System.Collections.Specialized;
               return true; } }
           if (mode == Keys.Alt && code == Keys.Back) { RestoreItem(); return true; }
           return base.IsInputKey(keyData); }
+        // F2 has begun the edit above; under Mono the list's type-ahead would take its key code for "q".
+        protected override void OnKeyDown(KeyEventArgs ea) { ea.Handled = ea.KeyData == Keys.F2; base.OnKeyDown(ea); }
         protected override void OnMouseDown(MouseEventArgs ea)
         { isDown = true;
           // isNext is true only on a click over the already-current item, and it alternates. The

@@ -269,6 +269,24 @@ public class AppSettingsTests : IClassFixture<AppSettingsForm>
     }
 
     [Fact]
+    public void F2EditsTheSelectedRow()
+    {
+        // F2 goes as the message loop sends it, through the list's key checks and on to the list,
+        // where Mono's type-ahead takes its key code for "q".
+        string path = AppSettingsRun.Write(AppSettingsRun.Tool.Replace("Title", "Quote"));
+        Assert.True((bool)AppSettingsRun.Call(Form, "LoadFile", path, false));
+        AppSettingsRun.Select("Max count");
+        Message key = Message.Create(List.Handle, 0x100, (IntPtr)Keys.F2, IntPtr.Zero);
+        if (List.PreProcessControlMessage(ref key) != PreProcessControlState.MessageProcessed)
+            AppSettingsRun.Call(List, "WndProc", key);
+        AppSettingsRun.Editor.Text = "30";
+        AppSettingsRun.EditorKey(Keys.A);
+        AppSettingsRun.EditorKey(Keys.Return);
+        Assert.Equal("30", AppSettingsRun.Value("Max count"));
+        Assert.Equal("My tool", AppSettingsRun.Value("Quote"));
+    }
+
+    [Fact]
     public void ColourAndFontPanelsSetTheValue()
     {
         AppSettingsRun.Open();
