@@ -672,7 +672,7 @@ internal partial class MainForm : MainBase
       menuItem1.MenuItems.RemoveAt(0);
       menuItem = newItem == menuItem2 ? menuList : menuItem2;
       // The lists menu is built only the first time it is needed.
-      if (menuItem == null) menuItem = menuList = MenuItemEx.AddAndFill(menuItem1, "MenuItems.IOpens");
+      if (menuItem == null) MenuItemEx.FillItems(menuItem = menuList = new MenuItemEx("MenuItems.IOpens"), "MenuItems.IOpens");
 
       menuItem1.MenuItems.Add(0, menuItem);
     }

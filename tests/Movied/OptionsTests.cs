@@ -172,6 +172,26 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
+    public void LanguagesInTheMenuSwapTheFirstToolsItemBothWays()
+    {
+        window.Load();
+        new Movied::SetLanguage();
+        var tools = Movied::MenuItemEx.FindItem(Field<Menu>(typeof(MainForm), "menu"), "Tool");
+        bool before = AppConfig.Languages;
+        // Ticked, the languages stand first in Tools; cleared, the Open with menu does, and only there.
+        foreach (bool languages in new[] { !before, before })
+        {
+            Assert.True(Answer<Movied::SetLanguage>(() => window.Command("MainMenu.Tool.Language"), form =>
+            {
+                ((CheckBox)Common.FindControl(form, "Languages")).Checked = languages;
+                Click(form, "OK");
+            }));
+            Assert.Equal(languages ? "MainMenu.Tool.Interface" : "MenuItems.IOpens", tools.MenuItems[0].Name);
+            Assert.Equal("MainMenu.Tool.Settings", tools.MenuItems[tools.MenuItems.Count - 1].Name);
+        }
+    }
+
+    [Fact]
     public void SettingsFilesAreSavedAndLoaded()
     {
         string path = Path.Combine(folder, "Saved.cfg");
