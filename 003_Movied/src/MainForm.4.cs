@@ -661,8 +661,8 @@ internal partial class MainForm : MainBase
     MenuItem firstItem = menuItem1.MenuItems[0];
     MenuItem menuItem;
 
-    // Swaps the first Tool submenu item. When the language flag is set and Interface is first, it
-    // is replaced by the lists menu. When the flag is clear and Interface is not first, Interface
+    // Swaps the first Tool submenu item. When the language flag is set and Interface is not first,
+    // it replaces the lists menu. When the flag is clear and Interface is first, the lists menu
     // returns. Otherwise nothing changes.
     MenuItem newItem = (AppConfig.Languages && firstItem != menuItem2 ? menuList :
       (!AppConfig.Languages && firstItem == menuItem2) ? menuItem2 : null);
