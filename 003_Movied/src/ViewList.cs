@@ -67,7 +67,8 @@ class ViewList : ListView
   }
   private int VisibleCount
   {
-    get { return (ClientSize.Height - HeaderHeight) / this[0].Bounds.Height; }
+    // Under Mono a row added inside BeginUpdate has no height yet; it counts as one pixel.
+    get { return (ClientSize.Height - HeaderHeight) / Math.Max(this[0].Bounds.Height, 1); }
   }
   public bool SetLocalFirst
   {

@@ -234,3 +234,39 @@ public class FiltersTests : IDisposable
         Assert.Equal(5, Filter(() => Item<Movied::InputItem>("filterYear").Text = "123456").Length);
     }
 }
+
+// Movied started on a database that holds films: its lists are filled before the window is shown.
+public class FilterAtStartTests
+{
+    [Fact]
+    public void FilterOnAFilteredListShowsEveryFilmThatFits()
+    {
+        var films = new[] { ("A", 1979), ("B", 1995), ("C", 1972), ("D", 1985), ("E", 2001), ("F", 1995) };
+        using (var window = new MoviedWindow(folder =>
+        {
+            string path = Path.Combine(folder, "Films.mvd");
+            Assert.True(Movied::Database.Open(path) && Movied::Database.Join());
+            foreach (var (title, year) in films) Movied::Database.VDatabase.GetFilmRow(Movied::Database.VDatabase.AddTheFilm(title))["Year"] = (short)year;
+            Movied::Database.VDatabase.UpdateTables();
+            Movied::Database.Close(path);
+            return new[] { path };
+        }))
+        {
+            window.Load();
+            Movied::ViewList list = MainForm.listViews[0];
+            list.Items[1].Selected = true;
+            Application.DoEvents();
+            var year = Field<Movied::InputItem>(Field<Movied::FilmsFilter>(typeof(MainForm), "filmsFilter"), "filterYear");
+            // B, the selected film, leaves the list with the first filter and is the first row that
+            // the second adds (under Mono with no height yet, as the lists were filled unshown).
+            year.Text = "<1990";
+            window.Command("LeftMenu.FilterList");
+            Application.DoEvents();
+            Assert.Equal(3, list.Items.Count);
+            year.Text = "1995";
+            window.Command("LeftMenu.FilterList");
+            Application.DoEvents();
+            Assert.Equal(2, list.Items.Count);
+        }
+    }
+}
