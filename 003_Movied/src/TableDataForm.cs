@@ -249,12 +249,16 @@ DataGridView grid = dataGrid;
 
 if (name == "Save")
 	{
+	grid.EndEdit();
+	BindingContext[DataTable].EndCurrentEdit();
 	SaveTable(TableName);
 	ShowCountInfo();
 	}
 
 if (name == "Undo")
 	{
+	grid.CancelEdit();
+	BindingContext[DataTable].CancelCurrentEdit();
 	DataTables.RejectChanges(DataTable);
 	ShowCountInfo();
 	}

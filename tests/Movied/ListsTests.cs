@@ -420,6 +420,40 @@ public class ListsTests
         }));
     }
 
+    /// <summary>
+    /// In the tables form: types the text in the cell of the name in the row, as the grid's editing
+    /// control takes it, then gives the keys to the form.
+    /// </summary>
+    static void TypeAndKey(Movied::TablesDataForm form, int row, string text, Keys keys)
+    {
+        var grid = form.dataGrid;
+        grid.CurrentCell = grid[grid.Columns["SourceName"].Index, row];
+        Assert.True(grid.BeginEdit(true));
+        grid.EditingControl.Text = text;
+        Call(form, "ProcessDialogKey", keys);
+        Assert.False(grid.IsCurrentCellInEditMode);
+    }
+
+    [Fact]
+    public void TablesSaveAndUndoKeysEndTheGridsEdit()
+    {
+        int dvd = AddRow("Sources", "SourceName", "DVD", "LocalName", "DVD");
+        WithDialogs(() => Assert.True(window.Command("MainMenu.Data.Tables")), Step<Movied::TablesDataForm>(form =>
+        {
+            form.TableName = "Sources";
+            DataView view = ((DataTable)form.dataGrid.DataSource).DefaultView;
+            int row = Enumerable.Range(0, view.Count).First(index => (int)view[index]["SourceID"] == dvd);
+            // Ctrl+S saves the name typed in its cell, also in the grid's new row; Ctrl+Shift+B drops it.
+            TypeAndKey(form, row, "VHS", Keys.Control | Keys.S);
+            TypeAndKey(form, row, "VCD", Keys.Control | Keys.Shift | Keys.B);
+            TypeAndKey(form, form.dataGrid.NewRowIndex, "Blu-ray", Keys.Control | Keys.S);
+            Press(form, "Exit");
+        }));
+        Assert.Equal("VHS", Scalar(window.DataPath, "SELECT [SourceName] FROM [Sources] WHERE [SourceID] = " + dvd));
+        Assert.Equal(1L, Convert.ToInt64(Scalar(window.DataPath, "SELECT COUNT(*) FROM [Sources] WHERE [SourceName] = 'Blu-ray'")));
+        Assert.Equal(0L, Convert.ToInt64(Scalar(window.DataPath, "SELECT COUNT(*) FROM [Sources] WHERE [SourceName] = 'VCD'")));
+    }
+
     [Fact]
     public void FoldersFormRenamesTheFolderOfAVideo()
     {
