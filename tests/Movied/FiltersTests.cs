@@ -69,7 +69,7 @@ public class FiltersTests : IDisposable
 
     static Movied::FilmsFilter Panel { get { return Field<Movied::FilmsFilter>(typeof(MainForm), "filmsFilter"); } }
 
-    static T Item<T>(string name) { return Field<T>(Panel, name); }
+    internal static T Item<T>(string name) { return Field<T>(Panel, name); }
 
     static CheckBox Check(string name)
     {
@@ -256,7 +256,7 @@ public class FilterAtStartTests
             Movied::ViewList list = MainForm.listViews[0];
             list.Items[1].Selected = true;
             Application.DoEvents();
-            var year = Field<Movied::InputItem>(Field<Movied::FilmsFilter>(typeof(MainForm), "filmsFilter"), "filterYear");
+            var year = FiltersTests.Item<Movied::InputItem>("filterYear");
             // B, the selected film, leaves the list with the first filter and is the first row that
             // the second adds (under Mono with no height yet, as the lists were filled unshown).
             year.Text = "<1990";
