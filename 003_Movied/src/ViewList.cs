@@ -2663,7 +2663,9 @@ class ViewList : ListView
     {
       HideOverItem();
 
-      try { base.TopItem = this[index]; }
+      // Mono's list scrolls to the top item even when all rows fit, leaving the rows above it out of
+      // reach; such a list stays at its first row.
+      try { base.TopItem = this[ItemsCount > VisibleCount ? index : 0]; }
       catch (Exception) { }
       int oldIndex = TopItemIndex;
       // Setting the base top item can leave the list short of the wanted row; a single corrected

@@ -267,6 +267,11 @@ public class FilterAtStartTests
             window.Command("LeftMenu.FilterList");
             Application.DoEvents();
             Assert.Equal(2, list.Items.Count);
+            // All five films fit: the list shows them from its first row, not from the last top item.
+            year.Text = "<2000";
+            window.Command("LeftMenu.FilterList");
+            Application.DoEvents();
+            Assert.Same(list.Items[0], list.TopItem);
         }
     }
 }
