@@ -2659,13 +2659,14 @@ class ViewList : ListView
   {
     if (!HasItems) return;
     AppConfig.InMinMaxValue(ref index, 0, LastIndex);
+    // Mono's list scrolls to the top item even when all rows fit, leaving the rows above it out of
+    // reach; such a list stays at its first row.
+    if (ItemsCount <= VisibleCount) index = 0;
     if (index != TopItemIndex)
     {
       HideOverItem();
 
-      // Mono's list scrolls to the top item even when all rows fit, leaving the rows above it out of
-      // reach; such a list stays at its first row.
-      try { base.TopItem = this[ItemsCount > VisibleCount ? index : 0]; }
+      try { base.TopItem = this[index]; }
       catch (Exception) { }
       int oldIndex = TopItemIndex;
       // Setting the base top item can leave the list short of the wanted row; a single corrected
