@@ -493,6 +493,7 @@
   }
   private static void ThreadException(object sender, System.Threading.ThreadExceptionEventArgs ea)
   {
+   MessageBox.Show(ea.Exception.Message, ProgramName, MessageBoxButtons.OK, MessageBoxIcon.Error);
   }
   private static void UnhandledException(object sender, UnhandledExceptionEventArgs ea)
   {
