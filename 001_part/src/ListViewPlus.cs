@@ -129,6 +129,7 @@ using System.Collections.Specialized;
           if (goon) insel += plus;
           bool whole = find.EndsWith(" ");
           find = find.Trim();
+          if (find.Length == 0) return;
           insel = FindText(find, insel, last, plus, whole);
           // The first pass failed, so the second pass wraps from the opposite end. In a forward
           // search over 10 items starting at 6, the first pass covers 6..9 and this pass covers
@@ -138,7 +139,7 @@ using System.Collections.Specialized;
           if (insel >= 0) SelectedIndex = insel; }
         /// <summary>
         /// Scans from index in steps of plus (1 or -1) and stops before last, so one call never
-        /// wraps. A match must start a word: at position 0 or on a space. It must also end at the
+        /// wraps. A match must start a word: at position 0 or after a space. It must also end at the
         /// text's end or before a space. Returns -1 when nothing matches.
         /// </summary>
         protected int FindText(string find, int index, int last, int plus, bool whole)
@@ -151,7 +152,7 @@ using System.Collections.Specialized;
             int final = first + find.Length;
             if (first >= 0)
             if (!whole || ((final == text.Length || text[final] == ' ') &&
-                           (first == 0 || text[first] == ' ')))
+                           (first == 0 || text[first - 1] == ' ')))
                 return index; }
           return -1; }
         protected override void OnGotFocus(EventArgs ea) { CancelEditing(); }

@@ -342,6 +342,13 @@ public class AppSettingsTests : IClassFixture<AppSettingsForm>
         Assert.Equal("View mode", List.SelectedItem.Text);
         AppSettingsRun.Key(Keys.F3);
         Assert.Equal("Back color", List.SelectedItem.Text);
+        // A trailing space finds a whole word, also after the text's first word; spaces alone find nothing.
+        AppSettingsRun.Select("Show toolbar");
+        AppSettingsRun.Key(Keys.Control | Keys.Shift | Keys.D1);
+        findBox.Text = "color ";
+        Assert.Equal("Back color", List.SelectedItem.Text);
+        findBox.Text = "   ";
+        Assert.Equal("Back color", List.SelectedItem.Text);
         // Escape goes back to the list first, then hides the find box.
         AppSettingsRun.Key(Keys.Escape);
         AppSettingsRun.Key(Keys.Escape);
