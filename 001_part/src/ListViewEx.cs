@@ -10,7 +10,7 @@ using System.Windows.Forms;
 /// </summary>
 class ListViewEx: ListView
 {
-	public static bool ModifyForDigit = true, ModifyForUpper = true, ModifyForLower = true;
+	public static bool ModifyItemName = true, ModifyForDigit = true, ModifyForUpper = true, ModifyForLower = true;
 
 	protected Name[] columns;
 	internal int[] maxWidths;
@@ -54,7 +54,7 @@ class ListViewEx: ListView
 	{
 		// ModifyForLower alone never alters the name; it only takes effect with digit or upper
 		// modification on.
-		if(ModifyForDigit || ModifyForUpper)
+		if(ModifyItemName && (ModifyForDigit || ModifyForUpper))
 		{
 			text = Common.ModifyName(text, ModifyForDigit, ModifyForUpper, ModifyForLower);
 		}

@@ -794,7 +794,7 @@ class MainForm : NextBase {
 			}
 		}
 		if(!exit) {
-			ListViewEx.ModifyForLower  = AppSettings.ModifyItemName;
+			ListViewEx.ModifyItemName  = AppSettings.ModifyItemName;
 			ListViewEx.ModifyForLower = AppSettings.ModifyForLower;
 			ListViewEx.ModifyForDigit = AppSettings.ModifyForDigit;
 			ListViewEx.ModifyForUpper = AppSettings.ModifyForUpper;
