@@ -29,6 +29,7 @@
    int w = control.Width, wx = w/20, h = control.Height, hy = h/20;
 
    count = random.Next(180, 5000)/54;
+   times = 0;
    waits = random.Next(180, 5000);
    stops = random.Next(180, 2000);
 
