@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
@@ -36,6 +37,7 @@ class XmlListView: ListViewEx
 	{
 		XmlTextReader reader = null;
 		bool result = false;
+		bool updating = false;
 		try
 		{
 			// Only the first node (usually the XML declaration) is consumed here; reading starts
@@ -54,6 +56,7 @@ class XmlListView: ListViewEx
 			Common.ModifyForFilePath = path;
 			CanSort = false;
 			BeginUpdate();
+			updating = true;
 			Items.Clear();
 			// The file is rebuilt node by node under a detached root, keeping whitespace and
 			// comments so layout survives a rewrite.
@@ -112,12 +115,15 @@ class XmlListView: ListViewEx
 				SetColumnForeColor(1, AppSettings.OldValueColor);
 				SetColumnForeColor(2, AppSettings.CommentsColor);
 			}
-			EndUpdate();
 			result = true;
 		}
 		catch(Exception e)
 		{
 			MessageBox.Show(e.Message);
+		}
+		if(updating)
+		{
+			EndUpdate();
 		}
 		if(reader != null)
 		{
@@ -268,8 +274,8 @@ class XmlListView: ListViewEx
 		bool can = false;
 		try
 		{
-			// Opening the writer truncates the file, so this check succeeds only by emptying it.
-			writer = new XmlTextWriter(path, encoding);
+			// The file is opened for appending, so the check leaves its content intact.
+			writer = new XmlTextWriter(new FileStream(path, FileMode.Append, FileAccess.Write), encoding);
 			can = true;
 		}
 		catch(Exception e)
