@@ -372,7 +372,7 @@ internal class MainForm : Form
 	{
 		string path	= GetPath (ext);
 		var registry	= Registry.ClassesRoot;
-		var sub		= registry.OpenSubKey (path, false);
+		var sub		= path == null ? null : registry.OpenSubKey (path, false);
 		if (sub == null) return false;
 		sub.Close ();
 
