@@ -211,9 +211,9 @@ class AccessDatabase
 			result			= 0;
 		}
 
-		// Pending changes are accepted even when the save failed, so the DataSet no longer holds
-		// them as edits.
-		dataSet.Tables[ tableName ].AcceptChanges();
+		// Pending changes are accepted only after a save that stored rows, so a failed save
+		// leaves them in the DataSet as edits.
+		if( result != 0 ) dataSet.Tables[ tableName ].AcceptChanges();
 
 		used.Dispose	();
 		data.Dispose	();

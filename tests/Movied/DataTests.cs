@@ -112,7 +112,7 @@ public class DataTests : IDisposable
         Stopwatch watch = Stopwatch.StartNew();
         Assert.Equal(0, db.UpdateTable("Genres"));
         Assert.True(watch.ElapsedMilliseconds >= 200);
-        Assert.Equal(DataRowState.Unchanged, row.RowState);
+        Assert.Equal(DataRowState.Added, row.RowState);
         Assert.True((int)row[0] < 0);
     }
 
