@@ -389,9 +389,9 @@ public static class ArrayService
             result += bytes[index] << index % 24;
         }
 
-        // When zero results are not wanted, the sum is retried on half the bytes; a count of 0
-        // then means the whole array again, so an all-zero array recurses without end.
-        if (!zero && (result == 0))
+        // When zero results are not wanted, the sum is retried on half the bytes; retries stop
+        // once fewer than two bytes remain, and zero is then returned.
+        if (!zero && (result == 0) && (count > 1))
         {
             return CalcBytesCRC(bytes, count / 2, zero);
         }
