@@ -133,7 +133,7 @@ public static class Arrays
   if (count <= 0 || count > size) count = size;
   for (int loop = 0; loop < count; loop++)
    value += bytes[loop] << (loop % 24);
-  if (!zero && value == 0) return CalcBytes(bytes, count / 2, zero);
+  if (!zero && value == 0 && count / 2 > 0) return CalcBytes(bytes, count / 2, zero);
   return value;
  }
 }
