@@ -501,7 +501,7 @@ internal abstract class CheckLine: WithLine
 				{
 					// Plain lines split on position: the first maxInSet children, or those after
 					// maxInSet.
-					isVisible = OtherGroup && nn > maxInSet
+					isVisible = OtherGroup && nn >= maxInSet
 						|| !OtherGroup && nn < maxInSet;
 				}
 			}
