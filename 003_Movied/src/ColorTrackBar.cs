@@ -186,6 +186,7 @@ public class ColorTrackBar : Panel
             base.Size = value;
             PrepareBitmap();
             SetTrackThumb();
+            SetThumb();
         }
 
         get
@@ -206,6 +207,7 @@ public class ColorTrackBar : Panel
                 PrepareBitmap();
             }
             SetTrackThumb();
+            SetThumb();
         }
 
         get
@@ -224,6 +226,7 @@ public class ColorTrackBar : Panel
                 PrepareBitmap();
             }
             SetTrackThumb();
+            SetThumb();
         }
 
         get
