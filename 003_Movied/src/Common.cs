@@ -1032,8 +1032,8 @@ public static class Common {
 				int index = IndexOfItem(source, item.TrimStart(null), strict ? CompareOptions.Ordinal : CompareOptions.IgnoreCase | CompareOptions.IgnoreKanaType | CompareOptions.IgnoreNonSpace | CompareOptions.IgnoreWidth);
 
 				if (index >= 0) {
-					int next = index + Length(item);
-					// 'next' is counted with the untrimmed item length.
+					int next = index + Length(item.TrimStart(null));
+					// 'next' is counted with the trimmed item length.
 					if (!wholeWords || (index == 0 || !char.IsLetterOrDigit(source, index - 1)) && (next == sourceLength || !char.IsLetterOrDigit(source, next))) {
 						return true;
 					}
@@ -1628,6 +1628,7 @@ public static class Common {
 			start++;
 		}
 		if (result != null) {
+			result.Append(text.Substring(end));
 			text = result.ToString();
 		}
 
