@@ -1001,6 +1001,7 @@ using system = System;
           }
           catch
           {
+            color = Color.Empty;
           }
       result = color;
       return e || color != Color.Empty;
