@@ -202,7 +202,7 @@ public class LineControl: UserControl
        if (leftZone < add) leftZone = add;
       }
      
-     width = (availWidth - leftZone) / btnCount;
+     width = btnCount == 0 ? 0 : (availWidth - leftZone) / btnCount;
      if (rightAw = (width > maxBtnWidth)) width = maxBtnWidth;
     }
 
