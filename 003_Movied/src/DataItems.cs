@@ -168,14 +168,14 @@ internal class DataItem : IComparable {
 
   /// <summary>
   /// With any set, returns true at the first non-empty name and false if none is found. Otherwise
-  /// returns false at the first empty name and true if all are filled. Empty input returns any.
+  /// returns false at the first empty name and true if all are filled. Empty input returns !any.
   /// </summary>
   public bool	HasValues(string names, bool any) {
     foreach (string name in InName.Split(Common.TrimQuotes(names))) {
       bool b = NotEmptyIn(name);
-      if (any != b) return b;
+      if (any == b) return b;
     }
-    return any;
+    return !any;
   }
 
   public object	GetItemValue(string name) {
