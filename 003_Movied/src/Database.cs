@@ -107,7 +107,7 @@ internal static class Database
     {
         // Only one open runs at a time, and asking again for the database already open does
         // nothing and returns false.
-        if (InOpening || IsOpen(path)) { return false; }
+        lock (wasOpen) { if (inOpening || IsOpen(path)) { return false; } inOpening = true; }
         for (int i = 0; i < 2; i++)
         {
             // A file cannot be both the main database and the import or export one, so either slot
@@ -573,7 +573,7 @@ internal static class Database
         {
             string[] paths = GetImageFiles(folder);
             files = new NameValueCollection();
-            foreach (string path in paths) { files.Add(Path.GetFileNameWithoutExtension(path), path); }
+            foreach (string path in paths) { files[Path.GetFileNameWithoutExtension(path)] = path; }
             // Only part-0 searches cache the folder and watch it; prefix and suffix searches read
             // the folder again each time.
             if (part == 0) { folders[folder] = files; FileSystem.AddWatcher(folder, "*.jpg"); }
