@@ -60,7 +60,7 @@ public class DvdMediaInfo: VideoInfo, IMediaInfo
 		int psize = (data1 & 0x18) >> 3;
 		width = psize == 1 ? 704 : psize == 0 ? 720 : 352;
 		height = aspect == "16:9" ? width * 9 / 16 : width * 3 / 4;
-		frames = standard == "PAL" ? 24 : 30;
+		frames = standard == "PAL" ? 25 : 30;
 
 		fs.Seek(260, SeekOrigin.Begin);
 		data0 = ReadByte();

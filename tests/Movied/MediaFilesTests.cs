@@ -120,6 +120,7 @@ public class MediaFilesTests : IDisposable
         Assert.Equal("mpg2", item.VideoCodec);
         Assert.Equal("AC3", item.AudioCodec);
         Assert.Equal("PAL (2)", item.Remark);
+        Assert.Equal("25", item.FramesRate);
     }
 
     [Fact]
