@@ -215,8 +215,8 @@ sealed class FDonePage : DataPage
 
   void ResetListItems()
   {
-    // Refilling is skipped when neither a film nor a video is selected.
-    if (movieID > 0 || videoID > 0)
+    // Refilling is skipped when no film, video or friend is selected.
+    if (movieID > 0 || videoID > 0 || friendID > 0)
       base.SyncIsChanged();
   }
 
