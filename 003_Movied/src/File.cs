@@ -186,7 +186,7 @@ internal class DataSiteForm : LeftListForm {
         int a = line.IndexOfAny(cut, p);
         int z = line.LastIndexOfAny(cut, p);
         int b = line.IndexOfAny(sep, p + 1);
-        int y = line.LastIndexOfAny(sep, p - 1);
+        int y = (p > 0) ? line.LastIndexOfAny(sep, p - 1) : -1;
 
         // With no joiner before the placeholder, or one that lies in front of an earlier
         // separator, the cut starts at the '%' itself.
@@ -216,8 +216,8 @@ internal class DataSiteForm : LeftListForm {
     if (unique) {
       if (!two) return null;
 
-      // A "label|link" line keeps the label. The link is made absolute, and the label is prefixed
-      // to it only in view mode.
+      // A "link|next" line keeps the link before '|'. The part after it is made absolute and
+      // added after a '|' only in view mode, where GetInSiteIDs reads it as the rate.
       if (line.IndexOf('|') > 0) {
         string[] siteSplit = InName.Split(line, '|');
 

@@ -248,6 +248,8 @@ public class WebDataTests : IDisposable
         {
             // Without an ID the search line is used, and a placeholder with no value is cut with its joiner.
             Assert.Equal(site + "/imdb/find?q=Ronin&y=1998", Movied::DataSiteForm.GetLine(film, imdb, false, false));
+            var byID = AddSite("Films", "/films/", "%b/", "find?q=%t");
+            Assert.Equal(site + "/films/find?q=Ronin", Movied::DataSiteForm.GetLine(film, byID, false, false));
             Data.SetInSiteID(film, "IMDb", "0122690");
             Assert.Equal(site + "/imdb/title/0122690/", Movied::DataSiteForm.GetLine(film, imdb, false, false));
         }
