@@ -111,7 +111,7 @@ internal static class Imaging
         if (Common.IsEmpty(bytes)) { return null; }
         MemoryStream stream = new MemoryStream(bytes);
         try { return Image.FromStream(stream, true, true); }
-        catch { return null; } finally { stream.Dispose(); }
+        catch { stream.Dispose(); return null; }
     }
 
     public static byte[] ToBytes(Image image)
