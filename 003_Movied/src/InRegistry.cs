@@ -280,6 +280,8 @@ public static class InRegistry
 			}
 			else if (create)
 				SetDefaultValue(Registry.ClassesRoot, extension, name);
+			else
+				return name;
 
 			extensionNames.Add(extension, name);
 		}

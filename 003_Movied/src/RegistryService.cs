@@ -355,6 +355,10 @@ public static class RegistryService
                 // absent; needs write rights on HKEY_CLASSES_ROOT.
                 SetDefaultValue(Registry.ClassesRoot, extension, name);
             }
+            else
+            {
+                return name;
+            }
 
             extensionNames.Add(extension, name);
         }

@@ -234,8 +234,12 @@ public class OptionsTests : IDisposable
         bool[] had = keys.Select(key => { using (var k = Registry.ClassesRoot.OpenSubKey(key)) return k != null; }).ToArray();
         try
         {
+            // A check before the extension is associated leaves the extension's key to be written.
+            Movied::InRegistry.IsAssociated(".mvd");
             Assert.True(window.Command("MainMenu.Fill.Extension"));
             Assert.True(Movied::InRegistry.IsAssociated(".mvd"));
+            using (var extension = Registry.ClassesRoot.OpenSubKey(".mvd"))
+                Assert.Equal("mvdfile", (string)extension?.GetValue(null));
             using (var command = Registry.ClassesRoot.OpenSubKey(@"Applications\Movied.exe\shell\Open\command"))
                 Assert.Contains("\"%l\"", (string)command.GetValue(null));
         }
