@@ -76,9 +76,9 @@ public abstract class InThread
 			+ (state == State.Error ? " - " + string.Format(Strings.GetForInfo("Errors"), errorCount) : null);
 
 		ThreadInfo ig = infoForm;
-		// Any state other than Doing ends the run: the window is closed once and the state reset
-		// to Begin.
-		if(state != State.Doing)
+		// Any state other than Doing ends the run, except Break while the worker is still alive:
+		// the window is closed once and the state reset to Begin.
+		if(state != State.Doing && !(state == State.Break && thread != null && thread.IsAlive))
 		{
 			timer.Stop();
 			GC.Collect();
