@@ -427,7 +427,9 @@ class FilesItem: BrowseItem
         if (pathMode)
           Checked = value;
         // Redisplays filePath in the new mode. An empty path is ignored by the FilePath setter.
+        string keptPath = prevPath;
         FilePath = filePath;
+        prevPath = keptPath;
       }
     }
   }
