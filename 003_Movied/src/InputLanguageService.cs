@@ -41,7 +41,7 @@ public static class InputLanguageService
 	// переключает язык ввода
 	public static void SetToNext()
 	{
-		for ( int i = 0; i < Count; i++ )
+		for ( int i = 0; UseService && i < Count; i++ )
 		{
 			if ( inputLanguages[ i ]
 				.Equals( InputLanguage.CurrentInputLanguage ) )
