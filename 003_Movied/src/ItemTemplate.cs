@@ -637,7 +637,7 @@ internal class ItemTemplate
                             newString =
                               template.NameBoolean ? newValue ? template.BooleanName : "" :
                               template.ShowBoolean ? newValue ? template.BooleanShow : template.BooleanHide :
-                              Strings.GetItemText(newString);
+                              Strings.GetItemText(newValue ? "True" : "False");
                         }
                     }
                     // When the text is not converted to HTML, line breaks become an entity so the
