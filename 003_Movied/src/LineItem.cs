@@ -485,7 +485,7 @@ abstract class LineItem: ForControls
   protected virtual void ParseBinding(object sender, ConvertEventArgs ea)
   {
     Binding binding = (Binding)sender;
-    if (ea.Value == binding.NullValue)
+    if (object.Equals(ea.Value, binding.NullValue))
       ea.Value = binding.DataSourceNullValue;
   }
 
@@ -493,7 +493,7 @@ abstract class LineItem: ForControls
   {
     base.OnLoad(ea);
     if (tableName != null)
-      SetItems(Database.VDatabase.GetDictionary(tableName));
+      SetItems(Database.VDatabase.GetDictionary(tableName == "Volumes" ? "DiskNames" : tableName));
     if (bindingPath != null)
       BindControl();
   }
