@@ -103,7 +103,13 @@ abstract class LinesPage : DataPage
     // While a view switch is pending for the next time the page is shown, item changes leave the
     // view alone.
     if (!setViewer)
-      SetTextView(!keepView && AppSettings.StartBigInfoBy == StartInfo.Auto);
+    {
+      bool switchView = !keepView && AppSettings.StartBigInfoBy != StartInfo.Plain;
+      if (switchView && !Visible)
+        setViewer = true;
+      else
+        SetTextView(switchView);
+    }
   }
 
   protected override void OnVisibleChanged(EventArgs ea)
