@@ -980,7 +980,7 @@ partial class MainForm
 	{
 		MenuItemEx.ClearItems(menu);
 		// Shift alone hides the file entries; Shift with Control shows them again.
-		if (AppSettings.CopyFilesMenu && (!Common.IsShift || Common.IsControl)) PrepareCopyMenu(menu);
+		if (AppSettings.CopyFilesMenu && (!Common.IsShift || Common.IsControl) && SelectedItem != null) PrepareCopyMenu(menu);
 	}
 
 	/// <summary>Copy menu items for one selected item in grid.</summary>
