@@ -990,7 +990,7 @@ internal partial class MainForm : MainBase
 			// lParam packs screen coordinates, x in the low 16 bits and y in the high 16; e.g.
 			// 0x00C80064 gives x 100, y 200. The arithmetic shift keeps a negative y on
 			// multi-monitor setups.
-			int val = lParam.ToInt32();
+			int val = unchecked((int)lParam.ToInt64());
 			int xPos = val & 0xFFFF;
 			ItemView iView = itemView;
 			ViewList vList = viewList;

@@ -3631,7 +3631,7 @@ class ViewList : ListView
         if (count > 1)
         {
           // A negative wheel delta in WParam means scrolling toward the end of the list.
-          bool down = wParam.ToInt32() < 0;
+          bool down = unchecked((int)wParam.ToInt64()) < 0;
           int topIndex = TopItemIndex;
           bool showOver = groupItems;
           if (!showOver)
