@@ -395,7 +395,7 @@ protected override bool ProcessKey(Keys keyCode){
      SetItemStateInfo();
      return true;
    }};
-  }else if(hasShift){
+  }else if(hasShift&&!hasCtrl){
    if(onEsc){
     ShowContextMenu(GetHistoryMenu());
     return true;
@@ -542,7 +542,7 @@ protected override bool ProcessKey(Keys keyCode){
  #endregion
 
  #region preSelecton
- if(hasAlt){
+ if(hasAlt&&tt==null){
   switch(keyCode){
   //option
   case Keys.D7:tp="ShowItemImage";break;
@@ -584,7 +584,7 @@ protected override bool ProcessKey(Keys keyCode){
  #endregion
 
  #region lastProcessors
- // An Alt option toggle overrides any command picked earlier for the same key.
+ // An Alt option toggle is picked only when no command was picked earlier for the same key.
  if(tp!=null)
   ToggleData(tp);
  else if(tt!=null)
