@@ -742,8 +742,8 @@ internal partial class MainForm: MainBase
 
     public static bool ChangePathName(MediaBaseItem dataItem)
     {
-        // notExists is true when the file is missing from a non-CD path. A CD path always gives
-        // false here and shows a notice.
+        // Despite its name, notExists is true when the file exists on a non-CD path, so it can be
+        // renamed on disk; a missing file (with a notice) or a CD path gives false.
         bool notExists = !IsCDRomDisk(dataItem) && !Program.FileNotExists(dataItem.OpenPath);
         // Caps Lock asks to rename by alias even when the file exists.
         bool withAlias = Console.CapsLock;
@@ -1199,15 +1199,16 @@ internal partial class MainForm: MainBase
         }
 
         if (compareYearY) {
-            // new DateTime throws when the borrowed part makes the date invalid. For example, a 29
-            // February row date moved into a non-leap filter year throws.
-            item = new DateTime(data.Year, item.Month, item.Day);
+            // new DateTime throws when the borrowed part makes the date invalid, so the day is
+            // kept within the month. For example, a 29 February row date moved into a non-leap
+            // filter year becomes 28 February.
+            item = new DateTime(data.Year, item.Month, Math.Min(item.Day, DateTime.DaysInMonth(data.Year, item.Month)));
         }
         if (compareYearM) {
-            item = new DateTime(item.Year, data.Month, item.Day);
+            item = new DateTime(item.Year, data.Month, Math.Min(item.Day, DateTime.DaysInMonth(item.Year, data.Month)));
         }
         if (compareYearD) {
-            item = new DateTime(item.Year, item.Month, data.Day);
+            item = new DateTime(item.Year, item.Month, Math.Min(data.Day, DateTime.DaysInMonth(item.Year, item.Month)));
         }
 
         int result = item.CompareTo(data);

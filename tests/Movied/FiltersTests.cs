@@ -31,7 +31,7 @@ public class FiltersTests : IDisposable
             Data.UpdateDictionary("Genres"); Data.UpdateDictionary("Countries"); Data.UpdateDictionary("FilmFlags");
             alien = AddFilm("Alien", 1979, "Horror", "USA", 8.5f, true, new DateTime(1979, 5, 25));
             heat = AddFilm("Heat", 1995, "Crime", "USA", 8.3f, false, new DateTime(1995, 12, 15));
-            solaris = AddFilm("Solaris", 1972, "Drama", "USSR", 8.1f, true, new DateTime(1972, 3, 20));
+            solaris = AddFilm("Solaris", 1972, "Drama", "USSR", 8.1f, true, new DateTime(1972, 2, 29));
             brazil = AddFilm("Brazil", 1985, "Comedy", "UK", 7.9f, false, new DateTime(1985, 2, 20));
             amelie = AddFilm("Amelie", 2001, "Comedy", "France", 8.3f, true, new DateTime(2001, 4, 25));
             Data.GetFilmRow(amelie)["Flags"] = Data.GetFlagsFromList("FilmFlags", "Oscar");
@@ -131,6 +131,8 @@ public class FiltersTests : IDisposable
         Assert.Equal(new[] { heat, brazil, amelie }, Shown());
         window.Command("LeftMenu.ResetList");
         Assert.Equal(all, Shown());
+        // A month and day compare in the filter's year: 29 February of a leap year in one that has none.
+        Assert.Equal(new[] { solaris, brazil }, Filter(() => Item<Movied::InputItem>("filterYear").Text = "<03-01"));
     }
 
     /// <summary>
