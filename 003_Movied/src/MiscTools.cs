@@ -154,10 +154,9 @@ public class MediaCollector : InThread {
 				// Cancelling is blocked while the emptied source is removed and the new folder
 				// renamed into its place, so the two steps are not split.
 				canCancel = false;
-				if (Paths.RemoveEmpty(folderPath))
-					if (Directory.Exists(newPath) && Paths.WaitForPath(folderPath, false, false))
+				if (Paths.RemoveEmpty(folderPath) && Directory.Exists(newPath) && Paths.WaitForPath(folderPath, false, false))
 						   Directory.Move(newPath, folderPath);
-					else result = 0;
+				else result = 0;
 			} else
 				  result = 0;
 		} catch {
