@@ -169,6 +169,7 @@ internal class OpenListForm : LeftListForm
                         }
                         else
                         {
+                            inLine = null;
                             StringEnumerator eFile =
                                 files.GetEnumerator();
                             {
@@ -186,7 +187,7 @@ internal class OpenListForm : LeftListForm
                     }
                 }
                 else
-                    inLine = IntoQuotes(dataItem.CopyName, flags);
+                    inLine = IntoQuotes(dataItem, filePath, null, flags, 't');
             }
             // Scanning resumes after the inserted text, so a '%' inside a substituted path is
             // never expanded again.
