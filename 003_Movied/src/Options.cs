@@ -51,7 +51,7 @@ public static class Options
  /// runs.
  /// </summary>
  public static void ClearOptions()
- {if (registry) Registry.CurrentUser.DeleteSubKeyTree(BasePath);
+ {if (registry) {Registry.CurrentUser.DeleteSubKeyTree(BasePath); Base.Close(); Base = InRegistry.SetCUKey(BasePath);}
   else inText.ClearAll();
  }
 

@@ -248,6 +248,9 @@ public class DatabaseJobsTests : IDisposable
         Movied::Options.SetInt32("LeftSplitter", 123);
         WithDialogs(() => window.Command("MainMenu.Data.ClearAll"), form => Press(form, "Yes"));
         Assert.Equal(0, Movied::Options.GetInt32("LeftSplitter"));
+        // The options are kept again after they were cleared.
+        Movied::Options.SetInt32("LeftSplitter", 77);
+        Assert.Equal(77, Movied::Options.GetInt32("LeftSplitter"));
     }
 
     [Fact]
