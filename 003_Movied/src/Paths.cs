@@ -112,7 +112,7 @@ public static class Paths {
       String value;
       int len;
       foreach (String key in folders.AllKeys) {
-        len = (value = folders[key]).Length;
+        len = Common.Length(value = folders[key]);
         // Keeps the longest matching folder, so a nested special folder wins over its parent.
         if (length < len && pathLength >= len &&
           Common.HasAsPrefix(folder, value)) {
@@ -312,7 +312,7 @@ public static class Paths {
         }
       // Folders still holding normal files are kept; hidden, system and temporary ones are not
       // counted.
-      result = result && GetFileCount(path, null) == 0 && RemoveFolder(path, false);
+      result = result && GetFileCount(path, null) == 0 && RemoveFolder(path, true);
       }
     return result;
     }
@@ -500,7 +500,8 @@ public static class Paths {
     catch {
       // If a folder cannot be created, a folder of the same name under the common app folder is
       // used instead.
-      return TestForFolder(GetCommonPath(Path.GetFileName(path)));
+      String commonPath = GetCommonPath(Path.GetFileName(path));
+      return Common.SameNames(commonPath, path) ? path : TestForFolder(commonPath);
       }
     }
 
