@@ -246,7 +246,7 @@ public static object Invoke(object unit, string name, params object[] data)
    {FieldInfo info = (FieldInfo) items.Current;
     Type type = info.FieldType; object data = info.GetValue(unit);
     if (type.IsArray)
-    {Array array = (Array) data; int size = array.Length;
+    {Array array = (Array) data; int size = array == null ? 0 : array.Length;
      string name = type.GetElementType().Name;
      for (int loop = 0; loop < size; loop++)
 	  Reflected.WriteValue(writer, name, array.GetValue(loop));
@@ -266,7 +266,9 @@ public static object Invoke(object unit, string name, params object[] data)
    case "Boolean":  writer.Write(         (bool) data  ); break;
    case "String":   writer.Write(data == null ? string.Empty : (string) data); break;
    case "Single":   writer.Write(        (float) data  ); break;
-   // There are no cases for UInt16 and Int16 here, though ReadValue reads them.
+   // UInt16 and Int16 take two bytes each, as ReadValue reads them.
+   case "UInt16":   writer.Write(       (ushort) data  ); break;
+   case "Int16":    writer.Write(        (short) data  ); break;
    case "UInt32":   writer.Write(         (uint) data  ); break;
    case "Int32":    writer.Write(          (int) data  ); break;
    case "Byte":     writer.Write(        (byte) data  ); break;
