@@ -469,6 +469,10 @@ public abstract class BaseStrings
 		{
 			return next;
 		}
+		if(next == fullName)
+		{
+			return null;
+		}
 		return BaseStrings.NextName(next, name);
 	}
 
@@ -478,6 +482,10 @@ public abstract class BaseStrings
 		if(BaseStrings.BaseName(next) == name)
 		{
 			return next;
+		}
+		if(next == fullName)
+		{
+			return null;
 		}
 		return BaseStrings.FromName(next, name);
 	}
