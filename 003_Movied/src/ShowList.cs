@@ -635,7 +635,7 @@ protected	bool		AddFilterCheck(LineItem lineItem)
 	CheckBox checkBox = lineItem.checkBox;
 	// A checked two-state embedded box is added under its own name as a key. Three-state boxes are
 	// not added here.
-	if (Common.GetChecked(checkBox) && !checkBox.ThreeState)
+	if (Common.GetChecked(checkBox) && !checkBox.ThreeState && !filters.Contains(checkBox.Name))
 		AddFilterCheck(checkBox.Name);
 	return true;
 }
