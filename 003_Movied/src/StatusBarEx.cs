@@ -242,7 +242,7 @@ public class StatusBarEx : StatusBar
 		{
 			// Other buttons show the panel's own menu, or the stored context menu when it gives
 			// none.
-			ContextMenu menu = (ContextMenu)GetPanelMenu(panel);
+			ContextMenu menu = GetPanelMenu != null ? (ContextMenu)GetPanelMenu(panel) : null;
 
 			base.ContextMenu = (menu != null ? menu : contextMenu);
 		}
