@@ -1156,7 +1156,7 @@ class VideoDatabase : DataTables, IDisposable {
             // The last slot in Tables is DBInfo; it holds the creation date, not a save time.
             DateTime time = index < n - 1 ? GetLastUpdate(Tables[index]) : database.CreateDate;
             if (!Common.IsEmpty(time)) listItems[index] =
-                 time.ToString(Common.Spaced(provider.ShortDatePattern, provider.ShortTimePattern));
+                 time.ToString(Common.Spaced(provider.ShortDatePattern, provider.ShortTimePattern), provider);
         }
         GetDataTable("DBInfo").Rows[0]["Updates"] = "!" + GetPartItems(listItems);
         if (IsChanged("DBInfo")) UpdateTable("DBInfo");
@@ -1894,7 +1894,7 @@ class VideoDatabase : DataTables, IDisposable {
             }
             if (letters) {
                 // Without the item letters, only the first three marks are kept.
-                if (!AppSettings.ShowFlagsItems && result2.Length > 3)
+                if (!AppSettings.ShowFlagsItems && Common.Length(result2) > 3)
                     result2 = Common.Substring(result2, 3);
                 return result2;
             } else if (!Common.IsEmpty(result)) {
@@ -2844,7 +2844,7 @@ class VideoDatabase : DataTables, IDisposable {
             if (IsRowCorrect(dataRow)) {
                 if (!fromNow || !tillNow) {
                     DateTime date = GetDateTime(dataRow, diIndex).Date;
-                    if (date < fromDate || date > tillDate) continue;
+                    if (date < fromDate || !tillNow && date > tillDate) continue;
                 }
                 if (GetInt32(dataRow, friendIndex) == friendID) {
                     if (inAnyFilm || GetInt32(dataRow, filmIndex) == filmID) {

@@ -2,7 +2,9 @@ extern alias Movied;
 using System;
 using System.Data;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Xunit;
 using AccessDatabase = Movied::AccessDatabase;
 using Database = Movied::Database;
@@ -61,9 +63,17 @@ public class DataTests : IDisposable
         film["MeanRating"] = 8.5f;
         film["Genres"] = db.GetFlagsFromList("Genres", "Horror");
         film["Director"] = "Ridley Scott";
-        db.UpdateTables();
-        int personID = db.FindPerson("Ridley Scott", false);
-        Database.Close(path);
+        // Saved under a culture with other date and time separators, the update times still read back.
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("fi-FI");
+        int personID;
+        try
+        {
+            db.UpdateTables();
+            personID = db.FindPerson("Ridley Scott", false);
+            Database.Close(path);
+        }
+        finally { Thread.CurrentThread.CurrentCulture = culture; }
         Assert.False(db.IsOpen);
 
         db = Open(path);
