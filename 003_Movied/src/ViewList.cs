@@ -104,7 +104,11 @@ class ViewList : ListView
     IEnumerator newList = list.GetEnumerator();
     int nIndex = 0;
     while (newList.MoveNext())
-      SubItem((ListViewItem)newList.Current, 3).Tag = nIndex++;
+    {
+      ListViewItem.ListViewSubItem subItem = SubItem((ListViewItem)newList.Current, 3);
+      if (subItem != null) subItem.Tag = nIndex;
+      nIndex++;
+    }
   }
   public void CopyForColumns()
   {
