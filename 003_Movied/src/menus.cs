@@ -74,8 +74,8 @@ public class MenuItemEx: MenuItem
         Menu menu = (Menu)sender;
         BaseForm form = GetMenuForm(menu);
         bool main = menu.GetMainMenu() == menu;
-        // A null form here throws before the null check on the next line.
-        bool light = !AppConfig.BlackMode || form.LightColor != AppConfig.BlackMode;
+        // Without a form, black mode applies as configured.
+        bool light = !AppConfig.BlackMode || form != null && form.LightColor != AppConfig.BlackMode;
         Color color = main ? SystemColors.Control : (form != null && (!light && AppConfig.LightMenu || light && AppConfig.SameColor)) ? form.UsedBaseColor : light ? AppConfig.MenuColor : AppConfig.ColorLight;
         // The color is cached per menu so OnDrawItem reuses the value set on popup rather than
         // computing it for every item.
@@ -140,8 +140,8 @@ public class MenuItemEx: MenuItem
 		object brush = Common.GetItem(baseColors, menu);
         Color baseColor = brush != null ? (Color)brush : SetBaseColor(menu);
 
-		// form is dereferenced without a null check for items outside the main menu.
-		bool dark = !main && !form.LightColor && Colors.IsDarkColor(baseColor);
+		// Without a form, only the base color decides whether items outside the main menu are dark.
+		bool dark = !main && (form == null || !form.LightColor) && Colors.IsDarkColor(baseColor);
 		if (!main)
 		{
 			baseColor = Colors.GetRelColor(baseColor, dark ? AppConfig.MenuBlack : AppConfig.MenuLight);
@@ -377,7 +377,7 @@ public class MenuItemEx: MenuItem
 		}
 		else if (last && item.IsParent)
 		{
-        	this.Add(fullName, true);
+        	item = this.Add(fullName, true);
 		}
 		return last ? item : item.AddFullName(next);
 	}
