@@ -7,7 +7,7 @@ using Xunit;
 using MainForm = Movied::MainForm;
 using static Steps;
 
-// The texts that the forms, pages, lists and menus look up in Languages/English.lng (issue 24).
+// The texts that the forms, pages, lists and menus look up in Languages/English.lng.
 [Collection("Movied window")]
 public class LanguageTests
 {

@@ -16,7 +16,7 @@ using Paths = Movied::Paths;
 using static Steps;
 
 // Options, the setting toggles of the menus, language, settings files, the Settings editor, the .mvd
-// extension, colours and help, from the main window's commands (issue 19).
+// extension, colours and help, from the main window's commands.
 [Collection("Movied window")]
 public class OptionsTests : IDisposable
 {

@@ -10,7 +10,7 @@ using AppConfig = Movied::AppConfig;
 using AppSettings = Movied::AppSettings;
 
 // Movied.exe.config carries the settings that AppSettings.Init applies, with the values that the code
-// gives them (issue 27). Init reads AppConfig's items, ConfigurationManager.AppSettings of the running
+// gives them. Init reads AppConfig's items, ConfigurationManager.AppSettings of the running
 // exe; here they come from a copy of the built Movied.exe.config.
 public class SettingsFileTests
 {
