@@ -7,8 +7,6 @@ using System.Drawing.Text;
 using System.Text;
 using Microsoft.Win32;
 
-using DATA = System.Object;
-
 internal static class Imaging
 {
     #region Item Tag

@@ -4,7 +4,6 @@ using System.IO;
 using System.Collections;
 using System.Windows.Forms;
 using System.Reflection;
-using TString = System.String;
 
 internal abstract  class MainBase : NextBase
 {
@@ -300,7 +299,7 @@ set;
           // On a screen that is not wide, the best view width is forced to 312.
           AppSettings.BestViewWidth = 312;
         }
-        TString[] get = Common.GetArray("SaveCover", "FilmShort");
+        string[] get = Common.GetArray("SaveCover", "FilmShort");
         AppSettings.InTomatoes = Common.AskFor("Ratings", "InTomatoes", null, null, get, get);
         if (quick)
         {
@@ -315,7 +314,7 @@ set;
 
   protected static void  LoadConfig()
 {
-        TString path = GetOpenFilePath(ref config.PrefrFilterIndex, ref config.PrefrFolderIn);
+        string path = GetOpenFilePath(ref config.PrefrFilterIndex, ref config.PrefrFolderIn);
         if (path != null)
         {
           LoadConfig(path);
@@ -324,7 +323,7 @@ set;
 }
 
 
-  protected static void  LoadConfig(TString filePath)
+  protected static void  LoadConfig(string filePath)
 {
         Config currentConfig;
         // A null path means reset to defaults: configOK is set true and a fresh Config is applied
@@ -388,7 +387,7 @@ set;
   /// Does nothing until the form is created or when no path is given. Any failure while collecting
   /// or writing is swallowed, so a failed save never interrupts the caller.
   /// </summary>
-  protected void  SaveConfig(TString filePath)
+  protected void  SaveConfig(string filePath)
 {
         if (isCreated && filePath != null)
         {
@@ -646,45 +645,45 @@ get {
 }
 
 
-  public static TString  GetOpenDBasePath()
+  public static string  GetOpenDBasePath()
 {
         return GetOpenFilePath(ref config.DBaseFilterIndex, ref config.DBaseFolderIn);
 }
 
 
-  public static TString  GetForImportPath()
+  public static string  GetForImportPath()
 {
         return GetOpenFilePath(ref config.DBaseFilterIndex, ref config.DBaseImportIn);
 }
 
 
-  public static TString  GetForExportPath()
+  public static string  GetForExportPath()
 {
         return GetOpenFilePath(ref config.DBaseFilterIndex, ref config.DBaseExportIn);
 }
 
 
-  public static TString  GetSaveSListPath()
+  public static string  GetSaveSListPath()
 {
         return GetSaveFilePath(ref config.SListFilePath, config.ListsFilterIndex);
 }
 
 
-  public static TString  GetSavePrefrPath()
+  public static string  GetSavePrefrPath()
 {
         return GetSaveFilePath(ref config.PrefrFilePath, config.PrefrFilterIndex);
 }
 
 
-  public static TString  GetSaveDBasePath(ref TString savePath)
+  public static string  GetSaveDBasePath(ref string savePath)
 {
         return GetSaveFilePath(ref savePath, config.DBaseFilterIndex);
 }
 
 
-  public static TString  GetSaveFilePath(ref TString filePath, int filterIndex)
+  public static string  GetSaveFilePath(ref string filePath, int filterIndex)
 {
-        TString file = GetSaveFilePath(filePath, filterIndex);
+        string file = GetSaveFilePath(filePath, filterIndex);
         if (file != null)
         {
           filePath = file;
@@ -693,16 +692,16 @@ get {
 }
 
 
-  public static TString  GetOpenFilePath(ref int filterIndex, ref TString initialFolder)
+  public static string  GetOpenFilePath(ref int filterIndex, ref string initialFolder)
 {
         return GetOpenFilePath(ref filterIndex, ref initialFolder, null);
 }
 
 
-  public static TString  GetSaveFilePath(TString filePath, int filterIndex)
+  public static string  GetSaveFilePath(string filePath, int filterIndex)
 {
         SaveFileDialog saveFileDialog = (SaveFileDialog) Local.GetFileDialog(false);
-        TString fileName = System.IO.Path.GetFileName(filePath);
+        string fileName = System.IO.Path.GetFileName(filePath);
         // For paths not on a CD-ROM the folder goes to InitialDirectory and only the bare name
         // stays in the box; a CD-ROM path is passed whole as the file name.
         if (FileSystem.IsCDRomPath(filePath) == false)
@@ -721,7 +720,7 @@ get {
 }
 
 
-  public static TString  GetOpenFilePath(ref int filterIndex, ref TString initialFolder, TString filePath)
+  public static string  GetOpenFilePath(ref int filterIndex, ref string initialFolder, string filePath)
 {
         OpenFileDialog openFileDialog = (OpenFileDialog) Local.GetFileDialog(true);
         openFileDialog.FilterIndex = filterIndex;
@@ -784,19 +783,19 @@ get {
 }
 
 
-  public static TString  GetFolder(ref TString folderPath, TString name)
+  public static string  GetFolder(ref string folderPath, string name)
 {
         return GetFolder(ref folderPath, false, name);
 }
 
 
-  public static TString  GetFolder(ref TString folderPath, bool canNew)
+  public static string  GetFolder(ref string folderPath, bool canNew)
 {
         return GetFolder(ref folderPath, canNew, "SetFolder");
 }
 
 
-  public static TString  GetFolder(ref TString folderPath, bool canNew, TString name)
+  public static string  GetFolder(ref string folderPath, bool canNew, string name)
 {
         FolderBrowserDialog folderBrowserDialog = folderBrowser;
         // An invalid path is cleared so the dialog opens at its default. With canNew set, a valid
@@ -849,7 +848,7 @@ get {
   /// </summary>
   protected static void SetPartNames(string name)
 {
-        TString prev;
+        string prev;
         thisName = name;
         if (BaseStrings.HasNameParts(name))
         {
@@ -895,15 +894,15 @@ get {
 }
 
 
-  protected static TString  thisName;
-  protected static TString  baseName;
-  protected static TString  nextName;
-  protected static TString  lastName;
-  protected static TString  prevName;
-  protected static TString  prevLast;
-  protected static TString  menuName;
-  protected static TString  menuPrev;
-  protected static TString  menuLast;
+  protected static string  thisName;
+  protected static string  baseName;
+  protected static string  nextName;
+  protected static string  lastName;
+  protected static string  prevName;
+  protected static string  prevLast;
+  protected static string  menuName;
+  protected static string  menuPrev;
+  protected static string  menuLast;
   protected static bool  fromToolBar;
   protected static bool  fromAnyMenu;
   protected static bool  alternative;
