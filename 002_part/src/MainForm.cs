@@ -227,7 +227,7 @@ internal class MainForm : Form
 	internal void Button_Clicked (object sender, EventArgs ea)
 	{
 		var txtbox = textBox;
-		Registered cntrl, apair;
+		Registered videoTypes, audioTypes;
 		OpenFileDialog dial = fileDialog;
 
 		// A null sender means the startup call asking for the library location.
@@ -284,19 +284,19 @@ internal class MainForm : Form
 					Size size = pareControl.ClientSize;
 					int midGap = FontHeight / 2;
 					int center = size.Width / 2;
-					cntrl = new Registered ("V");
-					apair = new Registered ("A");
+					videoTypes = new Registered ("V");
+					audioTypes = new Registered ("A");
 
-					apair.Left = center - midGap;
-					cntrl.Size = apair.Size = new Size (center + midGap, size.Height);
-					apair.Parent = cntrl.Parent = pareControl;
+					audioTypes.Left = center - midGap;
+					videoTypes.Size = audioTypes.Size = new Size (center + midGap, size.Height);
+					audioTypes.Parent = videoTypes.Parent = pareControl;
 				} else {
-					cntrl = (Registered) pairControls [0];
-					apair = (Registered) pairControls [1];
+					videoTypes = (Registered) pairControls [0];
+					audioTypes = (Registered) pairControls [1];
 				}
 
-				cntrl.SetTypes (typesV, !emptyV ? AppSettings.GetInt32 ("VAssociated") : 0, 0);
-				apair.SetTypes (typesA, !emptyA ? AppSettings.GetInt32 ("AAssociated") : 0, 0);
+				videoTypes.SetTypes (typesV, !emptyV ? AppSettings.GetInt32 ("VAssociated") : 0, 0);
+				audioTypes.SetTypes (typesA, !emptyA ? AppSettings.GetInt32 ("AAssociated") : 0, 0);
 				pareControl.Visible = true;
 				pareControl.Focus ();
 

@@ -83,7 +83,7 @@ class Registered : UserControl
         Control text = controls[1];
         bool isAll = kind == 2;
         bool oneType = kind == 4;
-        ArrayList son = new ArrayList();
+        ArrayList wasChecked = new ArrayList();
         // Kind 0 stores the loaded values so kind 3 can restore them later; kind 3 before any kind
         // 0 would fail to unbox a null Tag.
         if (kind == 0)
@@ -100,7 +100,7 @@ class Registered : UserControl
         {
             types = text.Text;
             // Remember what was checked before Clear so the retyped list keeps those ticks.
-            son.AddRange(checks.CheckedItems);
+            wasChecked.AddRange(checks.CheckedItems);
         }
         items.Clear();
         if (Common.IsEmpty(types))
@@ -116,7 +116,7 @@ class Registered : UserControl
                 // The bit follows the position in the split string, not in the list, so skipped or
                 // duplicate parts leave gaps relative to Bits.
                 int bit = 1 << n;
-                if ((isAll && son.Contains(type)) || (oneType && MainForm.Registered(type, false)))
+                if ((isAll && wasChecked.Contains(type)) || (oneType && MainForm.Registered(type, false)))
                     data |= bit;
                 items.Add(type, (data & bit) == 0 ? false : true);
             }
