@@ -1059,13 +1059,13 @@ class AppSettings: AppConfig
         source = Common.Substring(source, source.IndexOf('_')).ToUpper();
         if (source  == "IMDB") source = "IMDb";
         // The vote count is read before moving on, because reader.Read() leaves the element.
-        string voatum = reader.GetAttribute("num_vote"); reader.Read();
+        string votes = reader.GetAttribute("num_vote"); reader.Read();
         // A missing or zero rating or vote count is shown as "-", so an unrated film reads "- (-)"
         // rather than "0".
         string rating = reader.Value; if (!Common.NotEmpty(rating) || rating == "0") rating = "-";
-               voatum = !Common.NotEmpty(voatum)|| voatum == "0" ? "-" : voatum;
+               votes = !Common.NotEmpty(votes)|| votes == "0" ? "-" : votes;
         items  = Common.NextTip(items,
-         Common.ForNext(source, Common.Spaced(rating, Common.EncloseName(Common.GetSpacedDigits(voatum))))); // "0.0 (- votes)"
+         Common.ForNext(source, Common.Spaced(rating, Common.EncloseName(Common.GetSpacedDigits(votes))))); // "0.0 (- votes)"
       }
     }
    }

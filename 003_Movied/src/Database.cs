@@ -468,23 +468,23 @@ internal static class Database
             { lastVideoPath = videoItem.FullPath; filmID = vDB.AddTheFilm(item.FilmTitle); }
             if (filmID > 0)
             {
-                FilmDataItem pilm = vDB.GetFilmItem(filmID); int year;
+                FilmDataItem film = vDB.GetFilmItem(filmID); int year;
                 if (newFilm)
                 {
                     // A year is taken from the file only when it is later than MinimumYear.
                     year = item.Year; if (year > AppSettings.MinimumYear)
-                    { vDB.GetFilmRow(filmID)["Year"] = pilm.Year = Convert.ToInt16(year); }                    
-                    if (getInfo) { MainForm.GetWebInfo(pilm); }
+                    { vDB.GetFilmRow(filmID)["Year"] = film.Year = Convert.ToInt16(year); }                    
+                    if (getInfo) { MainForm.GetWebInfo(film); }
                 }
                 FileSystem.AddNewFile(item.FullPath); videoItem.UniqueItem = unique;
-                int firstVideoID = pilm.FirstID;
+                int firstVideoID = film.FirstID;
                 if ((videoID = vDB.AddNewVideo(videoItem, filmID)) > 0)
                 {
                     // Inside the if, a video that is not unique makes the film's previous first
                     // video the current one.
                     if (!unique) { Current.SetValue("Video", firstVideoID); }
                 }
-                pilm.Reset(); pilm.Refresh(); return true;
+                film.Reset(); film.Refresh(); return true;
             }
         }
         return false;

@@ -512,7 +512,7 @@ changeHeight = true;
 Label inFolder;
 CheckBox prevCheck;
 prevCheck = this.prevCheck = new CheckBox();
-var nummer = this.nextCheck = new CheckBox();
+var nextCheck = this.nextCheck = new CheckBox();
 AddLastItem(this.inFolder = inFolder = new Legend(null, true));
 string[] names = {"DBName", "Movied", "Created", "Modified"};
 string[] types = {"String", "Int32", "Date", "Date"};
@@ -543,17 +543,17 @@ foreach (string name in names)
 		}
 
 prevCheck.Parent = (Control) items;
-nummer.Parent = (Control) items;
+nextCheck.Parent = (Control) items;
 
-nummer.Text = ":";
-prevCheck.Top = nummer.Top = top;
-nummer.Left = last = last - side;
+nextCheck.Text = ":";
+prevCheck.Top = nextCheck.Top = top;
+nextCheck.Left = last = last - side;
 prevCheck.Left = last = last - side;
-prevCheck.Height = nummer.Width = nummer.Height = side;
+prevCheck.Height = nextCheck.Width = nextCheck.Height = side;
 prevCheck.Width = side - 4;
-nummer.Anchor = AnchorStyles.None | AnchorStyles.Bottom | AnchorStyles.Right;
+nextCheck.Anchor = AnchorStyles.None | AnchorStyles.Bottom | AnchorStyles.Right;
 prevCheck.Anchor = AnchorStyles.None | AnchorStyles.Bottom | AnchorStyles.Right;
-nummer.CheckedChanged += Recent_CheckedChanged;
+nextCheck.CheckedChanged += Recent_CheckedChanged;
 prevCheck.CheckedChanged += Recent_CheckedChanged;
 inFolder.MouseClick += Folder_MouseClick;
 

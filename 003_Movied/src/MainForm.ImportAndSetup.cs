@@ -477,7 +477,7 @@ partial class MainForm : MainBase
 		toolLine.SetGroupName("Lists", 4, 6);
 
 		// A disabled, transparent 1-pixel strip docked on top, placed with the toolbar.
-		var flater = new UserControl()
+		var topStrip = new UserControl()
 		{
 			BackColor = Color.Transparent,
 			Dock = DockStyle.Top,
@@ -513,7 +513,7 @@ partial class MainForm : MainBase
 			leftPart.Dock = DockStyle.Left;
 			leftPart.Parent = mainView;
 #pragma warning disable CS8634, CS8370 // UserControl and MainView on Control
-			flater.Parent = toolLine.Parent = (leftView.Parent = leftPart);
+			topStrip.Parent = toolLine.Parent = (leftView.Parent = leftPart);
 			listView.Parent = leftView;
 		}
 		else
@@ -523,7 +523,7 @@ partial class MainForm : MainBase
 			mainView.Dock = DockStyle.Fill;
 			listView.Parent = mainView;
 			toolLine.Parent = this;
-			flater.Parent = this;
+			topStrip.Parent = this;
 #pragma warning restore CS8634, CS8370 // UserControl and MainView on Control
 		}
 		infoLine.Parent = this;
@@ -620,7 +620,7 @@ partial class MainForm : MainBase
 
 		string[] templates = config.TemplateList;
 		bool editable = false, inTemplate = false;
-		var spress = Common.IfEmpty(Common.IfEmpty(Templates.defaultName, config.TemplatesBase),
+		var templateName = Common.IfEmpty(Common.IfEmpty(Templates.defaultName, config.TemplatesBase),
 			"Default");
 		foreach (string templ in templates)
 		{
@@ -630,7 +630,7 @@ partial class MainForm : MainBase
 				inTemplate = true;
 		}
 		if (editable)
-			SetAllTemplates(spress, false, inTemplate);
+			SetAllTemplates(templateName, false, inTemplate);
 		if (inTemplate)
 		{
 			foreach (string templ in templates)

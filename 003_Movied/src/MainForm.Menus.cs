@@ -26,7 +26,7 @@ partial class MainForm
 		Config cfg = Config.Current;
 		// Holding Shift while the menu opens changes some states: DSExport is enabled without data
 		// sites and RemoveIt follows the file-delete rule.
-		bool weird = Common.IsShift;
+		bool shift = Common.IsShift;
 		var film = currentFilm;
 		bool inGrid = (SelectedItem != null);
 		var vdb = database;
@@ -112,7 +112,7 @@ partial class MainForm
 				break;
 			case "DSExport":
 				// Export needs stored data sites, unless Shift is held.
-				state = DataIsReady && ((weird) || vdb.HasItems("DataSites"));
+				state = DataIsReady && ((shift) || vdb.HasItems("DataSites"));
 				break;
 			case "SortMenu": check = AppSettings.SortDatasiteItem; break;
 			case "ForWidth": check = AppSettings.SortWebsiteWidth; break;
@@ -162,7 +162,7 @@ partial class MainForm
 			case "SetItems": state = HasOpenItem; break;
 			case "DropFile":
 			case "DeleteIt": state = CanDeleteFile; break;
-			case "RemoveIt": state = (weird) ? CanDeleteFile : CanDeleteItem; break;
+			case "RemoveIt": state = (shift) ? CanDeleteFile : CanDeleteItem; break;
 			case "VPreview": state = CanShowItem(1); break;
 			case "TPreview": state = CanShowItem(2); break;
 			case "FilmInfo": state = CanShowItem(3); break;

@@ -88,11 +88,11 @@ public abstract class NextForm: Form {
 		// BlackMode is switched for a moment so FormColor can be read for the other mode, then
 		// restored. Any code that FormColor triggers sees the switched value.
 		AppConfig.BlackMode = !light;
-		var colord = AppConfig.FormColor;
+		var otherColor = AppConfig.FormColor;
 		AppConfig.BlackMode = black;
 		if (!IsMainForm) {
 			if (!SystemColor) {//не системный цвет
-				return VsBaseColors ? colord : (black && light) ? AppConfig.GetHueColor(color, false) : color;
+				return VsBaseColors ? otherColor : (black && light) ? AppConfig.GetHueColor(color, false) : color;
 			}
 			return light ? AppConfig.SystemLight : AppConfig.SystemColor;
 		}

@@ -594,11 +594,11 @@ internal class OpenListForm : LeftListForm
     protected override void SetCurrentItem()
     {
         showIndex = SelectedIndex;
-        bool newe = (newItem = showIndex < 0);
+        bool isNew = (newItem = showIndex < 0);
         insert = (prevIndex >= 0);
 
         LineItem.InSetItems = true;
-        if (newe)
+        if (isNew)
         {
             OpenName = null;
             OpenPath = null;
@@ -618,12 +618,12 @@ internal class OpenListForm : LeftListForm
         }
 
         bool limit = ItemsCount >= 64;
-        Strings.ChangeName(btnRemove, newe ? "Return" : "Remove");
+        Strings.ChangeName(btnRemove, isNew ? "Return" : "Remove");
         // Append and Insert stay off at 64 entries; while adding, only the button that started the
         // add stays enabled.
-        btnAppend.Enabled = !limit && (!newe || !insert);
-        btnInsert.Enabled = !limit && (!newe || insert);
-        btnRemove.Visible = (!newe || (ItemsCount != 0));
+        btnAppend.Enabled = !limit && (!isNew || !insert);
+        btnInsert.Enabled = !limit && (!isNew || insert);
+        btnRemove.Visible = (!isNew || (ItemsCount != 0));
         LineItem.InSetItems = false;
         UpdateChecks();
     }

@@ -78,9 +78,9 @@ internal class PersonsForm : SelectsForm {
 	/// </summary>
 	private void List_ItemChanged(object sender, ListViewItemSelectionChangedEventArgs ea) {
         InputItem roleInfo = this.roleInfo;
-		ListViewItem itemer = ea.Item;
-        if (ea.IsSelected) roleInfo.Text = GetItemInfo(itemer);
-        else SetItemInfo(itemer, roleInfo.Text);
+		ListViewItem item = ea.Item;
+        if (ea.IsSelected) roleInfo.Text = GetItemInfo(item);
+        else SetItemInfo(item, roleInfo.Text);
 	}
 
     /// <summary>
@@ -118,8 +118,8 @@ internal class PersonsForm : SelectsForm {
         // The role text of a checked selected item is saved here, since no deselection event fires
         // when the window closes.
         if (isNone) {
-            ListViewItem itemer = members.SelectedItem;
-            if (itemer.Checked) SetItemInfo(itemer, roleInfo.Text);
+            ListViewItem item = members.SelectedItem;
+            if (item.Checked) SetItemInfo(item, roleInfo.Text);
         }
         if (isControl) {
             // Control mode hands the selected person to the cards view through the shared values

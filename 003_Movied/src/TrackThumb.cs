@@ -51,11 +51,11 @@ public class TrackThumb : Control {
         rect.Width -= 1;
         rect.Height -= 1;
 
-        Color brandin = Color.FromArgb(200, 0, 200, 200);
+        Color hoverColor = Color.FromArgb(200, 0, 200, 200);
         // Pressed uses a colour shifted from the hover colour, hover uses the hover colour, idle
         // uses Gainsboro.
-        Color brandout = mouseDown ? Colors.GetRelColor(brandin, -5) : mouseOver ? brandin : Color.Gainsboro;
-        Brush box = new LinearGradientBrush(rect, Color.White, brandout, LinearGradientMode.Horizontal);
+        Color thumbColor = mouseDown ? Colors.GetRelColor(hoverColor, -5) : mouseOver ? hoverColor : Color.Gainsboro;
+        Brush box = new LinearGradientBrush(rect, Color.White, thumbColor, LinearGradientMode.Horizontal);
         grfx.FillRectangle(box, rect);
         box.Dispose();
 

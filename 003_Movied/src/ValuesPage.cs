@@ -215,7 +215,7 @@ class ValuesPage: OptionPage
         (Color linecolor, Color itemColor, Color charColor, Color lastColor) = (colorLine.Color, colorItem.Color, colorChar.Color, colorLast.Color);
         (int setDegrees1, int setDegrees2, int setDegrees3, int inDarkList) = (cDegree1.Value, cDegree2.Value, cDegree3.Value, cInLists.Value);
         (int oddLinesD, int oddLinesL, int wMaxCovers, int wMaxPhotos, int pieceShow, int coverShow) = (oddLineD.Value, oddLineL.Value, maxCover.Value, maxPhoto.Value, popPhoto.Value, popCover.Value);
-        bool repaint , neeview, relayout, colorify, widthify;
+        bool repaint , degreesChanged, relayout, colorify, widthify;
 
         //
         // Set
@@ -241,7 +241,7 @@ class ValuesPage: OptionPage
         // run before the assignments below replace the stored values.
         repaint = AppSettings.InDarkMode != oddLinesD || AppSettings.InLightMode != oddLinesL;
         relayout = AppSettings.ListsInDark != inDarkList;
-        neeview = (AppSettings.ViewDegree1 != setDegrees1) || (AppSettings.ViewDegree2 != setDegrees2) || (AppSettings.ViewDegree3 != setDegrees3);
+        degreesChanged = (AppSettings.ViewDegree1 != setDegrees1) || (AppSettings.ViewDegree2 != setDegrees2) || (AppSettings.ViewDegree3 != setDegrees3);
         widthify = AppSettings.MaxCoverWidth != wMaxCovers || AppSettings.MaxPhotoWidth != wMaxPhotos;
         var popSize = (AppSettings.ShowPhotoSize != pieceShow);
         var covSize = (AppSettings.ShowCoverSize != coverShow);
@@ -269,7 +269,7 @@ class ValuesPage: OptionPage
         if (widthify) AddSettings(nameof(AppSettings.MaxCoverWidth));
         if (popSize) AddSettings(nameof(AppSettings.ShowPhotoSize));
         if (covSize) AddSettings(nameof(AppSettings.ShowCoverSize));
-        if (neeview) AddSettings(nameof(AppSettings.ViewDegree3));
+        if (degreesChanged) AddSettings(nameof(AppSettings.ViewDegree3));
         if (relayout) AddSettings(nameof(AppSettings.ListsInDark));
         // ItemLineColor is always added, even when nothing changed.
         AddSettings(nameof(AppSettings.ItemLineColor));

@@ -1094,10 +1094,10 @@ class VideoDatabase : DataTables, IDisposable {
         SortedList partItems = new SortedList();
         if (!Common.IsEmpty(wholeString)) {
             foreach (string partItem in Common.Split(wholeString, '\x7F')) {
-                int colonat = partItem.IndexOf(':');
-                if (colonat > 0) {
-                    string wantString = partItem.Substring(colonat + 1);
-                    int sortKey = int.Parse(Common.Substring(partItem, colonat));
+                int colonIndex = partItem.IndexOf(':');
+                if (colonIndex > 0) {
+                    string wantString = partItem.Substring(colonIndex + 1);
+                    int sortKey = int.Parse(Common.Substring(partItem, colonIndex));
                     if (sortKey > 0 && !Common.IsEmpty(wantString)) partItems.Add(sortKey, wantString);
                 }
             }
@@ -2599,8 +2599,8 @@ class VideoDatabase : DataTables, IDisposable {
                 string firstName = GetString(dataRow, personFirstName),
                         lastName = GetString(dataRow, personLastName);
                 string fullName = GetFullName(firstName, lastName),
-                       vulNoll = GetFullName(lastName, firstName);
-                if (TheSameName(name, vulNoll)) {
+                       reversedName = GetFullName(lastName, firstName);
+                if (TheSameName(name, reversedName)) {
                     personRow = dataRow;
                     name = fullName; // Write it down for sure
                     break;

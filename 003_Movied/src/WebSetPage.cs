@@ -192,7 +192,7 @@ class WebSetPage: OptionPage
         (int bestPaneW, int imageSize) = (bestWidth.Value, this.imageSize.Value);
         (int copyWidth, int imageTime) = (imageCopy.Value, this.imageTime.Value);
         (int helpIn, int picWidth) = (helpDelay.Value, imageFile.Value);
-        (string navelOf, string toSkip) = (partsHtml.Text, dontDisks.Text);
+        (string headersHtml, string toSkip) = (partsHtml.Text, dontDisks.Text);
 
         // Strings
         (string useParts, string filmName, string listNew, string emptyOf) = (fileParts.Text, filmParts.Text, sizeSuffix.Text, emptyStart.Text);
@@ -222,7 +222,7 @@ class WebSetPage: OptionPage
         (AppSettings.ItemsSeparator, AppSettings.PartsSeparator) = (partOf, separator);
         (AppSettings.FrameSizeFormat, AppSettings.ImagePartFormat) = (frameOf, partAt);
         (AppSettings.DontShowParts, AppSettings.PrefixByNames) = (useParts, filmName);
-        (AppSettings.HeadersHtml, AppConfig.DontOpenDisks) = (navelOf, toSkip);
+        (AppSettings.HeadersHtml, AppConfig.DontOpenDisks) = (headersHtml, toSkip);
         (AppConfig.MenuBlack, AppConfig.MenuLight) = (textureOff, linerBar);
         (AppConfig.LightGrad, AppConfig.BlackGrad) = (textGrad, -lineGrad);
         (AppConfig.GrayInBlack, AppConfig.GrayInLight) = (grayText, grayLine);
