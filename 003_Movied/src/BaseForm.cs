@@ -425,7 +425,7 @@ public class BaseForm : NextForm {
           try {
             coord = msg.LParam.ToInt32();
             // LParam holds screen coordinates, x in the low 16 bits and y in the high 16 bits.
-            x = ((int)coord) & 0xffff;
+            x = coord & 0xffff;
             delta = x - Left;
             // The default handler runs first and returns after the drag or click, so the position
             // check then tells a click without a move apart from a drag.

@@ -507,9 +507,9 @@ internal abstract class OKCancelForm: LayoutForm
         SetMaxSize(202, height);
 		// Derived forms may have set their own buttons in CreateControls, which already ran.
 		if (AcceptButton == null)
-			AcceptButton = (IButtonControl)GetButton("OK");
+			AcceptButton = GetButton("OK");
 		if (CancelButton == null)
-			CancelButton = (IButtonControl)GetButton("Cancel");
+			CancelButton = GetButton("Cancel");
 		// Mono closes a modal form as soon as a button hands it a result, before ProceedOK may
 		// refuse it: the OK button hands none, Button_Clicked sets the result. (GetInfoForm has
 		// removed its OK button.)
@@ -875,8 +875,8 @@ internal class OptionsForm: TabPagesForm
 	///</summary>
 	public OptionsForm() : base("Options", Common.GetArray("Common"))
 	{
-		CancelButton = (IButtonControl)(buttons.GetButton("Cancel"));
-		AcceptButton = (IButtonControl)(buttons.GetButton("OK"));
+		CancelButton = buttons.GetButton("Cancel");
+		AcceptButton = buttons.GetButton("OK");
 		Icon = Resources.GetIcon("Options");
 	}
 

@@ -268,7 +268,7 @@ public static class FileSystem
         //---------------------------
 
         return drive == null || !drive.IsReady ? 0
-        : (long) drive.DriveInfo.TotalFreeSpace / (1024*1024);
+        : drive.DriveInfo.TotalFreeSpace / (1024*1024);
     }
 
     public static string GetVolumeName(string volumeName)

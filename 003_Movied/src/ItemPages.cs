@@ -52,7 +52,7 @@ internal abstract class ItemPages: TabControl
       {
         // The page is added before CreateControls because its ClientSize is read there to size
         // baseControl.
-        TabPages.Add((TabPage) page);
+        TabPages.Add(page);
         page.CreateControls();
         page.BindControls();
       }

@@ -494,7 +494,7 @@ internal class ItemTemplate
                 }
                 else
                 {
-                    newString = (string)Reflected.GetItemString(dataItem, name);
+                    newString = Reflected.GetItemString(dataItem, name);
                 }
             }
             else

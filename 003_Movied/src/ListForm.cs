@@ -530,7 +530,7 @@ foreach (string name in names)
 		{
 		NamedBox item = new NamedBox('L' + name);
 		checkBoxes.Add(item);
-		item.Parent = (Control) items;
+		item.Parent = items;
 		item.TabStop = false;
 		item.CheckAlign = ContentAlignment.MiddleRight;
 		// The check boxes are square and are placed right to left from the panel's right edge;
@@ -542,8 +542,8 @@ foreach (string name in names)
 		item.Anchor = AnchorStyles.None | AnchorStyles.Bottom | AnchorStyles.Right;
 		}
 
-prevCheck.Parent = (Control) items;
-nextCheck.Parent = (Control) items;
+prevCheck.Parent = items;
+nextCheck.Parent = items;
 
 nextCheck.Text = ":";
 prevCheck.Top = nextCheck.Top = top;

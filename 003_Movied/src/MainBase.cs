@@ -225,7 +225,7 @@ set;
         string menuName = menu.Name;
         // Status help is shown only for context menus that have a name, and only when the help
         // differs from the raw name.
-        if (menuName != null && (object) menu is ContextMenu)
+        if (menuName != null && menu is ContextMenu)
         {
           string helpName;
           string helpText;
@@ -237,7 +237,7 @@ set;
           }
         }
         bool isInterface;
-        if (menuIsItem = (object) menu is MenuItemEx)
+        if (menuIsItem = menu is MenuItemEx)
         {
           isInterface = BaseStrings.IsThisName(menuName, "Interface");
         }

@@ -458,7 +458,7 @@ internal partial class MainForm : MainBase {
     
   protected override void OnDragDrop(DragEventArgs ea) {
     base.OnDragDrop(ea); string[] ss = DroppedPaths(ea);
-    if (!Common.IsEmpty((ICollection)ss)) {
+    if (!Common.IsEmpty(ss)) {
       IEnumerator en = ForForms(); bool hasClosed = false; while (en.MoveNext()) {
         // Open secondary forms are closed before import, and a short pause follows if any closed.
         BaseForm h = (BaseForm)en.Current; if (!h.IsMainForm && CloseForm(h)) hasClosed = true; } LetForms();

@@ -18,7 +18,7 @@ internal partial class MainForm: MainBase
         // otherwise "Films".
         string listName = currentList != null ? currentList:
             AppSettings.SetLastGroup && config.UseLastItems ?
-            listNames[(int) config.CurrentGroup] : "Films";
+            listNames[config.CurrentGroup] : "Films";
 
         // Cleared first so that the overload fully reactivates the list even when the name is
         // unchanged.
@@ -418,8 +418,8 @@ internal partial class MainForm: MainBase
             #region Ratings, Poster
 
             if (AppSettings.RatingsSet) {
-                string rate1 = (string) webInfo["imdbRating"];
-                string rate2 = (string) webInfo["tomatoRating"];
+                string rate1 = webInfo["imdbRating"];
+                string rate2 = webInfo["tomatoRating"];
 
                 string field1 = rate1;
                 string field2 = AppSettings.InTomatoes ? rate2 : null;

@@ -374,7 +374,7 @@ public static class Program
 		}
 		if(!File.Exists(path))
 		{
-			string data = (string)InRegistry.GetDefaultValue(Registry.CurrentUser, InRegistry.GetRegistryPath("AppSettings"));
+			string data = InRegistry.GetDefaultValue(Registry.CurrentUser, InRegistry.GetRegistryPath("AppSettings"));
 			if(!Common.IsEmpty(data))
 			{
 				path = Path.Combine(data, "AppSettings.exe");

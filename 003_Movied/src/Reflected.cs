@@ -134,7 +134,7 @@ public static object Invoke(object unit, string name, params object[] data)
   {if (data is DateTime) return Common.ToShortDateString(((DateTime) data));
    string[] list = data as string[];
    if (list != null)
-    if (list.Length == 0) return null; else return Common.ToString((ICollection) list);
+    if (list.Length == 0) return null; else return Common.ToString(list);
    return data.ToString();
   }
   // A false bool counts as empty above but still gives "False".

@@ -47,7 +47,7 @@ public class Settings
 	public void GetOptions(string name)
 	{
 		StringCollection pairs = GetPairs(name);
-		IEnumerator enumerator = Reflected.GetFields(this as Settings);
+		IEnumerator enumerator = Reflected.GetFields(this);
 		while(enumerator.MoveNext())
 		{
 			FieldInfo field = (FieldInfo)enumerator.Current;

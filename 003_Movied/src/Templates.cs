@@ -227,7 +227,7 @@ internal static class Templates
     // get template object
     private static ItemTemplate GetItemTemplate(string itemName)
     {
-        return (ItemTemplate)Common.GetItem((IDictionary)itemTemplates, itemName);
+        return (ItemTemplate)Common.GetItem(itemTemplates, itemName);
     }
 
     // get base template for html files

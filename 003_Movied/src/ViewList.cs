@@ -52,7 +52,7 @@ class ViewList : ListView
     {
       this.getItems = getItems = new ArrayList();
       foreach (ListViewItem listViewItem in Items)
-        getItems.Add((int)GetDataItem(listViewItem).ItemID);
+        getItems.Add(GetDataItem(listViewItem).ItemID);
     }
     index = SelectedIndex;
     return getItems;
@@ -1756,7 +1756,7 @@ class ViewList : ListView
         // setting swaps which rows get the tint.
         Color miniOdd = byFormColor ? darkMode
           ? Colors.GetRelColor(color1, darkDegree)
-          : Colors.GetLumColor(AppConfig.FormColor, 240 - (int)((float)darkDegree * 2.4f))
+          : Colors.GetLumColor(AppConfig.FormColor, 240 - (int)(darkDegree * 2.4f))
           : Colors.GetRelColor(darkMode ? Color.Black : color1, darkMode ? darkDegree * 3 / 2 : darkDegree);
 
         Color swapColors = color2;

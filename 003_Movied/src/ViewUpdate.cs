@@ -239,7 +239,7 @@ internal class LVComparer : IComparer
                 // For plain strings the frame size is split into two numbers; a zero or missing
                 // number on the second side makes that part compare as equal.
                 uint u1 = Converters.ParseUInt32(lastName2);
-                uint u2 = (uint)(Common.HasIn(item2, AppSettings.FrameSizeChar) ? Converters.ParseUInt32(titleName2) : 0);
+                uint u2 = Common.HasIn(item2, AppSettings.FrameSizeChar) ? Converters.ParseUInt32(titleName2) : 0;
                 n1 = (u1 != 0) ? Converters.ParseUInt32(lastName1).CompareTo(u1) : 0;
                 n2 = (u2 != 0) ? Converters.ParseUInt32(titleName1).CompareTo(u2) : 0;
             }
