@@ -28,9 +28,9 @@ public static class Fonts {
     if (hash.Contains(name)) return (Font)hash[name];
     // A missing or empty setting leaves null here, which is cached, so later calls return null
     // without checking again.
-    Font arial = GetCreated(AppConfig.GetItem(name), true);
-    hash[name] = arial;
-    return arial;
+    Font font = GetCreated(AppConfig.GetItem(name), true);
+    hash[name] = font;
+    return font;
     }
 
   /// <summary>Gets the font of the size, style, and family.</summary>

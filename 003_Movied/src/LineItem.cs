@@ -167,9 +167,8 @@ abstract class LineItem: ForControls
 
     control.Height = named.Height;
     // A zero width defaults to a square check box (height - 2) or to a third of the item width.
-    int width_ = width != 0 ? width : checkBox != null ? control.Height - 2 : Width/3;
-    width = width_;
-    control.Width = width_;
+    width = width != 0 ? width : checkBox != null ? control.Height - 2 : Width/3;
+    control.Width = width;
 
     if (LeftChecks || left)
     {

@@ -57,9 +57,9 @@ internal abstract  class MainBase : NextBase
         }
         if (Program.LargeFonts)
         {
-          bool SetSmall = AppConfig.LargeTools && System.Windows.Forms.Application.RenderWithVisualStyles;
-          Program.LargeTools = SetSmall;
-          Program.SmallTools = (SetSmall == false);
+          bool largeTools = AppConfig.LargeTools && System.Windows.Forms.Application.RenderWithVisualStyles;
+          Program.LargeTools = largeTools;
+          Program.SmallTools = (largeTools == false);
         }
         AppConfig.SetSystemColors(true);
         if (AppSettings.ShowIntroForm)
