@@ -441,7 +441,7 @@ class MainForm : Form
         bool ctrl = modkeys == Keys.Control;
         bool alt = (modkeys & Keys.Alt) != 0;
         bool shft = (modkeys & Keys.Shift) != 0;
-        bool ctnt = (modkeys & Keys.Control) != 0;
+        bool cntl = (modkeys & Keys.Control) != 0;
 
         int n = keyCode >= Keys.D0 && keyCode <= Keys.D9 ? keyCode - Keys.D0 :
          keyCode >= Keys.NumPad0 && keyCode <= Keys.NumPad9 ? keyCode - Keys.NumPad0 : -1;
@@ -496,7 +496,7 @@ class MainForm : Form
                 bool left = keyCode == Keys.Left;
                 bool right = keyCode == Keys.Right;
 
-                if (ctnt)
+                if (cntl)
                 {
                     // Ctrl+Alt+arrow snaps the window to that edge of the working area; the other
                     // axis is kept.
