@@ -276,12 +276,12 @@ internal class MainForm : Form
 			// 217 wide, the second starting at 203.
 			if (hasShift && !isBoot) {
 				// Make controls or update types
-				var pareControl = Controls [0];
-				var pairControls = pareControl.Controls;
+				var pairPanel = Controls [0];
+				var pairControls = pairPanel.Controls;
 
 				if (pairControls.Count == 0) {
 					// Controls for media association
-					Size size = pareControl.ClientSize;
+					Size size = pairPanel.ClientSize;
 					int midGap = FontHeight / 2;
 					int center = size.Width / 2;
 					videoTypes = new Registered ("V");
@@ -289,7 +289,7 @@ internal class MainForm : Form
 
 					audioTypes.Left = center - midGap;
 					videoTypes.Size = audioTypes.Size = new Size (center + midGap, size.Height);
-					audioTypes.Parent = videoTypes.Parent = pareControl;
+					audioTypes.Parent = videoTypes.Parent = pairPanel;
 				} else {
 					videoTypes = (Registered) pairControls [0];
 					audioTypes = (Registered) pairControls [1];
@@ -297,8 +297,8 @@ internal class MainForm : Form
 
 				videoTypes.SetTypes (typesV, !emptyV ? AppSettings.GetInt32 ("VAssociated") : 0, 0);
 				audioTypes.SetTypes (typesA, !emptyA ? AppSettings.GetInt32 ("AAssociated") : 0, 0);
-				pareControl.Visible = true;
-				pareControl.Focus ();
+				pairPanel.Visible = true;
+				pairPanel.Focus ();
 
 				return;
 			}
@@ -541,11 +541,11 @@ internal class MainForm : Form
 			code = Keys.NumPad5;
 
 		var txtbox = textBox;
-		var pareControl = Controls [0];
+		var pairPanel = Controls [0];
 
 		if (code == Keys.Escape) { // Go back - hide, select, focus, false
-			if (pareControl.Visible)
-				pareControl.Visible = false;
+			if (pairPanel.Visible)
+				pairPanel.Visible = false;
 			else
 			if (txtbox.SelectionLength != 0)
 				txtbox.SelectionLength = 0;
