@@ -110,13 +110,13 @@ public static class Common {
 	/// Checks 2 items for common Empty state, or the same value
 	/// </summary>
 	public static bool TheSame(object item_1, object item_2) {
-		bool __1 = NotEmpty(item_1);
-		bool __2 = NotEmpty(item_2);
+		bool notEmpty1 = NotEmpty(item_1);
+		bool notEmpty2 = NotEmpty(item_2);
 		// Two empty values are the same even if their types differ, as 0 and "".
-		if (!__1 && !__2) {
+		if (!notEmpty1 && !notEmpty2) {
 			return true;
 		}
-		else if (__1 != __2) {
+		else if (notEmpty1 != notEmpty2) {
 			return false;
 		}
 		return Object.Equals(item_1, item_2);
@@ -807,9 +807,9 @@ public static class Common {
 
 	public static bool StringListIsEmpty(ICollection list) {
 		if (list != null) {
-			IEnumerator __ = list.GetEnumerator();
-			while (__.MoveNext()) {
-				if (!string.IsNullOrEmpty((string)__.Current)) {
+			IEnumerator enumerator = list.GetEnumerator();
+			while (enumerator.MoveNext()) {
+				if (!string.IsNullOrEmpty((string)enumerator.Current)) {
 					return false;
 				}
 			}
