@@ -12,7 +12,7 @@ public class MkvMediaInfo: VideoInfo, IMediaInfo
 	/// One EBML element: ID bytes, payload length, payload start offset and, once read, the payload
 	/// itself.
 	/// </summary>
-	private class EmblData
+	private class EbmlData
 	{
 		public byte[] SegID;
 		public byte[] Bytes;
@@ -86,19 +86,19 @@ public class MkvMediaInfo: VideoInfo, IMediaInfo
 		if(!base.ReadInfo(reader)) return false;
 
 		// Byte $1A, $45, $DF, $A3 define start of EBML (and subsequent) data
-		EmblData embl;
+		EbmlData ebml;
 		ArrayList defList;
 		// The header element is skipped whole; reading then continues with the element that
 		// follows it.
-		if(ReadEmbl(new byte[] { 0x1a, 0x45, 0xdf, 0xa3 }) == null)
+		if(ReadEbml(new byte[] { 0x1a, 0x45, 0xdf, 0xa3 }) == null)
 			return false;
-		embl = this.ReadEmbl();
+		ebml = this.ReadEbml();
 		// L1 Byte $15, $49, $A9, $66 define start of INFO element
 		// L1 Byte $16, $54, $AE, $6B define start of TRACKS element
 		byte[] infoID = { 0x15, 0x49, 0xa9, 0x66 };
 		byte[] tracksID = { 0x16, 0x54, 0xAE, 0x6B };
-		EmblData info = FindEmbl(embl, infoID);
-		EmblData tracks = FindEmbl(embl, tracksID);
+		EbmlData info = FindEbml(ebml, infoID);
+		EbmlData tracks = FindEbml(ebml, tracksID);
 		
 		// Size element within the INFO element		
 		if(info != null)
@@ -106,18 +106,18 @@ public class MkvMediaInfo: VideoInfo, IMediaInfo
 			double length = 0;
 			// Default timecode scale when the file gives none, used as the duration unit.
 			long scale = 1000000;
-			defList = ReadEmbl(info);
+			defList = ReadEbml(info);
 			// L2 Bytes $44, $89 define start of DURATION element
 			// L2 Bytes $2A, $D7, $B1 define start of size of TIMECODESCALE element
 			byte[] durationID = { 0x44, 0x89 };
 			byte[] scaleID = { 0x2a, 0xd7, 0xb1 };
 			for(int index = 0; index < defList.Count; index++)
 			{
-				embl = (EmblData)defList[index];
-				if(embl.IsKindOf(scaleID))
-					scale = GetInt64(embl); 
-				if(embl.IsKindOf(durationID))
-					length = GetFloat(embl); 
+				ebml = (EbmlData)defList[index];
+				if(ebml.IsKindOf(scaleID))
+					scale = GetInt64(ebml); 
+				if(ebml.IsKindOf(durationID))
+					length = GetFloat(ebml); 
 			}
 
 			// Specified length in milliseconds
@@ -151,13 +151,13 @@ public class MkvMediaInfo: VideoInfo, IMediaInfo
 			byte[] ivalID = { 0x23, 0xE3, 0x83 }; // Nanoseconds (Time between frames)
 			byte[] languageID = { 0x22, 0xB5, 0x9C };
 
-			ArrayList trackList = ReadEmbl(tracks);
+			ArrayList trackList = ReadEbml(tracks);
 			for(int index = 0; index < trackList.Count; index++)
 			{
-				embl = (EmblData)trackList[index];
+				ebml = (EbmlData)trackList[index];
 
 				// Only TrackEntry children are examined; other children of TRACKS are ignored.
-				if (embl.IsKindOf(0xAE)) // track
+				if (ebml.IsKindOf(0xAE)) // track
 				{
 					int trackType = 0;
 					// Stays 1 when absent so the rate division cannot be by zero.
@@ -167,57 +167,57 @@ public class MkvMediaInfo: VideoInfo, IMediaInfo
 					string cname = null;
 					string clang = null;
 					string cname2 = null;
-					defList = ReadEmbl(embl);
+					defList = ReadEbml(ebml);
 					for (int j = 0; j < defList.Count; j++)
 					{
-						embl = (EmblData)defList[j];
-						if (embl.IsKindOf(0x83))
+						ebml = (EbmlData)defList[j];
+						if (ebml.IsKindOf(0x83))
 						{
-							trackType = GetInt32(embl);
+							trackType = GetInt32(ebml);
 						}
-						else if (embl.IsKindOf(ivalID))
+						else if (ebml.IsKindOf(ivalID))
 						{
-							countVal = GetInt64(embl);
+							countVal = GetInt64(ebml);
 						}
-						else if (embl.IsKindOf(countID))
+						else if (ebml.IsKindOf(countID))
 						{
-							ivalVal = GetFloat(embl);
+							ivalVal = GetFloat(ebml);
 						}
-						else if (embl.IsKindOf(0x86))
+						else if (ebml.IsKindOf(0x86))
 						{
-							codec = GetString(embl);
+							codec = GetString(ebml);
 						}
-						else if (embl.IsKindOf(languageID))
+						else if (ebml.IsKindOf(languageID))
 						{
-							clang = GetString(embl);
+							clang = GetString(ebml);
 						}
-						else if (embl.IsKindOf(nameID))
+						else if (ebml.IsKindOf(nameID))
 						{
-							cname2 = GetString(embl);
+							cname2 = GetString(ebml);
 						}
-						else if (embl.IsKindOf(codecID))
+						else if (ebml.IsKindOf(codecID))
 						{
-							cname = GetString(embl);
+							cname = GetString(ebml);
 						}
-						else if (embl.IsKindOf(0xE0)) // Video
+						else if (ebml.IsKindOf(0xE0)) // Video
 						{
 							int pixWidth = 0, dispWidth = 0;
 							int pixHeight = 0, dispHeight = 0;
 							int dispUnit = 0;
-							ArrayList blocks = ReadEmbl(embl);
+							ArrayList blocks = ReadEbml(ebml);
 							for (int k = 0; k < blocks.Count; k++)
 							{
-								embl = (EmblData)blocks[k];
-								if (embl.IsKindOf(0xB0))
-									pixWidth = GetInt32(embl);
-								else if (embl.IsKindOf(0xBA))
-									pixHeight = GetInt32(embl);
-								else if (embl.IsKindOf(widthID))
-									dispWidth = GetInt32(embl);
-								else if (embl.IsKindOf(heightID))
-									dispHeight = GetInt32(embl);
-								else if (embl.IsKindOf(unitID))
-									dispUnit = GetInt32(embl);
+								ebml = (EbmlData)blocks[k];
+								if (ebml.IsKindOf(0xB0))
+									pixWidth = GetInt32(ebml);
+								else if (ebml.IsKindOf(0xBA))
+									pixHeight = GetInt32(ebml);
+								else if (ebml.IsKindOf(widthID))
+									dispWidth = GetInt32(ebml);
+								else if (ebml.IsKindOf(heightID))
+									dispHeight = GetInt32(ebml);
+								else if (ebml.IsKindOf(unitID))
+									dispUnit = GetInt32(ebml);
 							}
 							// Only the first video track sets the size; display size is used when
 							// it is in pixels and larger than the coded size.
@@ -226,15 +226,15 @@ public class MkvMediaInfo: VideoInfo, IMediaInfo
 							if (ySize == 0)
 								ySize = dispHeight != 0 && dispUnit == 0 && dispHeight > pixHeight ? dispHeight : pixHeight;
 						}
-						else if (embl.IsKindOf(0xE1)) // Audio
+						else if (ebml.IsKindOf(0xE1)) // Audio
 						{
 							int currChan = 0;
-							ArrayList blocks = ReadEmbl(embl);
+							ArrayList blocks = ReadEbml(ebml);
 							for (int k = 0; k < blocks.Count; k++)
 							{
-								embl = (EmblData)blocks[k];
-								if (embl.IsKindOf(0x9F))
-									currChan = GetInt32(embl);
+								ebml = (EbmlData)blocks[k];
+								if (ebml.IsKindOf(0x9F))
+									currChan = GetInt32(ebml);
 							}
 							// Keeps the highest channel count across all audio tracks.
 							if (aChan < currChan)
@@ -296,66 +296,66 @@ public class MkvMediaInfo: VideoInfo, IMediaInfo
 	
 	// ---------------------------------------------
 	// Read EMBL data.
-	// data = ReadEmbl();
-	private ArrayList ReadEmbl(EmblData embl) 
+	// data = ReadEbml();
+	private ArrayList ReadEbml(EbmlData ebml) 
 	{
 		Stream fs = stream;
 		// Jumps to the payload of the given element; the end is its start plus its length.
-		long end = (fs.Position = embl.DRead) + embl.Count;
+		long end = (fs.Position = ebml.DRead) + ebml.Count;
 		ArrayList list = new ArrayList();
 		do
 		{
-			embl = ReadEmbl();
-			list.Add(embl);
+			ebml = ReadEbml();
+			list.Add(ebml);
 			// A child longer than what is left of its parent is cut at the parent end, and a
 			// payload past int range is cut to int.MaxValue.
-			long count = Math.Min(embl.Count, Math.Max(end - fs.Position, 0));
+			long count = Math.Min(ebml.Count, Math.Max(end - fs.Position, 0));
 			// Reading the payload leaves the stream at the next sibling.
-			embl.Bytes = reader.ReadBytes((int)Math.Min(count, int.MaxValue));
+			ebml.Bytes = reader.ReadBytes((int)Math.Min(count, int.MaxValue));
 		} while (fs.Position < end);
 		return list;
 	}
 	// ---------------------------------------------
 	// Find EBML data with specified element ID.
-	private EmblData FindEmbl(EmblData embl, byte[] segID) 
+	private EbmlData FindEbml(EbmlData ebml, byte[] segID) 
 	{
 		Stream fs = stream;
-		long end = (fs.Position = embl.DRead) + embl.Count;
+		long end = (fs.Position = ebml.DRead) + ebml.Count;
 		do
 		{
-			embl = ReadEmbl();
-			if (embl.IsKindOf(segID))
-				return embl;
+			ebml = ReadEbml();
+			if (ebml.IsKindOf(segID))
+				return ebml;
 			// Skips the payload of a non-matching element.
-			fs.Seek(embl.Count, SeekOrigin.Current);
+			fs.Seek(ebml.Count, SeekOrigin.Current);
 		} while (fs.Position < end);
 		return null;
 	}
 	// ---------------------------------------------
 	// Read EBML data.
-	// data = ReadEmbl();
-	private EmblData ReadEmbl() 
+	// data = ReadEbml();
+	private EbmlData ReadEbml() 
 	{
-		EmblData embl = new EmblData();
-		embl.SegID = ReadVInt(true); // true - ID, false - data count
+		EbmlData ebml = new EbmlData();
+		ebml.SegID = ReadVInt(true); // true - ID, false - data count
 		long count = GetInt64(ReadVInt(false));
 		long left = Math.Max(stream.Length - stream.Position, 0);
 		// A negative size or one past the end of the stream is clamped to the bytes left, so
 		// corrupt sizes cannot seek beyond the file.
-		embl.Count = count < 0 || count > left ? left : count;
-		embl.DRead = stream.Position;
-		return embl;
+		ebml.Count = count < 0 || count > left ? left : count;
+		ebml.DRead = stream.Position;
+		return ebml;
 	}
 	// ---------------------------------------------
 	// Read EBML data.
-	// data = ReadEmbl(new byte[] { 0x1a, 0x45, 0xdf, 0xa3 });
-	private EmblData ReadEmbl(byte[] segID) 
+	// data = ReadEbml(new byte[] { 0x1a, 0x45, 0xdf, 0xa3 });
+	private EbmlData ReadEbml(byte[] segID) 
 	{
-		EmblData embl = ReadEmbl();
-		if (!embl.IsKindOf(segID))
+		EbmlData ebml = ReadEbml();
+		if (!ebml.IsKindOf(segID))
 			return null;
-		stream.Seek(embl.Count, SeekOrigin.Current);
-		return embl;
+		stream.Seek(ebml.Count, SeekOrigin.Current);
+		return ebml;
 	}
 	// ---------------------------------------------
 	// Reads variable size integer for EMBL segment IDs and data counts
@@ -393,21 +393,21 @@ public class MkvMediaInfo: VideoInfo, IMediaInfo
 		return getValue;	
 	}
 	// ---------------------------------------------
-	private static string GetString(EmblData embl)
+	private static string GetString(EbmlData ebml)
 	{
-		return GetString(embl.Bytes);
+		return GetString(ebml.Bytes);
 	}
-	private static long GetInt64(EmblData embl)
+	private static long GetInt64(EbmlData ebml)
 	{
-		return GetInt64(embl.Bytes);
+		return GetInt64(ebml.Bytes);
 	}
-	private static int GetInt32(EmblData embl)
+	private static int GetInt32(EbmlData ebml)
 	{
-		return GetInt32(embl.Bytes);
+		return GetInt32(ebml.Bytes);
 	}
-	private static double GetFloat(EmblData embl)
+	private static double GetFloat(EbmlData ebml)
 	{
-		return GetFloat(embl.Bytes);
+		return GetFloat(ebml.Bytes);
 	}
 	private static int GetInt32(byte[] bytes)
 	{
