@@ -22,19 +22,19 @@ public class AviMediaInfo: VideoInfo, IMediaInfo
 		if(!base.ReadInfo(reader))
 			return false;
 		// "RIFF", the file size and "AVI ", then the header list "LIST", its size and "hdrl".
-		if(ReadFOCC(ReadInt32()) != "RIFF")
+		if(ReadFourCC(ReadInt32()) != "RIFF")
 			return false;
 		ReadInt32();
-		if(ReadFOCC(ReadInt32()) != "AVI " || ReadFOCC(ReadInt32()) != "LIST")
+		if(ReadFourCC(ReadInt32()) != "AVI " || ReadFourCC(ReadInt32()) != "LIST")
 			return false;
 		long end = ReadInt32() + stream.Position;
-		if(ReadFOCC(ReadInt32()) != "hdrl")
+		if(ReadFourCC(ReadInt32()) != "hdrl")
 			return false;
 
 		string vCodec = null;
 		while(stream.Position + 8 <= end)
 		{
-			string name = ReadFOCC(ReadInt32());
+			string name = ReadFourCC(ReadInt32());
 			int size = ReadInt32();
 			// Chunks are padded to an even size.
 			long start = stream.Position, next = start + size + (size & 1);
@@ -53,11 +53,11 @@ public class AviMediaInfo: VideoInfo, IMediaInfo
 				frames = GetFPS(microSec, 1, 1000000);
 				PlayingLength = GetDuration(total, microSec, 1000000);
 			}
-			else if(name == "LIST" && ReadFOCC(ReadInt32()) == "strl" && ReadFOCC(ReadInt32()) == "strh")
+			else if(name == "LIST" && ReadFourCC(ReadInt32()) == "strl" && ReadFourCC(ReadInt32()) == "strh")
 			{
 				int hsize = ReadInt32();
-				string type = ReadFOCC(ReadInt32());
-				string handler = ReadFOCC(ReadInt32());
+				string type = ReadFourCC(ReadInt32());
+				string handler = ReadFourCC(ReadInt32());
 				reader.ReadBytes(12);
 				int scale = ReadInt32();
 				int rate = ReadInt32();
@@ -65,7 +65,7 @@ public class AviMediaInfo: VideoInfo, IMediaInfo
 				int length = ReadInt32();
 				// The stream format follows the stream header.
 				stream.Seek(start + 12 + hsize + (hsize & 1), SeekOrigin.Begin);
-				if(ReadFOCC(ReadInt32()) == "strf")
+				if(ReadFourCC(ReadInt32()) == "strf")
 				{
 					ReadInt32();
 					if(type == "vids" && vCodec == null)
@@ -73,7 +73,7 @@ public class AviMediaInfo: VideoInfo, IMediaInfo
 						// BITMAPINFOHEADER: size, width, height, planes, bit count, compression.
 						reader.ReadBytes(14);
 						colors = reader.ReadInt16();
-						vCodec = Common.IfEmpty(ReadFOCC(ReadInt32()), handler);
+						vCodec = Common.IfEmpty(ReadFourCC(ReadInt32()), handler);
 						if(rate != 0)
 						{
 							frames = GetFPS(scale, 1, rate);

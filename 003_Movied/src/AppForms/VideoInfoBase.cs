@@ -126,14 +126,14 @@ using System.Text;
             return Encoding.UTF8.GetString(bytes);
         }
 
-        protected static string ReadFOCC(byte[] bytes)
+        protected static string ReadFourCC(byte[] bytes)
         {
             return Encoding.ASCII.GetString(bytes, 0, 4);
         }
 
-        protected static string ReadFOCC(int data)
+        protected static string ReadFourCC(int data)
         {
-            return data == 0 ? "" : ReadFOCC(BitConverter.GetBytes(data));
+            return data == 0 ? "" : ReadFourCC(BitConverter.GetBytes(data));
         }
 
         /// <summary>
