@@ -165,8 +165,7 @@ public class LineControl: UserControl
    int leftZone = this.leftZone;
    Control ctrl, check = checkBox;
    int width;
-   // Despite its name, this holds the control's width.
-   int height = this.Width;
+   int fullWidth = this.Width;
    bool rightAw;
    
    int maxBtnWidth = AppConfig.MaxButtonWidth;
@@ -186,7 +185,7 @@ public class LineControl: UserControl
    int margin = fontHeight/2;
    int borShift = forCheck ? fontHeight*2/3 : 0;
 
-   int availWidth = height - margin*(btnCount-1) - borShift;
+   int availWidth = fullWidth - margin*(btnCount-1) - borShift;
    
    // A fixed ButtonsWidth, or auto widths over the cap, right-aligns the buttons. For example, a
    // width of 400, three buttons and margin 8 give (400-16)/3 = 128 each when there is no left
@@ -226,7 +225,7 @@ public class LineControl: UserControl
        // When auto-sized, the first of several buttons starts after the left zone; all others are
        // stacked from the right edge with a margin between them.
        ctrl.Left = btnCounter == 1 && !rightAw && btnCount > 1 ? leftZone + borShift :
-                   height - (btnCount - btnCounter)*(width + margin) - width;
+                   fullWidth - (btnCount - btnCounter)*(width + margin) - width;
       }
      else
       {

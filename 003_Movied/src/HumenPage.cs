@@ -91,17 +91,16 @@ internal abstract class HumenPage : DataPage {
 			bool emptyFirstName = firstName.IsEmpty;
 			bool emptyAlterName = alterName.IsEmpty;
 			InputItem localName = this.localName;
-			// Despite its name, true when the local name exists and has text.
-			bool emptyLocalName = (localName != null) && !localName.IsEmpty;
+			bool hasLocalName = (localName != null) && !localName.IsEmpty;
 			bool emptyNamesAll = (localName != null) && localName.IsEmpty;
 
 			// Runs only when some part is empty and at least one part has text.
 			if((emptyFirstName || emptyLastName || emptyAlterName || emptyNamesAll)
-			&& (!emptyFirstName || !emptyLastName || !emptyAlterName || emptyLocalName)) {
+			&& (!emptyFirstName || !emptyLastName || !emptyAlterName || hasLocalName)) {
 				string fullName =
 				  (!emptyFirstName || !emptyLastName)? DataTables.GetFullName(firstName.Text, lastName.Text)
 				: !emptyAlterName? alterName.Text
-				: emptyLocalName? localName.Text
+				: hasLocalName? localName.Text
 				: "First Last";
 				fullName = Common.Normalize(fullName);
 				// A single word becomes "Word Lastname", so first and last always differ.

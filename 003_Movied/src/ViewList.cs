@@ -2109,15 +2109,15 @@ class ViewList : ListView
       // The tooltip object is the lock shared by the timer callbacks and the mouse handlers.
       Monitor.Enter(toolTip);
       ListViewItem lvItem = GetItemAt(ptMouse = PointToClient(Control.MousePosition));
-      // True when the mouse is over a different item than before, despite the name.
-      bool equalItem = lvHover != lvItem;
+      // True when the mouse is over a different item than before.
+      bool otherItem = lvHover != lvItem;
       bool hoverItem = lvItem != null;
 
-      if (equalItem || kind != 0)
+      if (otherItem || kind != 0)
       {
         // Kind 3 comes from mouse movement: the help is hidden but not shown again straight away.
         bool notToShow = kind == 3;
-        if (equalItem || !hoverItem)
+        if (otherItem || !hoverItem)
           HideItemHelp(kind != 0 && !notToShow ? 2 : hoverItem ? 1 : 0);
 
         if (hoverItem)
