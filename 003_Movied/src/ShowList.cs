@@ -298,18 +298,18 @@ t	= "Video";
 	// прочитать конфигурацию для данного списка
 int groupIndex	=
 	MainForm.GroupIndex(Name);
-byte th0	=
+byte lastItem	=
 	conf.LastItems	[groupIndex];
-byte th1	=
+byte inLastLists	=
 	conf.InLastLists;
 bool isInLast	=
-	Common.HasBit(th1, groupIndex);
+	Common.HasBit(inLastLists, groupIndex);
 int  lastCount	=
 	AppSettings.InLastCount;
 // Bit 7 of the stored byte marks an active period filter. The low six bits are the period,
 // multiplied by four. For example, 0x85 gives hasFilter true and prevMonth 5 << 2 = 20.
-bool hasFilter	= !((th0 & 0x80) == 0);
-int  prevMonth	=  (th0 & 0x3F) << 2;
+bool hasFilter	= !((lastItem & 0x80) == 0);
+int  prevMonth	=  (lastItem & 0x3F) << 2;
 int  allItems	= view.TotalCount;
 // The "in last" count takes priority over the stored period. The result is 0 when neither applies.
 int  setPeriod	=  isInLast?		lastCount:
@@ -826,9 +826,9 @@ int  need = 0;
 		SetupDateControls("PDate");
 
 	filterLists	= ShowList.CreateComboItem("List"	, "FilmLists"	 , "RList");
-CheckItem	gotMulti=
+CheckItem	genres=
 		filterMulti;
-CheckItem	prCountz=
+CheckItem	countries=
 		filterParts;
 CheckItem	flagList=
 		filterFlags	= ShowList.CreateCheckItem("Flags"	, "FilmFlags"	 , "RFlag");
@@ -862,14 +862,14 @@ bool isFilmTags	= AppSettings.WithFilmsTags &&
 	if (           isFilmTags)			need += 2;
 
 	SetFont	(flagList);
-	SetFont	(gotMulti);
-	SetFont (prCountz);
+	SetFont	(genres);
+	SetFont (countries);
 		// More than four enabled filter lines give multi-select lists 4 visible rows. Otherwise
 		// they get 6. The flags list always has 4.
 		need = need > 4? 4: 6;
 	flagList.VisibleCount = 4;
-	gotMulti.VisibleCount = need;
-	prCountz.VisibleCount = need;
+	genres.VisibleCount = need;
+	countries.VisibleCount = need;
 
 	SetFont (filterFTags);
 	filterFTags.VisibleCount = need;
@@ -878,9 +878,9 @@ bool isFilmTags	= AppSettings.WithFilmsTags &&
 	if (AppSettings.GenresInFilms)		AddNextControl (filterGenre);
 	if (AppSettings.FilmsInCountry)		AddNextControl (filterTakes);
 
-	if (AppSettings.SeveralGenres)		AddNextControl (gotMulti);
+	if (AppSettings.SeveralGenres)		AddNextControl (genres);
 	if (          isFilmTags)		AddNextControl (filterFTags);
-	if (AppSettings.FilmsCountries)		AddNextControl (prCountz);
+	if (AppSettings.FilmsCountries)		AddNextControl (countries);
 
 	if (AppSettings.WithFlagsFilms)		AddNextControl (flagList);
 	if (AppSettings.WordsForFilms)		AddNextControl (wordsSub);

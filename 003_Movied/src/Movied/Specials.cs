@@ -177,8 +177,8 @@ for (int i = 0; i < chars.Length; i++)
 	if (plusIndex < "@…€‰".Length)
 		if (NotAssigned(chr) || Char.IsWhiteSpace(chr) || chr == '\xAD')
 			{
-			string been = "@…€‰";
-			chr = been[plusIndex++]; 
+			string spares = "@…€‰";
+			chr = spares[plusIndex++]; 
 			}
 
 	chars[i] = chr;
