@@ -85,7 +85,7 @@ internal class FilmsPage : FilmsBase
 
 		string table = tableName!;
 
-		CreateControls( new Size( 12, -6 ), 15, new[] { "MainInfo", "InfoPlus" } );
+		CreateControls( new Size( 12, -6 ), GB_MIPL, new[] { "MainInfo", "InfoPlus" } );
 
 		ForLineLayout();
 		NewInGroup( 0 );
@@ -536,7 +536,7 @@ internal class FPlusPage : FilmsBase
 
 		tableName = "Films";
 
-		CreateControls( new Size( 12, -6 ), 65543, new[] { "MainInfo", "InfoPlus", "HaveSeen" } );
+		CreateControls( new Size( 12, -6 ), GB_MIP2, new[] { "MainInfo", "InfoPlus", "HaveSeen" } );
 
 		int gap = itemsGapX;
 

@@ -444,25 +444,25 @@ internal abstract class FoursPage: ItemsPage
     }
     // Missing neighbours let the main group span the full width or height; group 0 must exist
     // whenever groups is non-zero.
-    if (holders[1] == null)
+    if (holders[InfoGroup] == null)
     {
-      holders[0].Width = baseWidth;
+      holders[MainGroup].Width = baseWidth;
     }
-    if (holders[2] == null)
+    if (holders[PlusGroup] == null)
     {
-      holders[0].Height = baseHeight;
+      holders[MainGroup].Height = baseHeight;
     }
-    if (holders[3] == null)
+    if (holders[LastGroup] == null)
     {
       // Bit 0x100 stretches the bottom-left group across; otherwise the top-right group gets the
       // full height. The chosen holder must exist.
       if ((groups & 0x100) != 0)
       {
-        holders[2].Width = baseWidth;
+        holders[PlusGroup].Width = baseWidth;
       }
       else
       {
-        holders[1].Height = baseHeight;
+        holders[InfoGroup].Height = baseHeight;
       }
     }
   }

@@ -22,7 +22,7 @@ internal abstract class HumenPage : DataPage {
 
 		labelWidths[0] = largeFonts ? 125: 110;
 
-		CreateControls(new System.Drawing.Size(12, -6), 3, "MainInfo", "InfoPlus");
+		CreateControls(new System.Drawing.Size(12, -6), GB_MI__, "MainInfo", "InfoPlus");
 
 		ItemsPage.ForLineLayout();
 		NewInGroup(0);

@@ -21,7 +21,7 @@ internal class OthersPage : OptionPage
 	/// </summary>
 	public override void CreateControls()
 	{
-		CreateControls(Size.Empty, 3, new string[0]);
+		CreateControls(Size.Empty, GB_MI__, new string[0]);
 		// Two columns share one step: half of itemsStep minus a 4-pixel gap, widened by 2 for
 		// large fonts.
 		int columnWidth = itemsStep / 2-4;

@@ -63,7 +63,7 @@ class ValuesPage: OptionPage
         //
         // Tab Headers (use Positions as Offsets)
         //
-        CreateControls(new Size(0, -4), 15, "MainInfo", "InfoPlus", "PlusPlus", "LastPlus");
+        CreateControls(new Size(0, -4), GB_MIPL, "MainInfo", "InfoPlus", "PlusPlus", "LastPlus");
         {
             //
             // Controls

@@ -50,7 +50,7 @@ class WebSetPage: OptionPage
         //
         // Tab Headers (use Positions as Offsets)
         //
-        CreateControls(new Size(0, -4), 15, "MainInfo", "InfoPlus", "PlusPlus", "LastPlus");
+        CreateControls(new Size(0, -4), GB_MIPL, "MainInfo", "InfoPlus", "PlusPlus", "LastPlus");
         {
             //
             // Controls
