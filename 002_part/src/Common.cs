@@ -46,8 +46,9 @@ static class Common
         return prev;
     }
     /// <summary>
-    /// Splits "name&lt;chr&gt;data" after cutting at the remark character; a separator at index 0
-    /// or after whitespace stops the search with no name. size keeps the longest name seen.
+    /// Splits "name&lt;chr&gt;data" after cutting at the remark character; the name ends at the first
+    /// separator after whitespace ("Format   : AVC", "key = value"), one with no whitespace before it is
+    /// skipped, and one at index 0 gives no name. size keeps the longest name seen.
     /// </summary>
     public static bool GetParts(string line, char chr, char rem, out string name, out string data, ref int size)
     {
