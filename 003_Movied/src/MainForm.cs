@@ -742,21 +742,21 @@ internal partial class MainForm: MainBase
 
     public static bool ChangePathName(MediaBaseItem dataItem)
     {
-        // Despite its name, notExists is true when the file exists on a non-CD path, so it can be
-        // renamed on disk; a missing file (with a notice) or a CD path gives false.
-        bool notExists = !IsCDRomDisk(dataItem) && !Program.FileNotExists(dataItem.OpenPath);
+        // fileExists is true when the file exists on a non-CD path, so it can be renamed on disk; a
+        // missing file (with a notice) or a CD path gives false.
+        bool fileExists = !IsCDRomDisk(dataItem) && !Program.FileNotExists(dataItem.OpenPath);
         // Caps Lock asks to rename by alias even when the file exists.
         bool withAlias = Console.CapsLock;
 
-        if (notExists || withAlias) {
+        if (fileExists || withAlias) {
             SetFileName setFileName = (SetFileName) GetForm("SetFileName", ActiveForm);
 
             setFileName.ItemText = setFileName.NextText = dataItem.File;
             setFileName.FilmID = dataItem.FilmID;
 
             if (setFileName.RequestValues()) {
-                if (database.IsToChangeFileName(dataItem, setFileName.NextText, notExists, withAlias)) {
-                    if (notExists) {
+                if (database.IsToChangeFileName(dataItem, setFileName.NextText, fileExists, withAlias)) {
+                    if (fileExists) {
                         // Once the path no longer exists, the new file name is registered.
                         FileSystem.AddNewFile(dataItem.OpenPath);
                     }
