@@ -152,11 +152,6 @@ internal static class Database
         }
     }
 
-    private static bool InOpening
-    {
-        get { lock (wasOpen) { return inOpening; } }
-    }
-
     private static StringCollection aborted = new StringCollection();
     private static Thread thread;
     private static string data;
