@@ -1188,6 +1188,16 @@ internal partial class MainForm: MainBase
     }
 
     /// <summary>
+    /// new DateTime throws when a borrowed part makes the date invalid, so the day is kept within
+    /// the month. For example, a 29 February row date moved into a non-leap filter year becomes 28
+    /// February.
+    /// </summary>
+    private static DateTime InMonth(int year, int month, int day)
+    {
+        return new DateTime(year, month, Math.Min(day, DateTime.DaysInMonth(year, month)));
+    }
+
+    /// <summary>
     /// Rows with an empty date never pass. When a compareYear flag is set, that part of the row
     /// date is replaced by the filter's part before comparing. For example, with compareYearY a
     /// filter of 2000-05-01 "&gt;" keeps any row dated after 1 May in any year.
@@ -1199,16 +1209,13 @@ internal partial class MainForm: MainBase
         }
 
         if (compareYearY) {
-            // new DateTime throws when the borrowed part makes the date invalid, so the day is
-            // kept within the month. For example, a 29 February row date moved into a non-leap
-            // filter year becomes 28 February.
-            item = new DateTime(data.Year, item.Month, Math.Min(item.Day, DateTime.DaysInMonth(data.Year, item.Month)));
+            item = InMonth(data.Year, item.Month, item.Day);
         }
         if (compareYearM) {
-            item = new DateTime(item.Year, data.Month, Math.Min(item.Day, DateTime.DaysInMonth(item.Year, data.Month)));
+            item = InMonth(item.Year, data.Month, item.Day);
         }
         if (compareYearD) {
-            item = new DateTime(item.Year, item.Month, Math.Min(data.Day, DateTime.DaysInMonth(item.Year, item.Month)));
+            item = InMonth(item.Year, item.Month, data.Day);
         }
 
         int result = item.CompareTo(data);
