@@ -394,12 +394,12 @@ public static class FileSystem
             //---------------------------
 
             FileSystem.InDrive drive = FileSystem.GetForPath(path);
-            // The path keeps its own letter if that drive carries the wanted volume. Otherwise the
-            // path's own drive is used, and only when neither exists does a single matching volume
-            // elsewhere win.
+            // The path keeps its own letter if that drive carries the wanted volume. Otherwise a
+            // single matching volume elsewhere wins, and only when there is none is the path's own
+            // drive used.
             FileSystem.InDrive here = FileSystem.GetInList(drive, drives);
-            if (here == null) { here = drive; }
             if (here == null && drives.Count == 1) { here = (FileSystem.InDrive) drives[0]; }
+            if (here == null) { here = drive; }
 
             if (here != null)
             {

@@ -67,9 +67,11 @@ internal static class InName
 				}
 				// удаляем скобки и их содержимое со схожим годом
 				inBracket = inBracket.Trim();
-				int len = inBracket.Length;
-				bool isYear = ((len >= 4) && (int.TryParse(inBracket.Substring(len - 4), out year)) && (year > minYear)) ||
-					((int.TryParse(Common.Substring(inBracket, 4), out year)) && (year > minYear));
+				int len = inBracket.Length, found;
+				bool isYear = ((len >= 4) && (int.TryParse(inBracket.Substring(len - 4), out found)) && (found > minYear)) ||
+					((int.TryParse(Common.Substring(inBracket, 4), out found)) && (found > minYear));
+				if (isYear)
+					year = found;
 				if ((len < 12) && ((AppSettings.RemoveYear && (isYear)) || (AppSettings.RemoveBrackets &&
 					(!Common.HasIn(inBracket, '-')) || ((len < 6) && Common.HasAsPrefix(inBracket, "CD ", "DVD")))))
 				{

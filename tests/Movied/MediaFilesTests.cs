@@ -84,7 +84,7 @@ public class MediaFilesTests : IDisposable
     public void CollectReadsFrameSizeLengthAndCodecsIntoTheCatalogue()
     {
         string videos = Path.Combine(directory, "Videos");
-        string path = WriteAvi(videos, "Metropolis 1927.avi");
+        string path = WriteAvi(videos, "Metropolis 1927 (Restored).avi");
         var collector = new Movied::MediaCollector();
         collector.CollectFilesForInfo(videos);
         Assert.Equal(1, collector.ItemsCount);
@@ -98,8 +98,38 @@ public class MediaFilesTests : IDisposable
         Assert.Equal(25, video.Frames);
         Assert.Equal("00:08:00", video.Length);
         Assert.Equal("xvid", video.VideoCodec);
-        // The year at the end of the file name goes to the film.
+        // The year in the file name goes to the film, with another bracket after it too.
         Assert.Equal(1927, Movied::Database.VDatabase.GetFilmItem(video.FilmID).Year);
+    }
+
+    [Fact]
+    public void APathGoesToTheLetterThatNowCarriesItsVolume()
+    {
+        // X: now holds another disc, and the volume "Films" is in Y:.
+        var drives = Field<System.Collections.ArrayList>(typeof(Movied::FileSystem), "inDrives");
+        Type type = typeof(Movied::FileSystem).GetNestedType("InDrive", Members);
+        object Drive(char letter, string volume)
+        {
+            object drive = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
+            type.GetField("Letter").SetValue(drive, letter);
+            type.GetField("Volume").SetValue(drive, volume);
+            type.GetField("IsReady").SetValue(drive, true);
+            return drive;
+        }
+        object x = Drive('X', "Other"), y = Drive('Y', "Films");
+        drives.Add(x);
+        drives.Add(y);
+        try
+        {
+            string path = @"X:\Films\Metropolis.avi";
+            Assert.True(Movied::FileSystem.GetRealPath(ref path, "Films"));
+            Assert.Equal(@"Y:\Films\Metropolis.avi", path);
+        }
+        finally
+        {
+            drives.Remove(x);
+            drives.Remove(y);
+        }
     }
 
     [Fact]

@@ -58,11 +58,12 @@ using System.IO;
                         break;
                     }
                     inBracket = inBracket.Trim();
-                    int length = inBracket.Length;
+                    int length = inBracket.Length, found;
                     // A year is taken from the last four or the first four characters, e.g. "1999
                     // remaster" or "Dir. 1999", and must be above MinimumYear.
-                    bool isYear = length >= 4 && int.TryParse(inBracket.Substring(length - 4), out year) && year > yearMin
-                        || int.TryParse(Common.Substring(inBracket, 4), out year) && year > yearMin;
+                    bool isYear = length >= 4 && int.TryParse(inBracket.Substring(length - 4), out found) && found > yearMin
+                        || int.TryParse(Common.Substring(inBracket, 4), out found) && found > yearMin;
+                    if (isYear) year = found;
                     // Only short groups under twelve characters are removed; longer ones are
                     // likely real parts of the title. Dashed groups survive RemoveBrackets.
                     if (length < 12 && (AppSettings.RemoveYear && isYear
